@@ -100,18 +100,6 @@ public interface ISCO_Sync
     void Sync();
 }
 
-/// <summary>
-/// Every call except ExitApp takes a callback and a default action parameter.
-/// </summary>
-public interface ISDK
-{
-    void Init(SdkCallBack sdkCallBack, string defaultActionParam);
-    void Login(SdkCallBack sdkCallBack, string defaultActionParam);
-    void CallPay(string param, SdkCallBack sdkCallBack, string defaultActionParam);
-    void Logout(SdkCallBack sdkCallBack, string defaultActionParam);
-    void ExitApp();
-    void U3dToSdk(int cmd, object data, SdkCallBack sdkCallBack, string defaultActionParam);
-}
 
 /// <summary>
 /// Hooks a simple state machine calls on enter, exit and each update step.

@@ -455,7 +455,7 @@ public class GBattle:MonoBehaviour {
 
   // 让摄像机视线朝着屏幕内某器件做停稳后调用回调
   // 目前只支持左右
-  public void LookObject(GameObject obj, System.Action onComplete) {
+  public void LookObject(GameObject obj, System.Action onComplete = null) {
     float posX = obj.transform.position.x;
     ui.lockScreen.SetActive(true);
     Camera.main.transform.DOMoveX(posX, 1, false).SetEase(Ease.OutExpo)

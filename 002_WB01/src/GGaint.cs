@@ -56,8 +56,8 @@ public class GGaint : GUnit
     public override void UpdateAIModeChange()
     {
         base.UpdateAIModeChange();
-        // The giant never waits to attack; that mode is turned into standby.
-        if (aiData.aiMode == GBattle.AIMode.等待进攻)
+        // The giant never defends; that mode is turned into standby.
+        if (aiData.aiMode == GBattle.AIMode.防守)
         {
             aiData.aiMode = GBattle.AIMode.待命;
         }
@@ -66,10 +66,9 @@ public class GGaint : GUnit
     {
         bool fire = UnityEngine.Random.Range(0, 100) < 50;
         string anim = fire ? anim_Atk1 : anim_Atk2;
-        // Reach is 2.0 for the attack and 1.5 for the stomp, but the attack animation is always
-        // the one played.
+        // Reach is 2.0 for the attack and 1.5 for the stomp.
         atkDis = fire ? 2.0f : 1.5f;
-        base.PlayAnim(anim_Atk1, gd.atkSpd);
+        base.PlayAnim(anim, gd.atkSpd);
         if (aiData.atkTarget != null)
         {
             base.LookUnit(aiData.atkTarget.gameObject);
@@ -91,7 +90,7 @@ public class GGaint : GUnit
 
                 // The effect is pushed up by 100 and forward by 10, then moved to the first
                 // sibling so it draws behind the units.
-                GameObject eff13 = GSpritesData.CreateEff(GEff.EffSpeType.震地波, transform.parent, attackPosition + Vector3.up * 100 + Vector3.forward * 10);
+                GameObject eff13 = GSpritesData.CreateEff((int)GEff.EffSpeType.震地波, transform.parent, attackPosition + Vector3.up * 100 + Vector3.forward * 10);
                 eff13.transform.SetAsFirstSibling();
 
                 for (int i = 0; i < GBattle.instance.units.Count; i++)

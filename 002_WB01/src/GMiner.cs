@@ -173,7 +173,7 @@ public class GMiner : GUnit
             curMines = 0;
             title.wk.gameObject.SetActive(false);
 
-            GSpritesData.CreateEff(GEff.EffSpeType.金钱落地, transform.parent, transform.localPosition);
+            GSpritesData.CreateEff((int)GEff.EffSpeType.金钱落地, transform.parent, transform.localPosition);
         }
     }
 
@@ -314,7 +314,7 @@ public class GMiner : GUnit
                 title.wk.maxValue = maxMine;
                 title.wk.value = curMines;
 
-                GSpritesData.CreateEff(GEff.EffSpeType.金钱飞出, transform.parent, transform.localPosition + Vector3.up * 0.3f * transform.localScale.y + (!IsFlipX() ? Vector3.right : Vector3.left) * 1.2f * transform.localScale.x);
+                GSpritesData.CreateEff((int)GEff.EffSpeType.金钱飞出, transform.parent, transform.localPosition + Vector3.up * 0.3f * transform.localScale.y + (!IsFlipX() ? Vector3.right : Vector3.left) * 1.2f * transform.localScale.x);
 
                 // 成就 掉落黄金
                 if (IsControlByUser() && curMines >= maxMine)

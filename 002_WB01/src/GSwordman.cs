@@ -109,7 +109,7 @@ public class GSwordman : GUnit
     {
         // Only the front column may leap, and only at targets more than 2 and at most sklRange
         // away on nearly the same row.
-        return aiData.sklCD == 0 && this.aiData.disY < 0.2f && this.aiData.disX <= aiData.sklRange && this.aiData.disX > 2.0f
+        return aiData.sklCD <= 0 && this.aiData.disY < 0.2f && this.aiData.disX <= aiData.sklRange && this.aiData.disX > 2.0f
             && this.formationPos.x == 0
         ;
     }
@@ -147,7 +147,7 @@ public class GSwordman : GUnit
 
 
         // MoveTo is given a point only one frame ahead, so jumpSpd sets the real distance covered.
-        this.MoveTo(pos, gd.spd);
+        this.MoveTo(pos, gd.spd, null);
 
         this.SyncZ();
     }

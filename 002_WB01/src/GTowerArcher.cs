@@ -72,8 +72,8 @@ public class GTowerArcher : GUnit
     }
     protected override GUnit AI_远程搜索目标()
     {
-        // Looks for targets only while enemies are attacking.
-        if (this.aiData.aiMode != GBattle.AIMode.来袭)
+        // Looks for targets only while its side defends.
+        if (this.aiData.aiMode != GBattle.AIMode.防守)
             return null;
         return base.AI_远程搜索目标();
     }
@@ -145,7 +145,7 @@ public class GTowerArcher : GUnit
         if (this.aiData.disY < 0.1f && this.aiData.disX <= this.atkRange && this.aiData.atkTarget != null && !this.aiData.atkTarget.IsDead())
         {
             var ar = GameObject.Instantiate<GArrow>(this.arrow, this.transform.parent);
-            ar.Setup(isFlipX: false, gd.atk * 2, this.gd.team, this.transform.localPosition.y, 10f, 10f, this.transform.localPosition, gd.sd.dmgRateForStatus);
+            ar.Setup(isUserControl: false, gd.atk * 2, this.gd.team, this.transform.localPosition.y, 10f, 10f, this.transform.localPosition, gd.sd.dmgRateForStatus);
         }
         this.sm.ChangeState(GUnit.AIState.思考);
     }
@@ -232,6 +232,6 @@ public class GTowerArcher : GUnit
         targetPos.x += dis2;
         dis = Mathf.Abs(startPos.x - targetPos.x);
         var ar = GameObject.Instantiate<GArrow>(this.arrow, startPos, Quaternion.identity, this.transform.parent);
-        ar.Setup(isFlipX: false, gd.atk, this.gd.team, this.aiData.atkTarget.transform.localPosition.y, startPos, targetPos, gd.sd.dmgRateForStatus, 0.1f);
+        ar.Setup(isUserControl: false, gd.atk, this.gd.team, this.aiData.atkTarget.transform.localPosition.y, startPos, targetPos, gd.sd.dmgRateForStatus, 0.1f);
     }
 }

@@ -64,7 +64,7 @@ public class GWizard : GUnit
     }
     public override void AI_Enter_技能()
     {
-        PlayAnim(anim_Atk2, 1f, fadeInTime: 0.2f);
+        PlayAnim(anim_Atk2, 1f, fadeTime: 0.2f);
     }
     public override void AI_Enter_攻击()
     {
@@ -72,7 +72,7 @@ public class GWizard : GUnit
         {
             this.LookUnit(this.aiData.atkTarget.gameObject);
         }
-        PlayAnim(anim_Atk1, this.gd.atkSpd, fadeInTime: 0.2f);
+        PlayAnim(anim_Atk1, this.gd.atkSpd, fadeTime: 0.2f);
     }
 
     protected override void HandlerEvent(string type, DragonBones.EventObject eventObject)
@@ -97,7 +97,7 @@ public class GWizard : GUnit
                     pl.transform.localPosition = this.transform.localPosition + (this.gd.team == 0 ? Vector3.right * 1.5f : Vector3.left * 1.5f);
                     pl.SyncZ();
                     this.sumList.Add(pl);
-                    GSpritesData.CreateEff(6, this.transform.parent, gPos: pl.transform.localPosition);
+                    GSpritesData.CreateEff(6, this.transform.parent, localPos: pl.transform.localPosition);
                 }
                 else
                 {
@@ -129,7 +129,7 @@ public class GWizard : GUnit
                                 pos.y = this.transform.localPosition.y;
                             }
                         }
-                        GSpritesData.CreateEff(4, this.transform.parent, gPos: pos);
+                        GSpritesData.CreateEff(4, this.transform.parent, localPos: pos);
                         for (int i = 0; i < GBattle.instance.units.Count; i++)
                         {
                             var unit = GBattle.instance.units[i];
@@ -203,7 +203,7 @@ public class GWizard : GUnit
         this.aiData.isBlocking = false;
         this.aiData.atkCD = this.gd.atkCD;
         var anim = anim_Atk1;
-        PlayAnim(anim, this.gd.atkSpd, fadeInTime: 0.2f);
+        PlayAnim(anim, this.gd.atkSpd, fadeTime: 0.2f);
         this.sm.ChangeState(GUnit.AIState.攻击);
     }
     public void User_Skill()
@@ -218,7 +218,7 @@ public class GWizard : GUnit
         this.aiData.sklCD = this.gd.sklCD;
         this.lockUserControl = true;
         this.aiData.isBlocking = false;
-        PlayAnim(anim_Atk2, 1f, fadeInTime: 0.2f);
+        PlayAnim(anim_Atk2, 1f, fadeTime: 0.2f);
         this.sm.ChangeState(GUnit.AIState.技能);
     }
 }

@@ -152,7 +152,7 @@ public class GuideScene2 : Guide
 		null,
 		() =>
 		{
-			if (GBattle.aiMode[0] == GBattle.AIMode.armsing)
+			if (GBattle.aiMode[0] == GBattle.AIMode.防守)
 			{
 				view.ShowDialog(Lng.GetText("用城堡弓兵削弱敌军，保存实力。"));
 				view.HideArrow();

@@ -180,7 +180,7 @@ public class SDKInterface
         if (sdkCB == null)
         {
             sdkCB = new SdkCallBack(OnSucc,OnFail);
-            SDK.Instance.Init(sdkCB);
+            SDK.Instance.Init(sdkCB, null);
         }
     }
 
@@ -194,7 +194,7 @@ public class SDKInterface
             isLocked = true;
             _onSucc = onSucc;
             _onFail = onFail;
-            SDK.Instance.U3dToSdk(cmd, null, sdkCB);
+            SDK.Instance.U3dToSdk(cmd, null, sdkCB, null);
         }
     }
 
@@ -276,7 +276,7 @@ public class SDKInterface
         SDKInit();
 
         SdkCallBack callback = new SdkCallBack(onSucc, onFail);
-        SDK.Instance.CallPay("goodsid=" + cmd + "", callback);
+        SDK.Instance.CallPay("goodsid=" + cmd + "", callback, null);
     }
 
     public static void OnSucc(string val)

@@ -60,7 +60,7 @@ public class UIADShop : UIBase
             case 128:
                 MainData.role.rmb += 20000; 
                 break;
-            case 198:
+            case 328:
                 MainData.role.rmb += 999999;
                 break;
 

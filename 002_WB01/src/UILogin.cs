@@ -29,8 +29,8 @@ public class UILogin : UIBase
 
         GAudio.PlayBGM(0);
 
-        // A UIOfflineReward view is created only when offlineView is already non-null.
-        if (offlineView != null)
+        // A UIOfflineReward view is created only when none exists yet.
+        if (offlineView == null)
             offlineView = UIManager.instance.GetViewTop<UIOfflineReward>();
     }
 

@@ -108,7 +108,7 @@ public class UIMatch_SelectRoleView : MonoBehaviour
         UIMatch match = GetComponentInParent<UIMatch>();
         // Stored before SetMap so the bracket can draw the player's chosen head.
         MainData.role.match.playerRole = this.selIdx;
-        match.SetMap();
+        match.SetMap(true);
         MainData.SaveGame();
     }
 }

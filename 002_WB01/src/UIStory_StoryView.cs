@@ -36,7 +36,7 @@ public class UIStory_StoryView : MonoBehaviour
                 UIManager.instance.FadeIn(() =>
                 {
                     isLock = false;
-                }, time: 0.5f);
+                }, duration: 0.5f);
             } else {
                 gameObject.SetActive(false);
                 if (_onEnd != null) {

@@ -138,7 +138,7 @@ public class UIUpgrade : UIBase
             sklLvs.Add(-1);
         }
 
-        GAudio.PlayBGM(MainData.BGM.back);
+        GAudio.PlayBGM(GAudio.军械库);
         // Called directly so the label and fill bars are correct before the first frame.
         Update();
     }
@@ -248,8 +248,8 @@ public class UIUpgrade : UIBase
                 curLv = MainData.role.endless.GetSkillLv((技能)selSklId);
                 break;
         }
-        // Skill 0 has no data row, so its cap is fixed at 1.
-        int maxLv = selSklId == 0 ? 1 : GetSklSD(selSklId).maxLv;
+        // Skill 0 has no data row, so its cap is fixed at 1; no row is read while none is chosen.
+        int maxLv = selSklId <= 0 ? 1 : GetSklSD(selSklId).maxLv;
         if (selSklId >= 0 && sp > 0 && curLv < maxLv)
         {
             switch (mode)
@@ -270,7 +270,7 @@ public class UIUpgrade : UIBase
             // Achievements are checked only in story mode, after every point spent.
             if (mode == MainData.GMode.故事)//成就
             {
-                if (CheckStorySkillFull(技能.矿工_包) && CheckStorySkillFull(技能.矿工_包))
+                if (CheckStorySkillFull(技能.矿工_搞) && CheckStorySkillFull(技能.矿工_包))
                 {
                     GAchievement.FireAchievement(GAchievement.成就.满级矿工);
                 }

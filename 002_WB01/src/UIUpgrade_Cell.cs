@@ -44,23 +44,26 @@ public class UIUpgrade_Cell : MonoBehaviour
     {
         // This method has no level check. The cap depends on UpdateView disabling the button at
         // max.
-        if(MainData.role.story.sklP >= 1)
+        // The point is taken from the current mode's run.
+        if((mode == MainData.GMode.故事 ? MainData.role.story.sklP : mode == MainData.GMode.锦标赛 ? MainData.role.match.sklP : MainData.role.endless.sklP) >= 1)
         {
-            MainData.role.story.sklP--;
             int lv = 0;
             switch (mode)
             {
                 case MainData.GMode.故事:
+                    MainData.role.story.sklP--;
                     lv = MainData.role.story.GetSkillLv((技能)sklId);
                     MainData.role.story.SetSKillLv((技能)sklId, lv + 1);
                     GAchievement.UpdateUpgrade(MainData.role.story.JobLvUp);
                     break;
                 case MainData.GMode.锦标赛:
+                    MainData.role.match.sklP--;
                     lv = MainData.role.match.GetSkillLv((技能)sklId);
                     MainData.role.match.SetSKillLv((技能)sklId, lv+1);
                     GAchievement.UpdateUpgrade(MainData.role.match.JobLvUp);
                     break;
                 case MainData.GMode.无尽:
+                    MainData.role.endless.sklP--;
                     lv = MainData.role.endless.GetSkillLv((技能)sklId);
                     MainData.role.endless.SetSkillLv((技能)sklId, lv + 1);
                     GAchievement.UpdateUpgrade(MainData.role.endless.JobLvUp);

@@ -210,7 +210,7 @@ namespace WB01.GD
                 }
             }
             // The barricade spawns on team -1 when that skill is at level 1.
-            if (MainData.role.endless.GetSkillLv(技能.路障) == 1)
+            if (MainData.role.endless.GetSkillLv((技能)0) == 1)
             {
                 tl = AddUnitToTimeLine(timeline, 单位.路障, -1, 1, 0);
             }
