@@ -1,0 +1,60 @@
+// Prefab builders: the upgrade screen (UIUpgrade) with a cell per job, the unit avatars and the
+// skill toggles (0 the roadblock, 1..15 the skills of 技能).
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Views
+{
+    /// <summary>units[i] is the avatar of unit id i (0 the roadblock, 8 the base).</summary>
+    static readonly string[] upgradeJobs = { "路障", "矿工", "剑士", "弓手", "矛兵", "法师", "巨人", "医生", "基地" };
+    static readonly string[] upgradeArmatures = { "Roadblock", "Miner", "Swordwrath", "Archidon", "Spearton", "Magikill", "Giant", "Pastor", "Tower" };
+
+    public static UIUpgrade Upgrade()
+    {
+        var ui = Screen<UIUpgrade>();
+        var tr = ui.transform;
+        Cap("LblPoints", tr, "技能点");
+        ui.lMoney = Txt("TxtPoints", tr);
+
+        // Cell template (one clone per job) with its button template (one clone per skill).
+        var cells = PrefabUtil.UI("Cells", tr).transform;
+        var cell = Sub<UIUpgrade_Cell>("Cell", cells, false);
+        cell.title = Txt("Title", cell.transform);
+        var btns = PrefabUtil.UI("Btns", cell.transform).transform;
+        cell.btnSeed = PrefabUtil.Btn("BtnSkl", btns, "", false);
+        ui.cell = cell;
+
+        var avatars = PrefabUtil.UI("Units", tr).transform;
+        ui.units = new System.Collections.Generic.List<GameObject>();
+        for (int i = 0; i < upgradeJobs.Length; i++)
+        {
+            var av = Sub<UIUpgrade_Avatar>("Unit" + i, avatars);
+            av.职业 = upgradeJobs[i];
+            Armature(upgradeArmatures[i], av.transform);
+            ui.units.Add(av.gameObject);
+        }
+
+        // Skill toggles, each with its level bar ImgLv.
+        var skls = PrefabUtil.UI("Skills", tr).transform;
+        ui.skls = new System.Collections.Generic.List<Toggle>();
+        for (int i = 0; i <= 15; i++)
+        {
+            var t = Tgl("Skl" + i, skls);
+            Txt("Name", t.transform, i == 0 ? "路障" : ((技能)i).ToString());
+            Img("ImgLv", t.transform).fillAmount = 0;
+            Call(t.gameObject, ui, "OnValueChanged");
+            ui.skls.Add(t);
+        }
+        ui.textDesc = Txt("TextDesc", tr);
+        Btn("BtnUpgrade", tr, "升级", ui, "SklLvUp");
+        Btn("BtnReady", tr, "准备就绪", ui, "BtnReady");
+        Btn("BtnShop", tr, "商店", ui, "ShowShop");
+
+        ui.alert = Panel("Alert", tr, false);
+        Cap("Text", ui.alert.transform, "还有技能点没有使用，确定要离开吗？");
+        Btn("BtnGo", ui.alert.transform, "确定", ui, "CloseUI");
+        Btn("BtnCancel", ui.alert.transform, "取消", ui, "BtnAlertCancel");
+        return ui;
+    }
+}

@@ -1,0 +1,177 @@
+// The host: does Unity's part and nothing else. Builds a scene from the prefab builders, runs the
+// stand-in frame loop at a fixed step and takes a player's actions as typed lines on stdin, one per
+// line; after each it prints the active screens and their visible texts. The log (Debug.Log) goes
+// to the console. Lines:
+//   Type.Method args...   call a public method of the first active component of that type
+//   Type#N.Method args... the same on the Nth (0-based) active one
+//   click NAME            invoke onClick of the active Button whose object is named NAME
+//   toggle NAME           turn on the active Toggle named NAME
+//   tap UNITNAME|INDEX    press and release (OnMouseDown/OnMouseUp) a unit of team 0
+//   touch X Y             a tap of one finger (and the mouse) at screen point X Y
+//   drag X1 Y1 X2 Y2 [N]  a one-finger drag over N frames (default 10)
+//   wait SECONDS          let game time pass
+//   quit                  Application.Quit (the save is written to ./PlayerPrefs.json)
+//   # ...                 a comment
+// Usage: dotnet run --project host [SCENE]   (SCENE: Main, the default, or Loading)
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+static class Program
+{
+    const float Step = 1f / 30f;
+    const float Settle = 0.5f;
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+    static void Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        PlayerPrefs.filePath = Path.GetFullPath("PlayerPrefs.json");
+        MainScene.Register();
+        SceneManager.LoadScene(args.Length > 0 ? args[0] : MainScene.Name);
+        EngineLoop.Run(1f, Step);
+        PrintScreen();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            if (line == "quit") break;
+            var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            try { Do(a); }
+            catch (Exception e) { Console.WriteLine("! " + ((e as TargetInvocationException)?.InnerException ?? e)); }
+            if (a[0] != "wait") EngineLoop.Run(Settle, Step);
+            PrintScreen();
+        }
+        Application.Quit();
+    }
+
+    static void Do(string[] a)
+    {
+        switch (a[0])
+        {
+            case "wait": EngineLoop.Run(F(a[1]), Step); break;
+            case "click": Find<Button>(a[1]).onClick.Invoke(); break;
+            case "toggle": Find<Toggle>(a[1]).isOn = true; break;
+            case "tap": Tap(a[1]); break;
+            case "touch": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 1); break;
+            case "drag": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 10); break;
+            default: CallMethod(a); break;
+        }
+    }
+
+    static float F(string s) { return float.Parse(s, Inv); }
+
+    /// <summary>Every live object of type T, in creation order; active ones only when activeOnly.</summary>
+    static List<T> All<T>(bool activeOnly = true) where T : Component
+    {
+        return All(typeof(T), activeOnly).Cast<T>().ToList();
+    }
+
+    static List<Component> All(Type t, bool activeOnly = true)
+    {
+        return Resources.FindObjectsOfTypeAll(t).Cast<Component>()
+            .Where(c => c != null && (!activeOnly || c.gameObject.activeInHierarchy)).ToList();
+    }
+
+    static T Find<T>(string name) where T : Component
+    {
+        var c = All<T>().FirstOrDefault(x => x.gameObject.name == name);
+        if (c == null) throw new Exception("no active " + typeof(T).Name + " named " + name);
+        return c;
+    }
+
+    /// <summary>Type[#N].Method args: the persistent call a button would make.</summary>
+    static void CallMethod(string[] a)
+    {
+        int dot = a[0].LastIndexOf('.');
+        if (dot < 0) throw new Exception("unknown line: " + string.Join(" ", a));
+        string typeName = a[0].Substring(0, dot), method = a[0].Substring(dot + 1);
+        int n = 0, hash = typeName.IndexOf('#');
+        if (hash >= 0) { n = int.Parse(typeName.Substring(hash + 1)); typeName = typeName.Substring(0, hash); }
+        var type = typeof(UIManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
+        if (type == null) throw new Exception("no component type " + typeName);
+        var list = All(type);
+        if (list.Count <= n) throw new Exception("no active " + typeName + "#" + n);
+        var result = PersistentCall.Invoke(list[n], method, a.Skip(1).ToArray());
+        if (result != null) Console.WriteLine("= " + result);
+    }
+
+    /// <summary>A tap on a unit of team 0 (by object name or by index among them).</summary>
+    static void Tap(string who)
+    {
+        var units = All<GUnit>().Where(u => u.gd != null && u.gd.team == 0).ToList();
+        int idx;
+        var unit = int.TryParse(who, out idx) ? units.ElementAtOrDefault(idx) : units.FirstOrDefault(u => u.gameObject.name == who);
+        if (unit == null) throw new Exception("no team 0 unit " + who + " (" + string.Join(", ", units.Select(u => u.gameObject.name)) + ")");
+        var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
+        Input.SetMouse(pos, true);
+        Message(unit, "OnMouseDown");
+        EngineLoop.Frame(Step);
+        Input.SetMouse(pos, false);
+        Message(unit, "OnMouseUp");
+    }
+
+    static void Message(Component c, string name)
+    {
+        for (var t = c.GetType(); t != null; t = t.BaseType)
+        {
+            var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            if (m != null) { m.Invoke(c, null); return; }
+        }
+    }
+
+    /// <summary>One finger (and the mouse) from p1 to p2 over frames frames, then lifted.</summary>
+    static void Drag(Vector2 p1, Vector2 p2, int frames)
+    {
+        for (int i = 0; i <= frames; i++)
+        {
+            var p = Vector2.Lerp(p1, p2, frames == 0 ? 1 : (float)i / frames);
+            var phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
+            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = phase });
+            Input.SetMouse(p, true);
+            EngineLoop.Frame(Step);
+        }
+        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
+        Input.SetMouse(p2, false);
+        EngineLoop.Frame(Step);
+        Input.SetTouches();
+    }
+
+    /// <summary>The active screens under UIManager's layers: their visible texts, buttons and toggles.</summary>
+    static void PrintScreen()
+    {
+        var screens = UIManager.instance != null
+            ? new[] { UIManager.instance.UILayer, UIManager.instance.TOPLayer }.SelectMany(l => l.GetComponentsInChildren<UIBase>()).Cast<Component>()
+            : All<UILoading>().Cast<Component>();
+        var sb = new StringBuilder();
+        var music = All<GAudio>().Select(g => g.audioSource).FirstOrDefault(a => a.isPlaying);
+        sb.AppendFormat(Inv, "-- t={0:0.0}s timeScale={1} music={2}\n", Time.unscaledTime, Time.timeScale, music != null ? music.clip.name : "-");
+        foreach (var s in screens)
+        {
+            if (s.transform.parent != null && s.transform.parent.GetComponentInParent<UIBase>() != null) continue;
+            sb.Append("[" + s.GetType().Name + "]");
+            foreach (var t in s.GetComponentsInChildren<Text>())
+                if (!string.IsNullOrEmpty(t.text) && t.GetComponentInParent<Button>() == null) sb.Append(" " + t.gameObject.name + "=" + Quote(t.text));
+            var controls = s.GetComponentsInChildren<Selectable>().Where(c => c is Button || c is Toggle).Select(c =>
+            {
+                var cap = c is Button ? c.GetComponentInChildren<Text>() : null;
+                var label = cap != null && !string.IsNullOrEmpty(cap.text) ? Quote(cap.text) : "";
+                return c.gameObject.name + label + (c is Toggle && ((Toggle)c).isOn ? "[on]" : "");
+            });
+            sb.Append("\n   " + string.Join(" ", controls) + "\n");
+        }
+        Console.Write(sb.ToString());
+    }
+
+    static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
+}

@@ -1,0 +1,182 @@
+// Stand-in for Unity's UI (UnityEngine.UI): Selectable and the controls built on it (Button, Toggle, ToggleGroup, Slider, ScrollRect).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+
+        /// <summary>Interactable, and every CanvasGroup above (up to one ignoring its parents) allows interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g == null || !g.enabled) continue;
+                if (!g.interactable) return false;
+                if (g.ignoreParentGroups) break;
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); } set { m_OnClick = value; } }
+
+        /// <summary>A click: fires onClick when the button is active and interactable.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
+            if (!IsActive() || !IsInteractable()) return;
+            onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        public Graphic graphic;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] ToggleGroup m_Group;
+        [SerializeField] bool m_IsOn;
+
+        /// <summary>Setting it fires onValueChanged only when the value changes.</summary>
+        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                if (m_Group != null) m_Group.UnregisterToggle(this);
+                m_Group = value;
+                if (m_Group != null && IsActive()) m_Group.RegisterToggle(this);
+                if (value != null && m_IsOn && IsActive()) value.NotifyToggleOn(this);
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
+
+        void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (m_Group != null && IsActive())
+            {
+                // A group that may not be all off turns a toggle back on when it was the one on.
+                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this, sendCallback);
+                }
+            }
+            if (graphic != null) graphic.canvasRenderer.SetAlpha(m_IsOn ? 1f : 0f);
+            if (sendCallback && onValueChanged != null) onValueChanged.Invoke(m_IsOn);
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Group != null)
+            {
+                m_Group.RegisterToggle(this);
+                if (m_IsOn) m_Group.NotifyToggleOn(this);
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            if (m_Group != null) m_Group.UnregisterToggle(this);
+            base.OnDisable();
+        }
+
+        /// <summary>A click flips isOn when the toggle is active and interactable.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
+            if (!IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] bool m_AllowSwitchOff;
+        [NonSerialized] readonly List<Toggle> m_Toggles = new List<Toggle>();
+
+        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+
+        public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
+        public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
+
+        /// <summary>Turns every other toggle of the group off.</summary>
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        {
+            foreach (var t in m_Toggles.ToArray())
+            {
+                if (t == toggle) continue;
+                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+            }
+        }
+
+        public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] float m_MinValue = 0;
+        [SerializeField] float m_MaxValue = 1;
+        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] protected float m_Value;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); } set { m_OnValueChanged = value; } }
+
+        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); } }
+
+        /// <summary>Clamped to [minValue, maxValue] (rounded with wholeNumbers); onValueChanged fires when it changes.</summary>
+        public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value); } }
+
+        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+        protected virtual void Set(float input, bool sendCallback = true)
+        {
+            float v = Mathf.Clamp(input, minValue, maxValue);
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour
+    {
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] RectTransform m_Viewport;
+        [NonSerialized] Vector2 m_Velocity;
+
+        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
+        /// <summary>The stand-in does no inertial scrolling, so this only keeps what was set.</summary>
+        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+    }
+}
