@@ -155,7 +155,8 @@ static class Program
             : All<UILoading>().Cast<Component>();
         var sb = new StringBuilder();
         var music = All<GAudio>().Select(g => g.audioSource).FirstOrDefault(a => a.isPlaying);
-        sb.AppendFormat(Inv, "-- t={0:0.0}s timeScale={1} music={2}\n", Time.unscaledTime, Time.timeScale, music != null ? music.clip.name : "-");
+        sb.AppendFormat(Inv, "-- t={0:0.0}s timeScale={1} music={2} camera.x={3:0.00}\n", Time.unscaledTime, Time.timeScale,
+            music != null ? music.clip.name : "-", Camera.main != null ? Camera.main.transform.position.x : 0);
         foreach (var s in screens)
         {
             if (s.transform.parent != null && s.transform.parent.GetComponentInParent<UIBase>() != null) continue;

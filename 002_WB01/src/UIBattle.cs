@@ -249,7 +249,7 @@ public class UIBattle : UIBase
             int nump = MainData.role.GetItemNum(kv.Key);
             btn.gameObject.SetActive(nump > 0);
             btn.GetComponent<Image>().sprite = GSpritesData.instance.itemIcons[kv.Key - 1];
-            btn.GetComponentInChildren<Text>().text = nump.ToString();
+            btn.GetComponentInChildren<Text>(true).text = nump.ToString();
             btn.name = "Item_" + kv.Key;
         }
     }
