@@ -32,6 +32,7 @@ public static class Parabola
     {
         if (steps < 1) steps = 1;
         bool left = to.x < from.x;
+        float dx = Mathf.Abs(to.x - from.x);
         float lo = min;
         float hi = max;
         float best = min;
@@ -42,9 +43,9 @@ public static class Parabola
             for (int i = 0; i <= steps; i++)
             {
                 float a = lo + step * i;
-                float arc = left ? 180 - a : a;
-                var p = CalcPoint(power, arc, from, -1, to.y);
-                float err = Mathf.Abs(p.x - to.x);
+                // 统一按朝右计算，左边的目标用镜像距离，左右结果对称
+                var p = CalcPoint(power, a, from, -1, to.y);
+                float err = Mathf.Abs(p.x - from.x - dx);
                 if (err < bestErr)
                 {
                     bestErr = err;

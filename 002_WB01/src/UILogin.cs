@@ -31,7 +31,10 @@ public class UILogin : UIBase
 
         // A UIOfflineReward view is created only when none exists yet.
         if (offlineView == null)
+        {
             offlineView = UIManager.instance.GetViewTop<UIOfflineReward>();
+            offlineView.Show();
+        }
     }
 
     public void ShowDebug()

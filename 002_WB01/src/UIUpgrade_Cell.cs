@@ -99,7 +99,7 @@ public class UIUpgrade_Cell : MonoBehaviour
             // Disabling the component stops clicks at max level while the button stays visible.
             btn.enabled = lv < sd.maxLv;
             // The label shows the name and the current level on a second line.
-            btn.GetComponentInChildren<Text>().text = sd.name + "\nLv" + lv;
+            btn.GetComponentInChildren<Text>(true).text = sd.name + "\nLv" + lv;
             btn.gameObject.SetActive(true);
         }
     }
