@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using WB01.GD;
 using Xunit;
@@ -12,6 +13,170 @@ public class TitleTests : GameTest
         Assert.NotNull(MainData.role);
         Assert.True(PlayerPrefs.HasKey("SaveData"));
         Assert.NotNull(UILogin.offlineView);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    static UILogin Title => Active<UILogin>();
+
+    static string Caption(string button) =>
+        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
+            .First(b => b.gameObject.activeInHierarchy && b.name == button).GetComponentInChildren<UnityEngine.UI.Text>().text;
+
+    /// <summary>A campaign in story slot 0, made through the story screen, then back to the title.</summary>
+    static void CampaignInSlot0()
+    {
+        Title.SelectMode(1);
+        Run(1f);
+        Active<UIStory>().GetComponentsInChildren<UIStory_SaveCard>().First(c => c.slotIdx == 0).NewGame();
+        Run(1f);
+        Active<UIStory>().NewStory(1);
+        Run(1f);
+        Active<UIStory>().BackToLoginUI();
+        Run(1f);
+    }
+
+    [Fact]
+    public void ModeCardsDropInOneAfterAnother()
+    {
+        Title.SetSelectMode(true);
+        var cards = Title.GetComponent<UILogin_Anim>().cards;
+        Run(0.5f);
+        Assert.True(Title.selectMode.activeSelf);
+        Assert.True(cards[0].transform.localPosition.y < 1f);
+        Assert.True(cards[2].transform.localPosition.y > 600f);
+        Run(1f);
+        Assert.All(cards, c => Assert.Equal(0f, c.transform.localPosition.y, 3));
+        Title.SetSelectMode(false);
+        Run(0.1f);
+        Assert.False(Title.selectMode.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Theory]
+    [InlineData(1, typeof(UIStory))]
+    [InlineData(2, typeof(UIMatch))]
+    [InlineData(3, typeof(UIEndless))]
+    public void ChoosingAModeOpensItsScreenAndClosesTheTitle(int mode, System.Type screen)
+    {
+        Title.SetSelectMode(true);
+        Run(1f);
+        Title.SelectMode(mode);
+        Run(1f);
+        Assert.Null(Title);
+        Assert.Contains(Resources.FindObjectsOfTypeAll(screen), o => ((Component)o).gameObject.activeInHierarchy);
+        Assert.False(manager.black.gameObject.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(4)]
+    public void AnotherModeValueDoesNothing(int mode)
+    {
+        Title.SetSelectMode(true);
+        Run(1f);
+        Title.SelectMode(mode);
+        Run(1f);
+        Assert.NotNull(Title);
+        Assert.True(Title.selectMode.activeSelf);
+        Assert.Null(Active<UIStory>());
+        Assert.Null(Active<UIMatch>());
+        Assert.Null(Active<UIEndless>());
+        Assert.Equal(0f, Title.GetComponent<UILogin_Anim>().cards[0].transform.localRotation.y, 3);
+    }
+
+    [Fact]
+    public void TitleButtonsOpenShopAchievementsAndLanguagePanel()
+    {
+        Title.ShowShop();
+        Run(1f);
+        Assert.NotNull(Active<UIShop>());
+        Assert.False(manager.black.gameObject.activeSelf);
+        Active<UIShop>().CloseUI();
+        Run(0.5f);
+
+        Title.ShowAchievement();
+        Run(0.5f);
+        Assert.NotNull(Active<UIAchievement>());
+        Active<UIAchievement>().Back();
+        Run(0.5f);
+        Assert.Null(Active<UIAchievement>());
+
+        Title.SetSelectLng(true);
+        Run(0.1f);
+        Assert.True(Title.selectLng.activeSelf);
+        Click("BtnClose");
+        Assert.False(Title.selectLng.activeSelf);
+        Assert.NotNull(Title);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void SwitchingLanguageRetranslatesEveryCaption()
+    {
+        string before = Lng.GetPrevLang();
+        try
+        {
+            Title.SetSelectLng(true);
+            Run(0.1f);
+            Click("Btn_cn");
+            Assert.Equal("cn", PlayerPrefs.GetString("Lng"));
+            Assert.False(Title.selectLng.activeSelf);
+            Assert.Equal("开始游戏", Caption("BtnStart"));
+            Title.SetSelectMode(true);
+            Run(0.1f);
+            Assert.Equal("故事模式", Caption("Card1"));
+
+            Title.SetLng("en");
+            Run(0.1f);
+            Assert.Equal("Start Game", Caption("BtnStart"));
+            Assert.Equal("Story Mode", Caption("Card1"));
+            Assert.Equal("Tournament", Caption("Card2"));
+            Assert.Equal("Endless Mode", Caption("Card3"));
+            Assert.Empty(EngineLoop.exceptions);
+        }
+        finally { Lng.SetLanguage(before); }
+    }
+
+    [Fact]
+    public void LanguageWithoutTableShowsTheSourceTexts()
+    {
+        string before = Lng.GetPrevLang();
+        try
+        {
+            Title.SetLng("fr");
+            Run(0.1f);
+            Assert.Equal("开始游戏", Caption("BtnStart"));
+            Assert.Equal("fr", Lng.GetPrevLang());
+        }
+        finally { Lng.SetLanguage(before); }
+    }
+
+    [Fact]
+    public void DebugPanelSetsClearsAndWipesTheSave()
+    {
+        CampaignInSlot0();
+        Title.ShowDebug();
+        Run(0.1f);
+        Assert.True(Title.viewDebug.activeSelf);
+        Click("BtnGet10WRMB");
+        Assert.False(Title.viewDebug.activeSelf);
+        var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        Assert.Equal(100000, saved.rmb);
+        Assert.Equal(99, saved.storySaves[0].sklP);
+
+        Title.ShowDebug();
+        Click("BtnRMBClear");
+        saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        Assert.Equal(0, saved.rmb);
+        Assert.Equal(0, saved.storySaves[0].sklP);
+
+        Title.ShowDebug();
+        Click("BtnClearSaveData");
+        saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        Assert.Equal(708888888, saved.rmb);
+        Assert.All(saved.storySaves, s => Assert.Null(s));
+        Assert.False(Title.viewDebug.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
 }

@@ -1,6 +1,6 @@
 // Prefab builders for the battle: the scene's battle roots (GActorDict, GSpritesData, GBattle_Setup,
-// MapPinch) and the inactive battle template that UIStory/UIMatch/UIEndless clone. The unit prefabs
-// are in BattleUnits.cs, the UIBattle screen in BattleUI.cs.
+// MapPinch, which pans the scene's main camera) and the inactive battle template that
+// UIStory/UIMatch/UIEndless clone. Unit prefabs: BattleUnits.cs; the UIBattle screen: BattleUI.cs.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,20 +17,13 @@ public static partial class BattlePrefabs
         BuildUnitPrefabs(dict);
 
         var sprites = PrefabUtil.Add<GSpritesData>("GSpritesData", sceneRoot);
-        sprites.matchRoles = PrefabUtil.Blanks("matchRole_", 20);
+        sprites.matchRoles = PrefabUtil.Blanks("matchRole_", 15);
         sprites.matchOurHeads = PrefabUtil.Blanks("ourHead_", 6);
         sprites.cjIcons = PrefabUtil.Blanks("cj_", 41);
         sprites.itemIcons = PrefabUtil.Blanks("item_", 10);
         sprites.effList = BuildEffects();
 
         PrefabUtil.Add<GBattle_Setup>("GBattle_Setup", sceneRoot);
-        if (Camera.main == null)
-        {
-            var cam = PrefabUtil.Go("Main Camera", sceneRoot);
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
-            cam.transform.position = new Vector3(0, 3, -10);
-        }
         PrefabUtil.Add<MapPinch>("MapPinch", sceneRoot);
 
         return BuildBattleTemplate(sceneRoot);

@@ -115,7 +115,7 @@ public static partial class BattlePrefabs
         var move = UIAdd<Guide_MoveScreen>("guideMoveScreen", g.transform, false);
         move.hand = PrefabUtil.Img("hand", move.transform).gameObject;
         g.guideMoveScreen = move.gameObject;
-        PrefabUtil.Btn("BtnPass", g.transform); // BtnPassGuide
+        PrefabUtil.Btn("BtnPass", g.table.transform); // BtnPassGuide
     }
 
     /// <summary>The direct-control panel: skill buttons (each with an "Image" cooldown child), the joystick and the drag-to-shoot pad.</summary>

@@ -18,6 +18,7 @@ public static class MainScene
     {
         SceneManager.builders[Name] = () => Build();
         SceneManager.builders[LoadingName] = () => BuildLoading();
+        DevScenes.Register();
     }
 
     /// <summary>

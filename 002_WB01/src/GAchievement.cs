@@ -82,8 +82,7 @@ public class GAchievement
     }
 
     /// <summary>
-    /// Compares levels stored under the job id with each branch's maxLv, so several branches for
-    /// one job must all equal the same level. A job with no branches counts as full.
+    /// Compares each branch's level with its maxLv. A job with no branches counts as full.
     /// </summary>
     private static bool IsJobUpFull(Dictionary<int, int> jobUpLv, 职业 job)
     {
@@ -93,8 +92,8 @@ public class GAchievement
             var sk = MainData.allSeeds.joblvups[i];
             if (sk.jobId == jobId)
             {
-                if (!jobUpLv.ContainsKey(jobId)) return false;
-                if (jobUpLv[jobId] != sk.maxLv) return false;
+                if (!jobUpLv.ContainsKey(sk.id)) return false;
+                if (jobUpLv[sk.id] != sk.maxLv) return false;
             }
         }
         return true;

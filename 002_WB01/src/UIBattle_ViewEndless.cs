@@ -45,7 +45,7 @@ public class UIBattle_ViewEndless : MonoBehaviour
     void SetCell(GameObject cell,单位 uid,int num) {
         cell.SetActive(true);
         Image ig = cell.GetComponent<Image>();
-        Text txt = cell.GetComponentInChildren<Text>();
+        Text txt = cell.GetComponentInChildren<Text>(true);
         txt.text = "X" + num;
         switch (uid)
         {

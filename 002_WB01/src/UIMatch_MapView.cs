@@ -141,7 +141,7 @@ public class UIMatch_MapView : MonoBehaviour
         // Assumes the map content is scaled by 0.75.
         pos = - pos*0.75f;
 
-        ScrollRect scrollRect = this.GetComponentInChildren<ScrollRect>();
+        ScrollRect scrollRect = this.GetComponentInChildren<ScrollRect>(true);
         scrollRect.content.localPosition = pos + (Vector3)scrollRect.viewport.rect.center;
         // Resets scroll inertia so the jump holds.
         scrollRect.velocity = Vector2.zero;
