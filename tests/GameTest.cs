@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
         SDK.Instance.SetDebug(SDK.Type.none);
         UILogin.offlineView = null;
+        SDKInterface.isLocked = false;
         Lng.SetLanguage("en");
         manager = MainScene.Build();
         Run(1f);

@@ -279,8 +279,9 @@ public class MatchTests : GameTest
         m.BackToLoginUI();
         Run(0.5f);
         Assert.NotNull(Active<UILogin>());
-        Assert.False(m.gameObject.activeSelf);
-        Enter();
+        Assert.Null(Active<UIMatch>());
+        m = Enter();
+        view = m.cooldownView;
         Assert.True(view.gameObject.activeInHierarchy);
         Assert.False(m.diffView.activeSelf);
         Assert.Equal(p16, MainData.role.match.players16);

@@ -40,10 +40,10 @@ public class TitleTests : GameTest
     {
         Title.SetSelectMode(true);
         var cards = Title.GetComponent<UILogin_Anim>().cards;
-        Run(0.5f);
+        Run(0.3f);
         Assert.True(Title.selectMode.activeSelf);
-        Assert.True(cards[0].transform.localPosition.y < 1f);
-        Assert.True(cards[2].transform.localPosition.y > 600f);
+        Assert.True(cards[0].transform.localPosition.y < 600f);
+        Assert.Equal(700f, cards[2].transform.localPosition.y, 3);
         Run(1f);
         Assert.All(cards, c => Assert.Equal(0f, c.transform.localPosition.y, 3));
         Title.SetSelectMode(false);

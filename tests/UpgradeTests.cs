@@ -14,7 +14,7 @@ public class UpgradeTests : GameTest
         MainData.SaveGame();
         Active<UILogin>().SelectMode(1);
         Run(2f);
-        Active<UIStory_SaveCard>().StartGame();
+        Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == 0).StartGame();
         Run(1f);
         return Active<UIUpgrade>();
     }

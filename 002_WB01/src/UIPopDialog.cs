@@ -51,8 +51,8 @@ public class UIPopDialog : UIBase
         dlg.onOK = onOK;
         dlg.onCANCEL = onCANCEL;
         dlg.backScale = Time.timeScale;
-        dlg.btnOK2.GetComponentInChildren<Text>().text = strOk;
-        dlg.btnCANCEL.GetComponentInChildren<Text>().text = strCancel;
+        dlg.btnOK2.GetComponentInChildren<Text>(true).text = strOk;
+        dlg.btnCANCEL.GetComponentInChildren<Text>(true).text = strCancel;
         dlg.gameObject.SetActive(true);
     }
 
