@@ -152,7 +152,7 @@ static class Program
     {
         var screens = UIManager.instance != null
             ? new[] { UIManager.instance.UILayer, UIManager.instance.TOPLayer }.SelectMany(l => l.GetComponentsInChildren<UIBase>()).Cast<Component>()
-            : All<UILoading>().Cast<Component>();
+            : All<Canvas>().Where(c => c.transform.parent == null).Cast<Component>();
         var sb = new StringBuilder();
         var music = All<GAudio>().Select(g => g.audioSource).FirstOrDefault(a => a.isPlaying);
         sb.AppendFormat(Inv, "-- t={0:0.0}s timeScale={1} music={2} camera.x={3:0.00}\n", Time.unscaledTime, Time.timeScale,

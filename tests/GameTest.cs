@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
         SDK.Instance.SetDebug(SDK.Type.none);
         UILogin.offlineView = null;
+        MainData.role = null;
         SDKInterface.isLocked = false;
         Lng.SetLanguage("en");
         manager = MainScene.Build();

@@ -23,7 +23,8 @@ public class UIAchievementFire : UIBase
         {
             instance.showList.Add(id);
         }
-        instance.PopView();
+        if (!instance.gameObject.activeSelf)
+            instance.PopView();
     }
 
     public void PopView()
