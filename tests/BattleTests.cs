@@ -34,6 +34,8 @@ public class BattleTests : GameTest
         Run(0.5f);
     }
 
+    static object F(object o, string n) => o.GetType().GetField(n, System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(o);
+    static string PS(GUnit a) { var p = (DragonBones.AnimationState)typeof(GActor).GetField("prevState1", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(a); return p == null ? "null" : p.name + "@" + p.currentTime.ToString("F2") + "x" + p.timeScale; }
     [Fact]
     public void Probe()
     {
@@ -45,11 +47,15 @@ public class BattleTests : GameTest
         Run(8);
         for (int i = 0; i < 4; i++) B.CreateUnit(MainData.allSeeds.units[2], 1);
         B.SetAIMode(GBattle.AIMode.进攻, 1);
-        for (int k = 0; k < 40; k++)
+        Run(19);
+        var a0 = B.larchers[0]; var last = "";
+        for (int f = 0; f < 120; f++) { EngineLoop.Frame(1f/30); var cur = $"st={a0.sm.curState} has={F(a0,"hasArrow")}/{F(a0,"hasDrawn")} cd={a0.aiData.atkCD:F2} ps1={PS(a0)} disY={a0.aiData.disY:F2} arrows={Object.FindObjectsOfType<GArrow>().Length}"; if (cur.Split(' ')[0] + cur.Split(' ')[1] + cur.Split(' ')[3].Split('@')[0] != last) log.WriteLine($"f={f} {cur}"); last = cur.Split(' ')[0] + cur.Split(' ')[1] + cur.Split(' ')[3].Split('@')[0]; }
+        for (int k = 0; k < 0; k++)
         {
             Run(1);
             foreach (var a in B.larchers)
-                log.WriteLine($"t={B.currTime:F1} on={a.isOn} st={a.sm.curState} pos={a.transform.localPosition} tgt={(a.aiData.atkTarget ? a.aiData.atkTarget.transform.localPosition.ToString() : "-")} disY={a.aiData.disY:F2} draw={a.aiData.isDrawing}");
+                log.WriteLine($"t={B.currTime:F1} on={a.isOn} st={a.sm.curState} pos={a.transform.localPosition} tgt={(a.aiData.atkTarget ? a.aiData.atkTarget.transform.localPosition.ToString() : "-")} disY={a.aiData.disY:F2} draw={a.aiData.isDrawing} has={F(a,"hasArrow")}/{F(a,"hasDrawn")} cd={a.aiData.atkCD:F2} ps1={PS(a)}");
+            foreach (var a in B.larchers) if (a.aiData.atkTarget) { var ca = typeof(GTowerArcher).GetMethod("CanAttack", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); log.WriteLine("  canAtk=" + ca.Invoke(a, new object[]{a.aiData.atkTarget, 0.8f, true}) + " rng=" + a.aiData.atkRange + " disX=" + a.aiData.disX + " close=" + a.EnoughClose(a.aiData.atkTarget) + " mode=" + a.aiData.aiMode + " think=" + a.sm.curState); }
             log.WriteLine("enemy: " + string.Join(" ", B.units.Where(u => u.gd.team == 1 && !(u is GTower)).Select(u => u.transform.localPosition.x.ToString("F1") + "/" + u.transform.localPosition.y.ToString("F2") + ":" + u.gd.hp)));
         }
         foreach (var e in EngineLoop.exceptions.Take(3)) log.WriteLine(e.ToString());

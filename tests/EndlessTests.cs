@@ -54,7 +54,7 @@ public class EndlessTests : GameTest
         Assert.Equal(1, (int)SavedEndless()["curSceneId"]);
         Assert.Equal(300, MainData.role.endless.startGold);
         Assert.True(Active<UIEndless>().storyView.gameObject.activeSelf);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
 
         Click("BtnNext"); Run(2);
         Click("BtnNext"); Run(2);
@@ -84,7 +84,7 @@ public class EndlessTests : GameTest
         Assert.Contains("4", nd.txtNextDay.text);
         Assert.False(Active<UIEndless>().storyView.gameObject.activeSelf);
         Assert.Equal(4, MainData.role.endless.curSceneId);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -105,7 +105,7 @@ public class EndlessTests : GameTest
         Assert.Equal(b.TowerL.gd.hpMax, b.TowerL.gd.hp);
         Assert.True(b.roadBlock.gameObject.activeSelf);
         Assert.Contains(b.units, u => u.gd.sdId == (int)单位.路障 && u.gd.team == -1);
-        Assert.Equal(3, b.teamDict0People());
+        Assert.Equal(3, b.gd.teamDict[0].curPeople);
 
         // roster view from floor 2: counts per type, base hidden; the battle waits for it
         var roster = b.ui.viewEndless;
@@ -156,7 +156,7 @@ public class EndlessTests : GameTest
         Click("BtnOK");
         Run(1);
         Assert.Equal(rmb + MainData.allSeeds.endlessScenes[2].rewardRMB, MainData.role.rmb);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
         Assert.True(ui.nextDayView.viewWin.activeSelf);
         Assert.Contains("3", ui.nextDayView.txtNextDay2.text);
         Assert.NotNull(Active<UIUpgrade>());
@@ -181,7 +181,7 @@ public class EndlessTests : GameTest
         Assert.EndsWith(":40", ui.failKill.text);
         Assert.Null(MainData.role.endless);
         Assert.Equal(JTokenType.Null, SavedEndless().Type);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
 
         // entering again starts a new run
         ui.BackToLoginUI();
@@ -230,7 +230,7 @@ public class EndlessTests : GameTest
         Assert.NotNull(Active<UILogin>());
         Assert.Null(Active<UIEndless>());
         Assert.Null(Active<UIBattle>());
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(3, (int)SavedEndless()["curSceneId"]);
         Assert.Empty(EngineLoop.exceptions);
@@ -248,9 +248,4 @@ public class EndlessTests : GameTest
         Assert.Equal(MainData.allSeeds.endlessScenes[18].rewardRMB + 25, UIMatch_WinView.rewardRMB);
         Assert.Empty(EngineLoop.exceptions);
     }
-}
-
-static class EndlessTestExt
-{
-    public static int teamDict0People(this GBattle b) => b.gd.teamDict[0].curPeople;
 }

@@ -104,4 +104,51 @@ public class TutorialTests : GameTest
         Run(5f);
         log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale + " ai " + b.enableAI);
     }
+
+    /// <summary>Scene 1 won the game's way (the enemy base dies), the win paid, the upgrade left, scene 2 deployed.</summary>
+    static UIBattle_ViewGuide StartScene2()
+    {
+        StartScene1().BtnPassGuide();
+        GBattle.instance.TowerR.Die();
+        Run(4f);
+        Active<UIStory>().WinOK();
+        Run(1f);
+        Active<UIUpgrade>().BtnReady();
+        Active<UIUpgrade>().CloseUI();
+        Run(1f);
+        Click("BtnFight");
+        Run(1f);
+        Active<UIBattle>().HideStartDesc();
+        Run(1f);
+        return Active<UIBattle_ViewGuide>();
+    }
+
+    [Fact]
+    public void Scene2GuideRunsToTheEnd()
+    {
+        var view = StartScene2();
+        var b = GBattle.instance;
+        log.WriteLine(MainData.role.story.curSceneId + " " + Dialog(view) + " items " + MainData.role.GetItemNum(1));
+        Run(2.5f);
+        log.WriteLine(Dialog(view));
+        Active<UIBattle>().ShowItems();
+        Run(0.5f);
+        log.WriteLine(Dialog(view));
+        Active<UIBattle>().UseItem(1);
+        Run(0.5f);
+        log.WriteLine(Dialog(view) + " items " + MainData.role.GetItemNum(1));
+        for (int i = 0; i < 20 && Time.timeScale != 0; i++) Run(1f);
+        log.WriteLine(Dialog(view) + " pass " + b.passTime + " enemies " + b.units.Count(u => u.gd.team == 1) + " cam " + Camera.main.transform.position.x);
+        b.ChangeAIMode(0);
+        Run(1f);
+        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
+        for (int i = 0; i < 60 && Time.timeScale != 0; i++) Run(1f);
+        log.WriteLine(Dialog(view) + " pass " + b.passTime + " enemies " + b.units.Count(u => u.gd.team == 1));
+        b.ChangeAIMode(1);
+        Run(1f);
+        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
+        Run(5f);
+        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
+        log.WriteLine(string.Join("\n", EngineLoop.exceptions));
+    }
 }
