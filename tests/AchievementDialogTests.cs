@@ -179,11 +179,14 @@ public class AchievementDialogTests : GameTest
         ui.OpenShop();
         Run(1f);
         Assert.Equal(0f, Time.timeScale);
-        bool called = false;
-        UIPopDialog.PopOKOnly("t", "c", () => { called = Time.timeScale == 0f; });
+        Click("BtnADShop");
+        SDK.Instance.SetDebug(SDK.Type.fail);
+        Active<UIADShop>().BtnBuy(6);
         Run(0.5f);
+        Assert.Equal(Lng.GetText("购买失败"), Active<UIPopDialog>().title.text);
+        Assert.Equal(0f, Time.timeScale);
         Click("BtnOK");
-        Assert.True(called);
+        Assert.Null(Active<UIPopDialog>());
         Assert.Equal(0f, Time.timeScale);
         Active<UIShop>().CloseUI();
         Run(0.5f);

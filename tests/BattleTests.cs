@@ -1,23 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using WB01.GD;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The battle (J23-J33): reached through the tournament, the story or the endless screen.</summary>
 public class BattleTests : GameTest
 {
-    readonly ITestOutputHelper log;
-    public BattleTests(ITestOutputHelper log) { this.log = log; MainData.role.matchHistory = null; }
+    public BattleTests()
+    {
+        // State that outlives a test: the tournament history and an ad left unanswered (SDK "none").
+        MainData.role.matchHistory = null;
+        SDKInterface.isLocked = false;
+    }
+
+    // ---- helpers ----
 
     static GBattle B => GBattle.instance;
+    static UIBattle UI => Active<UIBattle>();
 
-    /// <summary>Title → tournament → difficulty → head → VS → upgrade (leave) → battle; the opening dialog closed.</summary>
-    static void MatchBattle()
+    static UIBattle_BtnAddHuman BuildButton(int i) =>
+        UnityEngine.Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(b => b.gameObject.activeInHierarchy && b.name == "BtnCreateUnit_" + i);
+
+    static List<GUnit> Units(int team, int sdId) => B.units.Where(u => u.gd.team == team && u.gd.sdId == sdId && !u.IsDead()).ToList();
+
+    static void OpenMode(int mode)
     {
         Active<UILogin>().SetSelectMode(true);
         Run(0.5f);
-        Active<UILogin>().SelectMode(2);
+        Active<UILogin>().SelectMode(mode);
         Run(1f);
+    }
+
+    /// <summary>Title → tournament → difficulty 1 → head → VS → upgrade (leave) → battle; the enemy's opening dialog is left open.</summary>
+    static void MatchBattle()
+    {
+        OpenMode(2);
         var m = Active<UIMatch>();
         m.SetDiff(1);
         Run(0.5f);
@@ -30,34 +51,506 @@ public class BattleTests : GameTest
         Run(0.5f);
         Click("BtnGo");
         Run(0.5f);
+    }
+
+    /// <summary>A tournament battle running: the opening dialog closed.</summary>
+    static void RunningMatchBattle()
+    {
+        MatchBattle();
         Active<UIBattle_ViewPopDialog>().BtnOK();
         Run(0.5f);
     }
 
-    static object F(object o, string n) => o.GetType().GetField(n, System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(o);
-    static string PS(GUnit a) { var p = (DragonBones.AnimationState)typeof(GActor).GetField("prevState1", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(a); return p == null ? "null" : p.name + "@" + p.currentTime.ToString("F2") + "x" + p.timeScale; }
+    /// <summary>Story slot 0 at a scene (as an earlier run left it) → continue → Fight → the intro text closed.</summary>
+    static void StoryBattle(int scene)
+    {
+        MainData.role.storySaves[0] = new GD_Story { units = new List<int> { 1, 2 }, JobLvUp = new Dictionary<int, int>(), curSceneId = scene, diff = 1 };
+        MainData.SaveGame();
+        OpenMode(1);
+        UnityEngine.Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == 0).StartGame();
+        Run(1.5f);
+        Active<UIUpgrade>()?.CloseUI();
+        Run(0.5f);
+        Click("BtnFight");
+        Run(1f);
+        UI.HideStartDesc();
+        Run(0.5f);
+    }
+
+    /// <summary>Runs until the battle clock reaches t.</summary>
+    static void RunUntil(float t)
+    {
+        while (B.currTime < t) EngineLoop.Frame(1f / 30f);
+    }
+
+    // ---- J23 setup ----
+
     [Fact]
-    public void Probe()
+    public void BattleIsSetUpFromItsSceneWithBasesMinesButtonsIntroAndFade()
     {
         MatchBattle();
-        for (int i = 0; i < 6; i++) B.AddHuman(2);
-        B.enableAI = false; if (B.roadBlock.gameObject.activeSelf) B.roadBlock.Die();
-        Run(3);
+        var sd = MainData.allSeeds.matchScenes[MainData.role.match.matchMode];
+        Assert.Same(sd, B.gd.sd);
+        Assert.Same(B.floor[sd.sceneBG - 1], B.rds[0].material.mainTexture);
+        Assert.Same(B.near[sd.sceneBG - 1], B.rds[1].material.mainTexture);
+        Assert.Same(B.far[sd.sceneBG - 1], B.rds[2].material.mainTexture);
+        Assert.Equal(sd.ourMines + sd.enemyMines + sd.centerMines, B.mineList.Count);
+        Assert.Equal(-sd.sceneWidth + 2.6875f, Camera.main.transform.position.x, 3);
+        // One build button per unit, showing its cost.
+        for (int i = 0; i < 6; i++)
+            Assert.Equal(MainData.allSeeds.units[i + 1].cost.ToString(), BuildButton(i).GetComponentInChildren<Text>().text);
+        // The tournament's intro: the enemy's opening line, time stopped.
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(MainData.role.match.GetEnemy().startTxt, UI.viewDialog.popText.text);
+        Active<UIBattle_ViewPopDialog>().BtnOK();
+        Run(2.5f);
+        Assert.False(UI.blackMark.gameObject.activeSelf);   // faded in
+        Assert.True(B.TowerL.gameObject.activeSelf && B.TowerR.gameObject.activeSelf);
+        Assert.Equal(1500, B.TowerL.gd.hp);
+        Assert.Equal(sd.timeLine.Any(t => t.uid == 17), B.roadBlock.gameObject.activeSelf);
+        Assert.Equal(sd.startGold.ToString(), UI.lMoney.text);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J24 timeline ----
+
+    [Fact]
+    public void TimelineSpawnsAtItsTimeAndWhenTheBaseFallsBelowItsRate()
+    {
+        StoryBattle(3);   // enemy: a swordsman at 0, an archer at 60 s, two swordsmen once its base is at half
+        Assert.Equal(1, Units(1, 2).Count);
+        // hp 100, cut to 60 by difficulty 1, then the entry's hpRate 1.04: 60 - (int)(60 - 62.4) = 62.
+        Assert.Equal(62, Units(1, 2)[0].gd.hpMax);
+        RunUntil(59.5f);
+        int archers = Units(1, 3).Count;
+        RunUntil(60.5f);
+        Assert.Equal(archers + 1, Units(1, 3).Count);
+        int swordsmen = Units(1, 2).Count;
+        var towerR = B.TowerR;
+        towerR.Behurt(null, towerR.gd.hp - towerR.gd.hpMax / 2 + 1, towerR.transform.position, false, false);
+        Run(0.2f);
+        Assert.Equal(swordsmen, Units(1, 2).Count);     // above half: nothing
+        towerR.Behurt(null, 2, towerR.transform.position, false, false);
+        Run(0.2f);
+        Assert.True(towerR.gd.hp <= towerR.gd.hpMax / 2);
+        Assert.Equal(swordsmen + 2, Units(1, 2).Count);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J25 build queue ----
+
+    [Fact]
+    public void BuildButtonQueuesTakesGoldAndTheUnitAppearsWhenItsTimeIsUp()
+    {
+        RunningMatchBattle();
+        var team = B.gd.teamDict[0];
+        int gold = team.gold;
+        BuildButton(0).UnitBuilding();   // miner: 50, 3 s
+        BuildButton(1).UnitBuilding();   // swordsman: 100, 4 s
+        Run(0.1f);
+        Assert.Equal(gold - 150, team.gold);
+        Assert.Equal(new[] { 1, 2 }, team.buildList);
+        Assert.Equal("1", BuildButton(0).tCount.text);
+        Assert.True(BuildButton(0).btnCancel.gameObject.activeSelf);
+        Run(2.6f);
+        Assert.Empty(Units(0, 1));
+        Run(0.4f);
+        Assert.Single(Units(0, 1));
+        Assert.Equal(new[] { 2 }, team.buildList);
+        Run(4.1f);
+        Assert.Single(Units(0, 2));
+        Assert.Empty(team.buildList);
+        Assert.Equal("2/40", UI.lPeople.text);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void NotEnoughGoldOrRoomDoesNothingAndCancelRefundsTheLastQueued()
+    {
+        // Items a player bought: three special squads (12 people each) and an elite giant (4).
+        MainData.role.SetItemNum(8, 3);
+        MainData.role.SetItemNum(9, 1);
+        RunningMatchBattle();
+        var team = B.gd.teamDict[0];
+        int gold = team.gold;
+        Assert.True(gold < 500);
+        BuildButton(5).UnitBuilding();   // giant: 500 gold
+        Assert.Empty(team.buildList);
+        Assert.Equal(gold, team.gold);
+
+        BuildButton(0).UnitBuilding();
+        BuildButton(1).UnitBuilding();
+        BuildButton(0).UnitBuilding();
+        Assert.Equal(gold - 200, team.gold);
+        BuildButton(0).CancelBuild();    // the last miner, not the one in build
+        Assert.Equal(new[] { 1, 2 }, team.buildList);
+        Assert.Equal(gold - 150, team.gold);
+        Run(1f);
+        BuildButton(0).CancelBuild();    // the one in build: the swordsman's timer starts anew
+        Assert.Equal(new[] { 2 }, team.buildList);
+        Assert.Equal(4f, team.buildDt, 3);
+        BuildButton(1).CancelBuild();
+        Assert.Equal(gold, team.gold);
+
+        for (int i = 0; i < 3; i++) UI.UseItem(8);
+        UI.UseItem(9);
+        Run(0.5f);
+        Assert.Equal(40, team.curPeople);
+        BuildButton(0).UnitBuilding();   // no room
+        Assert.Empty(team.buildList);
+        Assert.Equal(gold, team.gold);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J26 army orders ----
+
+    [Fact]
+    public void ArmyOrdersSendTeamZeroForwardBackAndHome()
+    {
+        RunningMatchBattle();
+        BuildButton(1).UnitBuilding();
+        Run(4.5f);
+        var sword = Units(0, 2).Single();
+        float towerL = B.TowerL.transform.localPosition.x;
+        Run(3f);
+        Assert.InRange(sword.transform.localPosition.x, towerL + 5, towerL + 11);   // stand by: in front of the base
+
+        B.ChangeAIMode(2);
+        Assert.Equal(GBattle.AIMode.进攻, GBattle.aiMode[0]);
+        Run(5f);
+        Assert.True(sword.transform.localPosition.x > towerL + 15);
+
         B.ChangeAIMode(0);
-        Run(8);
-        for (int i = 0; i < 4; i++) B.CreateUnit(MainData.allSeeds.units[2], 1);
-        B.SetAIMode(GBattle.AIMode.进攻, 1);
-        Run(19);
-        var a0 = B.larchers[0]; var last = "";
-        for (int f = 0; f < 120; f++) { EngineLoop.Frame(1f/30); var cur = $"st={a0.sm.curState} has={F(a0,"hasArrow")}/{F(a0,"hasDrawn")} cd={a0.aiData.atkCD:F2} ps1={PS(a0)} disY={a0.aiData.disY:F2} arrows={Object.FindObjectsOfType<GArrow>().Length}"; if (cur.Split(' ')[0] + cur.Split(' ')[1] + cur.Split(' ')[3].Split('@')[0] != last) log.WriteLine($"f={f} {cur}"); last = cur.Split(' ')[0] + cur.Split(' ')[1] + cur.Split(' ')[3].Split('@')[0]; }
-        for (int k = 0; k < 0; k++)
+        Run(15f);
+        Assert.Equal(GBattle.AIMode.防守, sword.aiData.aiMode);
+        Assert.True(sword.transform.localPosition.x < towerL - 5);              // behind the base
+
+        B.ChangeAIMode(1);
+        Run(8f);
+        Assert.InRange(sword.transform.localPosition.x, towerL + 5, towerL + 11);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J27 enemy AI ----
+
+    [Fact]
+    public void EnemyAIBuildsMinersFirstAttacksWhenStrongerAndFallsBackWhenOutnumbered()
+    {
+        RunningMatchBattle();   // the tournament AI: attack when above our fighters, fall back below half
+        var enemy = B.gd.teamDict[1];
+        Assert.Equal(new[] { 1 }, enemy.buildList);
+        RunUntil(30f);
+        Assert.Equal(B.gd.enemyMine, Units(1, 1).Count);   // a miner per enemy mine before anything else
+        RunUntil(120f);
+        // Its fighters outnumber ours (none): it attacks.
+        Assert.Equal(GBattle.AIMode.进攻, GBattle.aiMode[1]);
+        // Our army, far above twice theirs: it falls back to stand by.
+        for (int i = 0; i < 3; i++) UI.UseItem(8);
+        Run(0.5f);
+        Assert.Equal(GBattle.AIMode.待命, GBattle.aiMode[1]);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J28 tower archers ----
+
+    [Fact]
+    public void DefendingBaseIsGarrisonedByOneCastleArcherPerThreeUnitsBehindIt()
+    {
+        RunningMatchBattle();
+        for (int i = 0; i < 2; i++) BuildButton(1).UnitBuilding();
+        Run(9f);
+        Assert.Empty(B.larchers);
+        B.ChangeAIMode(0);
+        Run(12f);   // both swordsmen back behind the base: one archer
+        Assert.Single(B.larchers);
+        var archer = B.larchers[0];
+        Assert.True(archer.isOn);
+        Assert.Equal(B.TowerL.transform.localPosition.x - 6, archer.transform.localPosition.x, 2);
+        Assert.Equal(0.3f + 2f, archer.transform.localPosition.y, 2);   // the one archer at half of 4
+
+        B.ChangeAIMode(2);
+        Run(1f);
+        Assert.False(archer.isOn);
+        Assert.Equal(GBattle.AIMode.待命, archer.aiData.aiMode);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J29 items ----
+
+    [Fact]
+    public void ItemsBuffForFifteenSecondsOnceAtATimeAndSummonUnits()
+    {
+        MainData.role.SetItemNum(1, 2);
+        MainData.role.SetItemNum(6, 1);
+        RunningMatchBattle();
+        UI.ShowItems();
+        Run(0.5f);
+        Assert.Equal(1f, UI.animShow.transform.localScale.x, 3);
+        var item1 = UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.gameObject.activeInHierarchy && b.name == "Item_1");
+        Assert.Equal("2", item1.GetComponentInChildren<Text>().text);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Button>(), b => b.gameObject.activeInHierarchy && b.name == "Item_2");
+
+        UI.UseItem(1);
+        Run(0.5f);
+        Assert.Equal(1, MainData.role.GetItemNum(1));
+        Assert.InRange(B.GetItemDuration(1), 14f, 15f);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<ItemBuffCell>(), c => c.gameObject.activeInHierarchy);
+        Assert.Equal(0f, UI.animShow.transform.localScale.x, 3);   // the list closes
+        UI.UseItem(1);   // still running: ignored
+        Assert.Equal(1, MainData.role.GetItemNum(1));
+        Run(15f);
+        Assert.True(B.GetItemDuration(1) <= 0);
+
+        UI.UseItem(6);   // a pastor joins team 0
+        Run(0.5f);
+        Assert.Single(Units(0, 7));
+        Assert.Equal(0, MainData.role.GetItemNum(6));
+        Assert.False(item1.transform.parent.Find("Item_6").gameObject.activeSelf);
+        Assert.Contains("\"6\":0", PlayerPrefs.GetString("SaveData").Replace(" ", ""));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J30 shop ----
+
+    [Fact]
+    public void ShopInBattleStopsTimeAndResumesItOnClose()
+    {
+        RunningMatchBattle();
+        UI.OpenShop();
+        Run(1f);
+        Assert.Equal(0, Time.timeScale);
+        Assert.NotNull(Active<UIShop>());
+        float t = B.currTime;
+        Run(1f);
+        Assert.Equal(t, B.currTime);
+        Active<UIShop>().CloseUI();
+        Run(1f);
+        Assert.Null(Active<UIShop>());
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(B.currTime > t);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J31 pause ----
+
+    [Fact]
+    public void PauseResumesTogglesSoundAndGivingUpLosesAfterConfirm()
+    {
+        RunningMatchBattle();
+        UI.ShowViewPause();
+        Run(0.5f);
+        var pause = Active<UIBattle_ViewPause>();
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(pause.btnsMatch.activeSelf);
+        Assert.False(pause.btnsStory.activeSelf);
+        pause.togBGM.isOn = false;
+        pause.togSOUND.isOn = false;
+        pause.OnChangeToggle();
+        Assert.False(GAudio.BgmON);
+        Assert.False(GAudio.SoundON);
+        pause.togBGM.isOn = true;
+        pause.togSOUND.isOn = true;
+        pause.OnChangeToggle();
+        Assert.True(GAudio.BgmON && GAudio.SoundON);
+        pause.BackGame();
+        Run(0.5f);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(Active<UIBattle_ViewPause>());
+
+        UI.ShowViewPause();
+        Run(0.5f);
+        Active<UIBattle_ViewPause>().FailGame();
+        Run(0.5f);
+        Active<UIBattle_ViewAlert>().OnCancel();   // back to the pause menu, nothing lost
+        Run(0.5f);
+        Assert.NotNull(Active<UIBattle_ViewPause>());
+        Assert.False(B.TowerL.IsDead());
+        Active<UIBattle_ViewPause>().FailGame();
+        Run(0.5f);
+        Active<UIBattle_ViewAlert>().OnOk();
+        Run(4f);
+        Assert.True(B.isBattleEnd);
+        Active<UIBattle_ViewPopDialog>().BtnOK();
+        Run(1f);
+        Assert.NotNull(Active<UIMatch_FailView>());
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void StoryPauseRestartsTheSceneAndExitReturnsToTheMap()
+    {
+        StoryBattle(3);
+        var first = B;
+        RunUntil(5f);
+        UI.ShowViewPause();
+        Run(0.5f);
+        Assert.True(Active<UIBattle_ViewPause>().btnsStory.activeSelf);
+        Active<UIBattle_ViewPause>().RestartGame();
+        Run(2f);
+        Assert.NotSame(first, B);
+        Assert.Equal(3, B.gd.sd.id);
+        Assert.True(B.currTime < 2f);
+        UI.HideStartDesc();
+        Run(0.5f);
+        UI.ShowViewPause();
+        Run(0.5f);
+        Active<UIBattle_ViewPause>().ExitSaveGame();
+        Run(2f);
+        Assert.Null(GBattle.instance);
+        Assert.Null(Active<UIBattle>());
+        Assert.NotNull(Active<UIStory>());
+        Assert.Equal(1, Time.timeScale);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J32 end ----
+
+    [Fact]
+    public void DestroyedBaseEndsTheBattleCameraPansThenTheModesHandlerAndOneAdPagePer30s()
+    {
+        // The ad page's clock is process-wide real time; start it as a fresh game would.
+        typeof(MainData).GetField("_adTick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0d);
+        var adPages = CountAdPages(() =>
         {
-            Run(1);
-            foreach (var a in B.larchers)
-                log.WriteLine($"t={B.currTime:F1} on={a.isOn} st={a.sm.curState} pos={a.transform.localPosition} tgt={(a.aiData.atkTarget ? a.aiData.atkTarget.transform.localPosition.ToString() : "-")} disY={a.aiData.disY:F2} draw={a.aiData.isDrawing} has={F(a,"hasArrow")}/{F(a,"hasDrawn")} cd={a.aiData.atkCD:F2} ps1={PS(a)}");
-            foreach (var a in B.larchers) if (a.aiData.atkTarget) { var ca = typeof(GTowerArcher).GetMethod("CanAttack", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance); log.WriteLine("  canAtk=" + ca.Invoke(a, new object[]{a.aiData.atkTarget, 0.8f, true}) + " rng=" + a.aiData.atkRange + " disX=" + a.aiData.disX + " close=" + a.EnoughClose(a.aiData.atkTarget) + " mode=" + a.aiData.aiMode + " think=" + a.sm.curState); }
-            log.WriteLine("enemy: " + string.Join(" ", B.units.Where(u => u.gd.team == 1 && !(u is GTower)).Select(u => u.transform.localPosition.x.ToString("F1") + "/" + u.transform.localPosition.y.ToString("F2") + ":" + u.gd.hp)));
+            RunningMatchBattle();
+            B.TowerR.Die();
+            Run(0.1f);
+            Assert.True(B.isBattleEnd);
+            Assert.False(B.enabled);
+            Run(1.2f);
+            Assert.Equal(B.TowerR.transform.position.x, Camera.main.transform.position.x, 1);
+            Run(1.5f);
+            Assert.True(UI.lockScreen.activeSelf);
+            Assert.Equal(MainData.role.match.GetEnemy().failTxt, Active<UIBattle_ViewPopDialog>().popText.text);
+            Active<UIBattle_ViewPopDialog>().BtnOK();
+            Run(1f);
+            Assert.NotNull(Active<UIMatch_WinView>());
+        });
+        Assert.Equal(1, adPages);
+        // A second end within 30 s shows none.
+        SDKInterface.isLocked = false;
+        adPages = CountAdPages(() =>
+        {
+            Active<UIMatch_WinView>().BtnOKClicked();
+            Run(1f);
+            MatchBattleFromMap();
+            B.TowerL.Die();
+            Run(4f);
+        });
+        Assert.Equal(0, adPages);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    static void MatchBattleFromMap()
+    {
+        var m = Active<UIMatch>();
+        m.ShowVSView();
+        m.StartBattle();
+        Run(0.5f);
+        Active<UIUpgrade>().BtnReady();
+        Run(0.5f);
+        Click("BtnGo");
+        Run(0.5f);
+        Active<UIBattle_ViewPopDialog>().BtnOK();
+        Run(0.5f);
+    }
+
+    static int CountAdPages(Action a)
+    {
+        var old = Console.Out;
+        var sw = new StringWriter();
+        Console.SetOut(sw);
+        try { a(); } finally { Console.SetOut(old); }
+        return sw.ToString().Split('\n').Count(l => l.Contains("cmd=1022"));
+    }
+
+    [Fact]
+    public void SurvivalBattleIsWonOnceTheTimelineIsSpentAndItsUnitsAreGone()
+    {
+        OpenMode(3);
+        Click("BtnNext");
+        Run(2f);
+        Click("BtnNext");
+        Run(2f);
+        Assert.Equal(1, B.gd.winType);
+        RunUntil(85f);
+        foreach (var u in B.units.Where(u => u.gd.team == 1).ToList()) u.Die();
+        Run(1f);
+        Assert.False(B.isBattleEnd);     // the 90 s wave is still to come
+        RunUntil(91f);
+        Assert.Empty(B.gd.timeline);
+        foreach (var u in B.units.Where(u => u.gd.team == 1).ToList()) u.Die();
+        Run(4f);
+        Assert.True(B.isBattleEnd);
+        Assert.Equal(2, MainData.role.endless.curSceneId);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    // ---- J33 camera and formation ----
+
+    [Fact]
+    public void DraggingPansTheCameraWithInertiaInsideTheFieldAndFormationFillsRows()
+    {
+        RunningMatchBattle();
+        float x0 = Camera.main.transform.position.x;
+        Drag(new Vector2(900, 360), new Vector2(500, 360), 10);   // finger to the left: the camera goes right
+        float x1 = Camera.main.transform.position.x;
+        Assert.True(x1 > x0 + 1);
+        Run(0.5f);
+        float x2 = Camera.main.transform.position.x;
+        Assert.True(x2 > x1);                                      // inertia
+        Run(3f);
+        float x3 = Camera.main.transform.position.x;
+        Run(1f);
+        Assert.Equal(x3, Camera.main.transform.position.x, 2);       // and it dies away
+        for (int i = 0; i < 10; i++) Drag(new Vector2(1200, 360), new Vector2(100, 360), 5);
+        Run(2f);
+        Assert.Equal(B.gd.sceneWidth - 3, Camera.main.transform.position.x, 3);   // clamped
+        // The far background trails the camera.
+        var far = B.rds[2].transform;
+        Assert.True(far.position.x > 0);
+
+        // Melee units fill the formation's rows, each in its own slot.
+        for (int i = 0; i < 3; i++) BuildButton(1).UnitBuilding();
+        Run(13f);
+        var swords = Units(0, 2);
+        Assert.Equal(3, swords.Count);
+        Assert.Equal(3, swords.Select(u => u.formationPos).Distinct().Count());
+        Assert.All(swords, u => Assert.True(B.fTeam0.IsInFormation(u)));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    static void Drag(Vector2 p1, Vector2 p2, int frames)
+    {
+        for (int i = 0; i <= frames; i++)
+        {
+            var p = Vector2.Lerp(p1, p2, (float)i / frames);
+            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
+            Input.SetMouse(p, true);
+            EngineLoop.Frame(1f / 30f);
         }
-        foreach (var e in EngineLoop.exceptions.Take(3)) log.WriteLine(e.ToString());
+        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
+        Input.SetMouse(p2, false);
+        EngineLoop.Frame(1f / 30f);
+        Input.SetTouches();
+    }
+}
+public class BattleProbe : GameTest
+{
+    readonly Xunit.Abstractions.ITestOutputHelper log;
+    public BattleProbe(Xunit.Abstractions.ITestOutputHelper log) { this.log = log; MainData.role.matchHistory = null; }
+    [Fact]
+    public void P()
+    {
+        Active<UILogin>().SetSelectMode(true); Run(0.5f); Active<UILogin>().SelectMode(2); Run(1f);
+        var m = Active<UIMatch>(); m.SetDiff(1); Run(0.5f); Active<UIMatch_SelectRoleView>().ChooseRole(); Run(0.5f);
+        m.ShowVSView(); m.StartBattle(); Run(0.5f); Active<UIUpgrade>().BtnReady(); Run(0.5f);
+        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().First(x => x.gameObject.activeInHierarchy && x.name == "BtnGo").onClick.Invoke(); Run(1f);
+        Active<UIBattle_ViewPopDialog>().BtnOK(); Run(0.5f);
+        var B = GBattle.instance;
+        log.WriteLine("scene " + B.gd.sd.id);
+        UnityEngine.Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(b => b.gameObject.activeInHierarchy && b.name == "BtnCreateUnit_1").UnitBuilding();
+        for (int k = 0; k < 20; k++) { Run(1); var s = B.units.Where(u => u.gd.team == 0 && u.gd.sdId == 2).FirstOrDefault(); log.WriteLine($"t={B.currTime:F1} " + (s ? s.transform.localPosition + " " + s.sm.curState + " " + s.aiData.aiMode + " off=" + s.offsetPos + " fp=" + s.formationPos: "-")); }
+        for (int k = 0; k < 12; k++) { Run(10); log.WriteLine($"t={B.currTime:F1} ai={GBattle.aiMode[1]} enemy=" + string.Join(",", B.units.Where(u => u.gd.team == 1 && !u.IsDead()).Select(u => u.gd.sdId)) + " gold=" + B.gd.teamDict[1].gold + " q=" + string.Join(",", B.gd.teamDict[1].buildList)); }
     }
 }

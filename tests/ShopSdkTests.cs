@@ -7,12 +7,6 @@ using Xunit;
 
 public class ShopSdkTests : GameTest
 {
-    public ShopSdkTests()
-    {
-        // An ad left unanswered by an earlier test (SDK "none") keeps this static lock set.
-        SDKInterface.isLocked = false;
-    }
-
     /// <summary>Presses the named button under this object (several screens share names).</summary>
     static void Press(Component owner, string name)
     {

@@ -114,42 +114,32 @@ public class TitleTests : GameTest
     [Fact]
     public void SwitchingLanguageRetranslatesEveryCaption()
     {
-        string before = Lng.GetPrevLang();
-        try
-        {
-            Title.SetSelectLng(true);
-            Run(0.1f);
-            Click("Btn_cn");
-            Assert.Equal("cn", PlayerPrefs.GetString("Lng"));
-            Assert.False(Title.selectLng.activeSelf);
-            Assert.Equal("开始游戏", Caption("BtnStart"));
-            Title.SetSelectMode(true);
-            Run(0.1f);
-            Assert.Equal("故事模式", Caption("Card1"));
+        Title.SetSelectLng(true);
+        Run(0.1f);
+        Click("Btn_cn");
+        Assert.Equal("cn", PlayerPrefs.GetString("Lng"));
+        Assert.False(Title.selectLng.activeSelf);
+        Assert.Equal("开始游戏", Caption("BtnStart"));
+        Title.SetSelectMode(true);
+        Run(0.1f);
+        Assert.Equal("故事模式", Caption("Card1"));
 
-            Title.SetLng("en");
-            Run(0.1f);
-            Assert.Equal("Start Game", Caption("BtnStart"));
-            Assert.Equal("Story Mode", Caption("Card1"));
-            Assert.Equal("Tournament", Caption("Card2"));
-            Assert.Equal("Endless Mode", Caption("Card3"));
-            Assert.Empty(EngineLoop.exceptions);
-        }
-        finally { Lng.SetLanguage(before); }
+        Title.SetLng("en");
+        Run(0.1f);
+        Assert.Equal("Start Game", Caption("BtnStart"));
+        Assert.Equal("Story Mode", Caption("Card1"));
+        Assert.Equal("Tournament", Caption("Card2"));
+        Assert.Equal("Endless Mode", Caption("Card3"));
+        Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]
     public void LanguageWithoutTableShowsTheSourceTexts()
     {
-        string before = Lng.GetPrevLang();
-        try
-        {
-            Title.SetLng("fr");
-            Run(0.1f);
-            Assert.Equal("开始游戏", Caption("BtnStart"));
-            Assert.Equal("fr", Lng.GetPrevLang());
-        }
-        finally { Lng.SetLanguage(before); }
+        Title.SetLng("fr");
+        Run(0.1f);
+        Assert.Equal("开始游戏", Caption("BtnStart"));
+        Assert.Equal("fr", Lng.GetPrevLang());
     }
 
     [Fact]
