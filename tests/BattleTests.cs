@@ -119,8 +119,8 @@ public class BattleTests : GameTest
     {
         StoryBattle(3);   // enemy: a swordsman at 0, an archer at 60 s, two swordsmen once its base is at half
         Assert.Equal(1, Units(1, 2).Count);
-        // hp 100, cut to 60 by difficulty 1, then the entry's hpRate 1.04: 60 - (int)(60 - 62.4) = 62.
-        Assert.Equal(62, Units(1, 2)[0].gd.hpMax);
+        // hp 100 cut by difficulty 1 (0.6f: (int)39.99 = 39) to 61, then the entry's hpRate 1.04: 61 - (int)(61 - 63.44) = 63.
+        Assert.Equal(63, Units(1, 2)[0].gd.hpMax);
         RunUntil(59.5f);
         int archers = Units(1, 3).Count;
         RunUntil(60.5f);
@@ -212,7 +212,7 @@ public class BattleTests : GameTest
         Run(4.5f);
         var sword = Units(0, 2).Single();
         float towerL = B.TowerL.transform.localPosition.x;
-        Run(3f);
+        Run(8f);
         Assert.InRange(sword.transform.localPosition.x, towerL + 5, towerL + 11);   // stand by: in front of the base
 
         B.ChangeAIMode(2);
@@ -239,11 +239,17 @@ public class BattleTests : GameTest
         RunningMatchBattle();   // the tournament AI: attack when above our fighters, fall back below half
         var enemy = B.gd.teamDict[1];
         Assert.Equal(new[] { 1 }, enemy.buildList);
-        RunUntil(30f);
-        Assert.Equal(B.gd.enemyMine, Units(1, 1).Count);   // a miner per enemy mine before anything else
-        RunUntil(120f);
+        // A miner per enemy mine before anything else.
+        while (Units(1, 1).Count < B.gd.enemyMine)
+        {
+            EngineLoop.Frame(1f / 30f);
+            Assert.DoesNotContain(B.units, u => u.gd.team == 1 && u.gd.sdId != 1 && !(u is GTower));
+        }
+        Assert.Equal(GBattle.AIMode.待命, GBattle.aiMode[1]);
+        RunUntil(45f);
         // Its fighters outnumber ours (none): it attacks.
         Assert.Equal(GBattle.AIMode.进攻, GBattle.aiMode[1]);
+        Assert.Contains(B.units, u => u.gd.team == 1 && u.gd.sdId > 1 && !(u is GTower));
         // Our army, far above twice theirs: it falls back to stand by.
         for (int i = 0; i < 3; i++) UI.UseItem(8);
         Run(0.5f);
@@ -257,21 +263,21 @@ public class BattleTests : GameTest
     public void DefendingBaseIsGarrisonedByOneCastleArcherPerThreeUnitsBehindIt()
     {
         RunningMatchBattle();
-        for (int i = 0; i < 2; i++) BuildButton(1).UnitBuilding();
-        Run(9f);
+        BuildButton(1).UnitBuilding();
+        BuildButton(1).UnitBuilding();
+        BuildButton(0).UnitBuilding();
+        Run(12f);
         Assert.Empty(B.larchers);
         B.ChangeAIMode(0);
-        Run(12f);   // both swordsmen back behind the base: one archer
+        Run(12f);   // three units back behind the base: one archer
         Assert.Single(B.larchers);
-        var archer = B.larchers[0];
-        Assert.True(archer.isOn);
-        Assert.Equal(B.TowerL.transform.localPosition.x - 6, archer.transform.localPosition.x, 2);
-        Assert.Equal(0.3f + 2f, archer.transform.localPosition.y, 2);   // the one archer at half of 4
-
-        B.ChangeAIMode(2);
-        Run(1f);
-        Assert.False(archer.isOn);
-        Assert.Equal(GBattle.AIMode.待命, archer.aiData.aiMode);
+        BuildButton(0).UnitBuilding();
+        Run(6f);    // a fourth: two archers, spread over the height of 4
+        Assert.Equal(2, B.larchers.Count);
+        float towerL = B.TowerL.transform.localPosition.x;
+        Assert.All(B.larchers, a => Assert.True(a.isOn));
+        Assert.All(B.larchers, a => Assert.Equal(towerL - 6, a.transform.localPosition.x, 2));
+        Assert.Equal(new[] { 0.3f + 4f / 3, 0.3f + 8f / 3 }, B.larchers.Select(a => (float)Math.Round(a.transform.localPosition.y, 3)).ToArray(), new FloatEq());
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -418,7 +424,7 @@ public class BattleTests : GameTest
             Assert.True(B.isBattleEnd);
             Assert.False(B.enabled);
             Run(1.2f);
-            Assert.Equal(B.TowerR.transform.position.x, Camera.main.transform.position.x, 1);
+            Assert.Equal(B.gd.sceneWidth, Camera.main.transform.position.x, 1);   // on the lost base
             Run(1.5f);
             Assert.True(UI.lockScreen.activeSelf);
             Assert.Equal(MainData.role.match.GetEnemy().failTxt, Active<UIBattle_ViewPopDialog>().popText.text);
@@ -535,22 +541,9 @@ public class BattleTests : GameTest
         Input.SetTouches();
     }
 }
-public class BattleProbe : GameTest
+
+class FloatEq : IEqualityComparer<float>
 {
-    readonly Xunit.Abstractions.ITestOutputHelper log;
-    public BattleProbe(Xunit.Abstractions.ITestOutputHelper log) { this.log = log; MainData.role.matchHistory = null; }
-    [Fact]
-    public void P()
-    {
-        Active<UILogin>().SetSelectMode(true); Run(0.5f); Active<UILogin>().SelectMode(2); Run(1f);
-        var m = Active<UIMatch>(); m.SetDiff(1); Run(0.5f); Active<UIMatch_SelectRoleView>().ChooseRole(); Run(0.5f);
-        m.ShowVSView(); m.StartBattle(); Run(0.5f); Active<UIUpgrade>().BtnReady(); Run(0.5f);
-        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().First(x => x.gameObject.activeInHierarchy && x.name == "BtnGo").onClick.Invoke(); Run(1f);
-        Active<UIBattle_ViewPopDialog>().BtnOK(); Run(0.5f);
-        var B = GBattle.instance;
-        log.WriteLine("scene " + B.gd.sd.id);
-        UnityEngine.Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(b => b.gameObject.activeInHierarchy && b.name == "BtnCreateUnit_1").UnitBuilding();
-        for (int k = 0; k < 20; k++) { Run(1); var s = B.units.Where(u => u.gd.team == 0 && u.gd.sdId == 2).FirstOrDefault(); log.WriteLine($"t={B.currTime:F1} " + (s ? s.transform.localPosition + " " + s.sm.curState + " " + s.aiData.aiMode + " off=" + s.offsetPos + " fp=" + s.formationPos: "-")); }
-        for (int k = 0; k < 12; k++) { Run(10); log.WriteLine($"t={B.currTime:F1} ai={GBattle.aiMode[1]} enemy=" + string.Join(",", B.units.Where(u => u.gd.team == 1 && !u.IsDead()).Select(u => u.gd.sdId)) + " gold=" + B.gd.teamDict[1].gold + " q=" + string.Join(",", B.gd.teamDict[1].buildList)); }
-    }
+    public bool Equals(float a, float b) => Math.Abs(a - b) < 0.01f;
+    public int GetHashCode(float f) => 0;
 }

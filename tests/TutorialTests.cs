@@ -142,6 +142,10 @@ public class TutorialTests : GameTest
         b.ChangeAIMode(0);
         Run(1f);
         log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
+        var sword = Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(x => x.name == "BtnCreateUnit_1");
+        sword.UnitBuilding(); sword.UnitBuilding(); sword.UnitBuilding();
+        Run(6f);
+        b.ChangeAIMode(2);
         for (int i = 0; i < 60 && Time.timeScale != 0; i++) { Run(1f); log.WriteLine(b.passTime.ToString("0") + " e:" + string.Join(",", b.units.Where(u => u.gd.team == 1 && !u.IsDead()).Select(u => u.transform.localPosition.x.ToString("0.0") + "," + u.transform.localPosition.y.ToString("0.00") + "/" + u.gd.hp)) + " o:" + string.Join(",", b.units.Where(u => u.gd.team == 0).Select(u => u.name + u.transform.localPosition.x.ToString("0.0") + "/" + u.gd.hp)) + " ai1 " + GBattle.aiMode[1] + " archers " + string.Join(",", Object.FindObjectsOfType<GTowerArcher>().Select(a => a.transform.localPosition + " " + a.sm.curState + " " + a.aiData.aiMode + " t=" + (a.aiData.atkTarget != null) + " dr=" + a.aiData.isDrawing + " dy=" + a.aiData.disY + " " + a.gd.scanRange + " " + a.anim.animation.lastAnimationName)) + " arrows " + Object.FindObjectsOfType<GArrow>().Length); }
         log.WriteLine(Dialog(view) + " pass " + b.passTime + " enemies " + b.units.Count(u => u.gd.team == 1));
         b.ChangeAIMode(1);

@@ -75,14 +75,15 @@ public class UnitTests : GameTest
         MatchBattle();
         var sw = Spawn<GSwordman>(2, 0);
         B.roadBlock.Die();
+        B.enableAI = false;
         B.SetAIMode(GBattle.AIMode.进攻, 1);
         int leaps = 0; var prev = sw.sm.curState;
         Action watch = () => { if (sw.sm.curState == GUnit.AIState.技能 && prev != GUnit.AIState.技能) leaps++; prev = sw.sm.curState; };
         var z1 = Spawn<GZombie>(46, 1);
         RunUntil(() => z1.IsDead(), 40, watch);
         log.WriteLine($"leaps={leaps} sw={sw.gd.hp} z1={z1.gd.hp} t={B.currTime} x={sw.transform.localPosition}");
-        var z2 = Spawn<GZombie>(46, 1);
-        for (int k = 0; k < 40 && !z2.IsDead() && !sw.IsDead(); k++) { RunUntil(() => false, 1, watch); log.WriteLine($"sw {sw.sm.curState} {sw.transform.localPosition} hp={sw.gd.hp} tgt={(sw.aiData.atkTarget?sw.aiData.atkTarget.name:"-")} blk={sw.aiData.isBlocking} cd={sw.aiData.sklCD:F1} mode={sw.aiData.aiMode} fp={sw.formationPos} | z2 {z2.sm.curState} {z2.transform.localPosition} hp={z2.gd.hp} fp={z2.formationPos}"); }
+        var z2 = Spawn<GZombie_Dog>(49, 1); Spawn<GZombie_Dog>(49, 1); Spawn<GZombie_Dog>(49, 1);
+        for (int k = 0; k < 40 && !z2.IsDead() && !sw.IsDead() && leaps < 2; k++) { RunUntil(() => false, 1, watch); log.WriteLine($"sw {sw.sm.curState} {sw.transform.localPosition} hp={sw.gd.hp} tgt={(sw.aiData.atkTarget?sw.aiData.atkTarget.name:"-")} blk={sw.aiData.isBlocking} cd={sw.aiData.sklCD:F1} mode={sw.aiData.aiMode} fp={sw.formationPos} | z2 {z2.sm.curState} {z2.transform.localPosition} hp={z2.gd.hp} fp={z2.formationPos}"); }
         log.WriteLine($"leaps={leaps} sw={sw.gd.hp} z2={z2.gd.hp} t={B.currTime} x={sw.transform.localPosition}");
         foreach (var e in EngineLoop.exceptions.Select(e => e.ToString()).Distinct().Take(8)) log.WriteLine(e);
     }
