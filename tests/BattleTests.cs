@@ -118,7 +118,7 @@ public class BattleTests : GameTest
     public void TimelineSpawnsAtItsTimeAndWhenTheBaseFallsBelowItsRate()
     {
         StoryBattle(3);   // enemy: a swordsman at 0, an archer at 60 s, two swordsmen once its base is at half
-        Assert.Equal(1, Units(1, 2).Count);
+        Assert.Single(Units(1, 2));
         // hp 100 cut by difficulty 1 (0.6f: (int)39.99 = 39) to 61, then the entry's hpRate 1.04: 61 - (int)(61 - 63.44) = 63.
         Assert.Equal(63, Units(1, 2)[0].gd.hpMax);
         RunUntil(59.5f);
@@ -127,10 +127,12 @@ public class BattleTests : GameTest
         Assert.Equal(archers + 1, Units(1, 3).Count);
         int swordsmen = Units(1, 2).Count;
         var towerR = B.TowerR;
-        towerR.Behurt(null, towerR.gd.hp - towerR.gd.hpMax / 2 + 1, towerR.transform.position, false, false);
-        Run(0.2f);
-        Assert.Equal(swordsmen, Units(1, 2).Count);     // above half: nothing
-        towerR.Behurt(null, 2, towerR.transform.position, false, false);
+        while (towerR.gd.hp * 2 > towerR.gd.hpMax)
+        {
+            Assert.Equal(swordsmen, Units(1, 2).Count);     // above half: nothing
+            towerR.Behurt(null, 10, towerR.transform.position, false, false);
+            EngineLoop.Frame(1f / 30f);
+        }
         Run(0.2f);
         Assert.True(towerR.gd.hp <= towerR.gd.hpMax / 2);
         Assert.Equal(swordsmen + 2, Units(1, 2).Count);

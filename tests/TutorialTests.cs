@@ -1,33 +1,17 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>J47: the tutorial guides of story scenes 1 and 2, and their skip.</summary>
 public class TutorialTests : GameTest
 {
-    readonly ITestOutputHelper log;
-    public TutorialTests(ITestOutputHelper log) { this.log = log; SDKInterface.isLocked = false; }
+    public TutorialTests() { SDKInterface.isLocked = false; }
 
     const float Step = 1f / 30f;
 
-    /// <summary>Title → story → new game (easy) → intro pictures → scene 1 battle, intro text closed.</summary>
-    static UIBattle_ViewGuide StartScene1()
-    {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(1);
-        Run(1.5f);
-        Active<UIStory_SaveCard>().NewGame();
-        Run(0.5f);
-        Active<UIStory>().NewStory(1);
-        Run(1f);
-        while (Active<UIBattle>() == null) { Active<UIStory_StoryView>().Next(); Run(0.5f); }
-        Active<UIBattle>().HideStartDesc();
-        Run(1f);
-        return Active<UIBattle_ViewGuide>();
-    }
+    // ---- helpers: the host's "drag" and "tap" lines, and the ways into the two battles ----
 
-    /// <summary>A one-finger drag over frames frames, then lifted, as the host's "drag" line.</summary>
     static void Drag(Vector2 p1, Vector2 p2, int frames)
     {
         for (int i = 0; i <= frames; i++)
@@ -43,69 +27,41 @@ public class TutorialTests : GameTest
         Input.SetTouches();
     }
 
-    /// <summary>A tap on a unit, as the host's "tap" line.</summary>
     static void Tap(GUnit unit)
     {
+        const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
         var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
         Input.SetMouse(pos, true);
-        typeof(GUnit).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(unit, null);
+        typeof(GUnit).GetMethod("OnMouseDown", f).Invoke(unit, null);
         EngineLoop.Frame(Step);
         Input.SetMouse(pos, false);
-        typeof(GUnit).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(unit, null);
+        typeof(GUnit).GetMethod("OnMouseUp", f).Invoke(unit, null);
         Run(0.5f);
     }
+
+    static UIBattle_BtnAddHuman BuildButton(int i) =>
+        Object.FindObjectsOfType<UIBattle_BtnAddHuman>().FirstOrDefault(x => x.name == "BtnCreateUnit_" + i && x.gameObject.activeInHierarchy);
 
     static string Dialog(UIBattle_ViewGuide v) => v.table.activeSelf ? v.txtDialog.text : "";
 
-    [Fact]
-    public void Scene1GuideRunsToTheEnd()
+    /// <summary>Title → story → new game (easy) → intro pictures → scene 1, intro text closed.</summary>
+    static UIBattle_ViewGuide StartScene1()
     {
-        var view = StartScene1();
-        var b = GBattle.instance;
-        log.WriteLine(Dialog(view));
-        Active<UIBattle_BtnAddHuman>().UnitBuilding();
-        Run(8f);
-        log.WriteLine(Dialog(view));
-        var miner = b.units.OfType<GMiner>().First(u => u.gd.team == 0);
-        log.WriteLine("miner " + miner.transform.localPosition + " mine0 " + b.mineList[0].transform.localPosition + " towerL " + b.TowerL.transform.localPosition);
-        Tap(miner);
-        log.WriteLine(Dialog(view));
-        var pad = b.ui.userInterface.itr.transform.position;
-        log.WriteLine("pad " + pad);
-        Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x + 100, pad.y), 20);
-        log.WriteLine("miner " + miner.transform.localPosition + " " + Dialog(view));
-        for (int i = 0; i < 60 && !miner.isUserNearMine; i++) Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x, pad.y + 100), 1);
+        Active<UILogin>().SetSelectMode(true);
         Run(0.5f);
-        log.WriteLine("miner " + miner.transform.localPosition + " " + Dialog(view));
-        b.ui.userInterface.BtnMine_Touch(true);
-        Run(3f);
-        b.ui.userInterface.BtnMine_Touch(false);
-        log.WriteLine("mines " + miner.curMines + " " + Dialog(view));
-        b.ui.userInterface.CloseUserInterface();
+        Active<UILogin>().SelectMode(1);
+        Run(1.5f);
+        Active<UIStory_SaveCard>().NewGame();
         Run(0.5f);
-        log.WriteLine("gold " + b.gd.teamDict[0].gold + " " + Dialog(view));
-        Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(x => x.name == "BtnCreateUnit_1").UnitBuilding();
-        Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(x => x.name == "BtnCreateUnit_1").UnitBuilding();
+        Active<UIStory>().NewStory(1);
         Run(1f);
-        log.WriteLine(Dialog(view));
-        Run(10f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position);
-        Drag(new Vector2(1000, 360), new Vector2(200, 360), 10);
-        Run(0.5f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale);
-        Drag(new Vector2(1000, 360), new Vector2(200, 360), 10);
-        Run(0.5f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale);
-        b.ChangeAIMode(2);
+        for (int i = 0; i < 10 && Active<UIBattle>() == null; i++) { Active<UIStory_StoryView>().Next(); Run(0.5f); }
+        Active<UIBattle>().HideStartDesc();
         Run(1f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale);
-        Run(1f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale);
-        Run(5f);
-        log.WriteLine(Dialog(view) + " cam " + Camera.main.transform.position + " ts " + Time.timeScale + " ai " + b.enableAI);
+        return Active<UIBattle_ViewGuide>();
     }
 
-    /// <summary>Scene 1 won the game's way (the enemy base dies), the win paid, the upgrade left, scene 2 deployed.</summary>
+    /// <summary>Scene 1 skipped and won (its enemy base dies by the game's call), paid, upgrade left, scene 2 deployed.</summary>
     static UIBattle_ViewGuide StartScene2()
     {
         StartScene1().BtnPassGuide();
@@ -113,7 +69,7 @@ public class TutorialTests : GameTest
         Run(4f);
         Active<UIStory>().WinOK();
         Run(1f);
-        Active<UIUpgrade>().BtnReady();
+        Active<UIUpgrade>().BtnReady();   // points left: the alert; its OK leaves
         Active<UIUpgrade>().CloseUI();
         Run(1f);
         Click("BtnFight");
@@ -123,36 +79,166 @@ public class TutorialTests : GameTest
         return Active<UIBattle_ViewGuide>();
     }
 
+    // ---- the jobs ----
+
     [Fact]
-    public void Scene2GuideRunsToTheEnd()
+    public void Scene1_GuideRunsToTheEnd()
     {
+        var view = StartScene1();
+        var b = GBattle.instance;
+        Assert.IsType<GuideScene1>(view.GetComponent<Guide>());
+        Assert.Equal("Recruit a miner.", Dialog(view));
+        Assert.Null(BuildButton(1));                       // only the miner's button
+        Assert.False(b.enableAI);
+
+        BuildButton(0).UnitBuilding();
+        Run(8f);                                           // trained, walks below the castle
+        Assert.Equal("Tap to select him.", Dialog(view));
+        var miner = b.units.OfType<GMiner>().Single(u => u.gd.team == 0);
+        Tap(miner);
+        Assert.Equal("This controls the unit's movement.", Dialog(view));
+
+        // The joystick: right to the first mine, then up a frame at a time until the guide sees it.
+        var pad = b.ui.userInterface.itr.transform.position;
+        Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x + 100, pad.y), 20);
+        for (int i = 0; i < 60 && Dialog(view) == ""; i++) Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x, pad.y + 100), 1);
+        Assert.Equal("Press here to mine gold.", Dialog(view));
+
+        b.ui.userInterface.BtnMine_Touch(true);            // held mine button
+        Run(3f);
+        b.ui.userInterface.BtnMine_Touch(false);
+        Assert.True(miner.curMines >= 50);
+        Assert.Equal("Tap to deselect the unit.", Dialog(view));
+        b.ui.userInterface.CloseUserInterface();
+        Run(0.5f);
+        Assert.Equal("Train two clubmen.", Dialog(view));
+        Assert.Equal(300, b.gd.teamDict[0].gold);
+
+        BuildButton(1).UnitBuilding();
+        BuildButton(1).UnitBuilding();
+        Run(10f);
+        Assert.Equal("Let's see where the enemy is.", Dialog(view));
+        Assert.True(view.guideMoveScreen.activeSelf);
+        Drag(new Vector2(1000, 360), new Vector2(200, 360), 10);   // MapPinch through MapTouch
+        Run(0.5f);
+        Drag(new Vector2(1000, 360), new Vector2(200, 360), 10);
+        Run(0.5f);
+        Assert.Equal("Enemy found. Attack!", Dialog(view));
+        Assert.Equal(0, Time.timeScale);
+
+        b.ChangeAIMode(2);                                 // BtnAttack
+        Run(2f);
+        Assert.Equal("Destroy the statue to win!", Dialog(view));
+        Assert.InRange(Camera.main.transform.position.x, b.TowerR.transform.position.x - 5.5f, b.TowerR.transform.position.x - 4.5f);
+        Assert.True(b.enableAI);
+        Assert.Equal(1, Time.timeScale);
+        Run(5f);
+        Assert.Equal("", Dialog(view));
+        Assert.False(view.arrow.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void Scene2_GuideRunsToTheEnd()
+    {
+        var before = MainData.role.GetItemNum(1);
         var view = StartScene2();
         var b = GBattle.instance;
-        log.WriteLine(MainData.role.story.curSceneId + " " + Dialog(view) + " items " + MainData.role.GetItemNum(1));
+        Assert.Equal(2, MainData.role.story.curSceneId);
+        Assert.IsType<GuideScene2>(view.GetComponent<Guide>());
+        Assert.Equal(before + 1, MainData.role.GetItemNum(1));   // the free item
         Run(2.5f);
-        log.WriteLine(Dialog(view));
+        Assert.Equal("Tap here to open your item box.", Dialog(view));
         Active<UIBattle>().ShowItems();
         Run(0.5f);
-        log.WriteLine(Dialog(view));
+        Assert.Equal("Use the golden pickaxe to boost your economy fast.", Dialog(view));
         Active<UIBattle>().UseItem(1);
         Run(0.5f);
-        log.WriteLine(Dialog(view) + " items " + MainData.role.GetItemNum(1));
-        for (int i = 0; i < 20 && Time.timeScale != 0; i++) Run(1f);
-        log.WriteLine(Dialog(view) + " pass " + b.passTime + " enemies " + b.units.Count(u => u.gd.team == 1) + " cam " + Camera.main.transform.position.x);
-        b.ChangeAIMode(0);
+        Assert.Equal(before, MainData.role.GetItemNum(1));
+        Assert.True(b.GetItemDuration(1) > 0);
+
+        for (int i = 0; i < 20 && Time.timeScale != 0; i++) Run(1f);   // the wait, then the enemies
+        Assert.Equal("Tap here to retreat to the castle and defend.", Dialog(view));
+        Assert.True(b.passTime > 10);
+        Assert.Equal(2, b.units.Count(u => u.gd.team == 1 && !u.IsDead()));
+
+        b.ChangeAIMode(0);                                 // BtnDef
         Run(1f);
-        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
-        var sword = Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(x => x.name == "BtnCreateUnit_1");
-        sword.UnitBuilding(); sword.UnitBuilding(); sword.UnitBuilding();
+        Assert.Equal("Let the castle archers weaken the enemy and save your strength.", Dialog(view));
+        Assert.Equal(1, Time.timeScale);
+        // Clear them: three more clubmen, then attack.
+        for (int i = 0; i < 3; i++) BuildButton(1).UnitBuilding();
         Run(6f);
         b.ChangeAIMode(2);
-        for (int i = 0; i < 60 && Time.timeScale != 0; i++) { Run(1f); log.WriteLine(b.passTime.ToString("0") + " e:" + string.Join(",", b.units.Where(u => u.gd.team == 1 && !u.IsDead()).Select(u => u.transform.localPosition.x.ToString("0.0") + "," + u.transform.localPosition.y.ToString("0.00") + "/" + u.gd.hp)) + " o:" + string.Join(",", b.units.Where(u => u.gd.team == 0).Select(u => u.name + u.transform.localPosition.x.ToString("0.0") + "/" + u.gd.hp)) + " ai1 " + GBattle.aiMode[1] + " archers " + string.Join(",", Object.FindObjectsOfType<GTowerArcher>().Select(a => a.transform.localPosition + " " + a.sm.curState + " " + a.aiData.aiMode + " t=" + (a.aiData.atkTarget != null) + " dr=" + a.aiData.isDrawing + " dy=" + a.aiData.disY + " " + a.gd.scanRange + " " + a.anim.animation.lastAnimationName)) + " arrows " + Object.FindObjectsOfType<GArrow>().Length); }
-        log.WriteLine(Dialog(view) + " pass " + b.passTime + " enemies " + b.units.Count(u => u.gd.team == 1));
-        b.ChangeAIMode(1);
+        for (int i = 0; i < 30 && Time.timeScale != 0; i++) Run(1f);
+        Assert.Equal(0, b.units.Count(u => u.gd.team == 1 && !u.IsDead()));
+        Assert.Equal("Now you can go out.", Dialog(view));
+
+        b.ChangeAIMode(1);                                 // BtnIdle
         Run(1f);
-        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
+        Assert.Equal("The rest is up to you. Store up plenty of gold!", Dialog(view));
+        Assert.Equal(1, Time.timeScale);
         Run(5f);
-        log.WriteLine(Dialog(view) + " ts " + Time.timeScale);
-        log.WriteLine(string.Join("\n", EngineLoop.exceptions));
+        Assert.Equal("", Dialog(view));
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void PassGuide_UndoesTheGuidesHolds()
+    {
+        var view = StartScene1();
+        var b = GBattle.instance;
+        view.BtnPassGuide();
+        Run(1f);
+        Assert.False(view.gameObject.activeSelf);
+        Assert.True(b.enableAI);
+        Assert.NotNull(BuildButton(1));
+        Assert.True(MapPinch.允许拖动);
+        Assert.Equal(1, Time.timeScale);
+        BuildButton(0).UnitBuilding();
+        Run(8f);                                           // the miner goes to work, not below the castle
+        var miner = b.units.OfType<GMiner>().Single(u => u.gd.team == 0);
+        Assert.False(miner.OnGuide);
+        Assert.NotEqual(b.TowerL.transform.localPosition.x, miner.transform.localPosition.x);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void Scene1_DeselectingBeforeFiftyGold_SkipsThatLesson()
+    {
+        var view = StartScene1();
+        var b = GBattle.instance;
+        BuildButton(0).UnitBuilding();
+        Run(8f);
+        var miner = b.units.OfType<GMiner>().Single(u => u.gd.team == 0);
+        Tap(miner);
+        var pad = b.ui.userInterface.itr.transform.position;
+        Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x + 100, pad.y), 20);
+        for (int i = 0; i < 60 && Dialog(view) == ""; i++) Drag(new Vector2(pad.x, pad.y), new Vector2(pad.x, pad.y + 100), 1);
+        b.ui.userInterface.CloseUserInterface();           // no gold mined
+        Run(0.5f);
+        Assert.Equal(0, miner.curMines);
+        Assert.Equal("Train two clubmen.", Dialog(view));
+        Assert.Equal(300, b.gd.teamDict[0].gold);
+        Assert.NotNull(BuildButton(1));
+    }
+
+    [Fact]
+    public void OtherModes_GuideStaysOff()
+    {
+        Active<UILogin>().SetSelectMode(true);
+        Run(1f);
+        Active<UILogin>().SelectMode(3);                   // endless, floor 1
+        Run(2f);
+        Click("BtnNext"); Run(2f);
+        Click("BtnNext"); Run(2f);
+        var b = GBattle.instance;
+        Assert.Equal(MainData.GMode.无尽, b.mode);
+        var view = b.ui.GetComponentInChildren<UIBattle_ViewGuide>(true);
+        Assert.False(view.enabled);
+        Assert.Null(view.GetComponent<Guide>());
+        Assert.True(b.enableAI);
+        Assert.False(view.table.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
     }
 }
