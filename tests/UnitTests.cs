@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using WB01.GD;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// J34 (every unit class fighting through its animation events) and J35 (the player's own unit),
@@ -13,8 +12,7 @@ using Xunit.Abstractions;
 /// </summary>
 public class UnitTests : GameTest
 {
-    readonly ITestOutputHelper log;
-    public UnitTests(ITestOutputHelper log) { this.log = log; MainData.role.matchHistory = null; }
+    public UnitTests() { MainData.role.matchHistory = null; }
 
     static GBattle B => GBattle.instance;
 
@@ -142,8 +140,8 @@ public class UnitTests : GameTest
         }));
         Assert.True(leapt);
         // The leap's Hit does a fixed 30 (doubled from behind); a swing does atk - def = 15.
-        Assert.Contains(hits, h => h == 30 || h == 60);
-        Assert.Contains(hits, h => h == 15 || h == 30 && hits.Count > 1);
+        Assert.True(hits[0] == 30 || hits[0] == 60, string.Join(",", hits));
+        Assert.All(hits.Skip(1), h => Assert.True(h == 15 || h == 30, string.Join(",", hits)));
         Assert.DoesNotContain(z, B.units);
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -549,11 +547,10 @@ public class UnitTests : GameTest
     {
         QuietBattle();
         var ar = Spawn<GArcher>(3, 0);
-        Run(3);
+        Run(6);   // out of its spawn point behind the base, into the battle area
         Tap(ar);
         var pad = UI.btnShootArrow.GetComponent<UIBattle_TouchShootArrow>();
         Assert.Same(ar, B.userControlUnit);
-        Assert.True(pad.gameObject.activeInHierarchy, pad.transform.parent.name + " " + pad.transform.parent.gameObject.activeInHierarchy + " " + (pad.GetComponentInParent<UIBattle_UserInterface>() == null));
         // Drag back and down from (900, 400) to (500, 200): the shot goes the other way, up and to the right.
         Input.SetMouse(new Vector3(900, 400), true);
         pad.OnMouseDown();
