@@ -140,8 +140,8 @@ public class UnitTests : GameTest
         }));
         Assert.True(leapt);
         // The leap's Hit does a fixed 30 (doubled from behind); a swing does atk - def = 15.
-        Assert.True(hits[0] == 30 || hits[0] == 60, string.Join(",", hits));
-        Assert.All(hits.Skip(1), h => Assert.True(h == 15 || h == 30, string.Join(",", hits)));
+        // The leap's Hit does a fixed 30 (zombie hp 48), a swing atk - def = 15, and death takes the rest.
+        Assert.Equal(new[] { 30, 15, 3 }, hits);
         Assert.DoesNotContain(z, B.units);
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -534,11 +534,12 @@ public class UnitTests : GameTest
         UI.CloseUserInterface();
         Run(2);
         Tap(w);
+        Run(12);   // the cooldown of the summon the AI cast at once runs out
         int before = Team(0).Count(u => u is GSummon_man);
-        Run(15);   // the AI's first summons; then the cooldown is over
-        before = Team(0).Count(u => u is GSummon_man);
+        Assert.Equal(1, before);
         UI.BtnSummon_OnClick();
-        Assert.True(RunUntil(() => Team(0).Count(u => u is GSummon_man) > before, 3) || before >= 2);
+        Assert.True(RunUntil(() => Team(0).Count(u => u is GSummon_man) == 2, 3));
+        Assert.True(Fill(UI.btnSummon) > 0.8f);
         Assert.Empty(EngineLoop.exceptions);
     }
 
