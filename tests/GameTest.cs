@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
         SDK.Instance.SetDebug(SDK.Type.none);
         UILogin.offlineView = null;
         MainData.role = null;
+        GBattle.instance = null;
         SDKInterface.isLocked = false;
         Lng.SetLanguage("en");
         manager = MainScene.Build();

@@ -105,7 +105,7 @@ public class StoryTests : GameTest
 
         for (int i = 0; i < ui.storyView.pics.Length; i++)
         {
-            Assert.Null(GBattle.instance);
+            Assert.True(GBattle.instance == null);
             Active<UIStory_StoryView>().Next();
             Run(1.2f);
         }
@@ -133,7 +133,7 @@ public class StoryTests : GameTest
         sv.Next();
         Run(1.5f);
         Assert.Same(sv.pics[1], sv.img.sprite);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
     }
 
     // ---- J9 ----
@@ -228,7 +228,7 @@ public class StoryTests : GameTest
         Run(1.5f);
         Assert.Equal(rmb + 54, MainData.role.rmb);
         Assert.Equal(rmb + 54, SavedRole().rmb);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
         Assert.True(ui.mapView.activeInHierarchy);
         Assert.True(ui.mapRoot.GetChild(5).Find("imgFlag").gameObject.activeSelf);
         Assert.NotNull(Active<UIUpgrade>());
@@ -264,7 +264,7 @@ public class StoryTests : GameTest
         Assert.Equal(0, MainData.role.story.sklP);
         Click("BtnOK");
         Run(1f);
-        Assert.Null(GBattle.instance);
+        Assert.True(GBattle.instance == null);
         Assert.True(ui.mapView.activeInHierarchy);
         Assert.Equal(rmb, MainData.role.rmb);
         Assert.Empty(EngineLoop.exceptions);
