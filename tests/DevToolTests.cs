@@ -23,11 +23,11 @@ public class DevToolTests : GameTest
 
     static int Count<T>() where T : Object => Resources.FindObjectsOfTypeAll(typeof(T)).Length;
 
-    /// <summary>The two faults the debug battle meets on its way (see the report), and nothing else.</summary>
+    /// <summary>The debug battle's fresh role has no story, so only the story guide's Start fails.</summary>
     static void AssertOnlyDebugBattleFaults()
     {
         var sites = EngineLoop.exceptions.Select(e => e.TargetSite.DeclaringType.Name + "." + e.TargetSite.Name).ToList();
-        Assert.Equal(new[] { "UIBattle.ShowStartDesc", "UIBattle_ViewGuide.Start" }, sites);
+        Assert.Equal(new[] { "UIBattle_ViewGuide.Start" }, sites);
     }
 
     [Fact]
@@ -80,6 +80,7 @@ public class DevToolTests : GameTest
     {
         StartScene(DevScenes.TestBattleName);
         Run(1f);
+        Active<UIBattle>().HideStartDesc();
         var gb = GBattle.instance;
         Driver("TestBattle_Invincible").Test_巨人();
         Assert.All(gb.units, u => Assert.Equal(999999, u.gd.hp));
