@@ -160,15 +160,16 @@ static class Program
         foreach (var s in screens)
         {
             if (s.transform.parent != null && s.transform.parent.GetComponentInParent<UIBase>() != null) continue;
-            sb.Append("[" + s.GetType().Name + "]");
-            foreach (var t in s.GetComponentsInChildren<Text>())
-                if (!string.IsNullOrEmpty(t.text) && t.GetComponentInParent<Button>() == null) sb.Append(" " + t.gameObject.name + "=" + Quote(t.text));
+            var texts = s.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text) && t.GetComponentInParent<Button>() == null)
+                .Select(t => " " + t.gameObject.name + "=" + Quote(t.text)).ToList();
             var controls = s.GetComponentsInChildren<Selectable>().Where(c => c is Button || c is Toggle).Select(c =>
             {
                 var cap = c is Button ? c.GetComponentInChildren<Text>() : null;
                 var label = cap != null && !string.IsNullOrEmpty(cap.text) ? Quote(cap.text) : "";
                 return c.gameObject.name + label + (c is Toggle && ((Toggle)c).isOn ? "[on]" : "");
-            });
+            }).ToList();
+            if (texts.Count == 0 && controls.Count == 0) continue;
+            sb.Append("[" + s.GetType().Name + "]" + string.Concat(texts));
             sb.Append("\n   " + string.Join(" ", controls) + "\n");
         }
         Console.Write(sb.ToString());
