@@ -10,71 +10,18 @@ using Xunit;
 /// <summary>The battle (J23-J33): reached through the tournament, the story or the endless screen.</summary>
 public class BattleTests : GameTest
 {
-    public BattleTests()
-    {
-        // State that outlives a test: the tournament history and an ad left unanswered (SDK "none").
-        MainData.role.matchHistory = null;
-        SDKInterface.isLocked = false;
-    }
-
     // ---- helpers ----
 
     static GBattle B => GBattle.instance;
     static UIBattle UI => Active<UIBattle>();
 
-    static UIBattle_BtnAddHuman BuildButton(int i) =>
-        UnityEngine.Object.FindObjectsOfType<UIBattle_BtnAddHuman>().First(b => b.gameObject.activeInHierarchy && b.name == "BtnCreateUnit_" + i);
-
     static List<GUnit> Units(int team, int sdId) => B.units.Where(u => u.gd.team == team && u.gd.sdId == sdId && !u.IsDead()).ToList();
 
-    static void OpenMode(int mode)
-    {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(mode);
-        Run(1f);
-    }
-
-    /// <summary>Title → tournament → difficulty 1 → head → VS → upgrade (leave) → battle; the enemy's opening dialog is left open.</summary>
+    /// <summary>A tournament battle just begun: the enemy's opening dialog is open.</summary>
     static void MatchBattle()
     {
-        OpenMode(2);
-        var m = Active<UIMatch>();
-        m.SetDiff(1);
-        Run(0.5f);
-        Active<UIMatch_SelectRoleView>().ChooseRole();
-        Run(0.5f);
-        m.ShowVSView();
-        m.StartBattle();
-        Run(0.5f);
-        Active<UIUpgrade>().BtnReady();
-        Run(0.5f);
-        Click("BtnGo");
-        Run(0.5f);
-    }
-
-    /// <summary>A tournament battle running: the opening dialog closed.</summary>
-    static void RunningMatchBattle()
-    {
-        MatchBattle();
-        Active<UIBattle_ViewPopDialog>().BtnOK();
-        Run(0.5f);
-    }
-
-    /// <summary>Story slot 0 at a scene (as an earlier run left it) → continue → Fight → the intro text closed.</summary>
-    static void StoryBattle(int scene)
-    {
-        MainData.role.storySaves[0] = new GD_Story { units = new List<int> { 1, 2 }, JobLvUp = new Dictionary<int, int>(), curSceneId = scene, diff = 1 };
-        MainData.SaveGame();
-        OpenMode(1);
-        UnityEngine.Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == 0).StartGame();
-        Run(1.5f);
-        Active<UIUpgrade>()?.CloseUI();
-        Run(0.5f);
-        Click("BtnFight");
-        Run(1f);
-        UI.HideStartDesc();
-        Run(0.5f);
+        EnterMatch(1);
+        StartMatchBattle();
     }
 
     /// <summary>Runs until the battle clock reaches t.</summary>
@@ -331,6 +278,15 @@ public class BattleTests : GameTest
         float t = B.currTime;
         Run(1f);
         Assert.Equal(t, B.currTime);
+        // J46: a dialog over the stopped battle puts back the stopped time, not 1.
+        Click("BtnADShop");
+        SDK.Instance.SetDebug(SDK.Type.fail);
+        Active<UIADShop>().BtnBuy(6);
+        Run(0.5f);
+        Assert.Equal(Lng.GetText("购买失败"), Dialog().title.text);
+        Click("BtnOK");
+        Assert.Null(Dialog());
+        Assert.Equal(0f, Time.timeScale);
         Active<UIShop>().CloseUI();
         Run(1f);
         Assert.Null(Active<UIShop>());
@@ -369,15 +325,20 @@ public class BattleTests : GameTest
         Run(0.5f);
         Active<UIBattle_ViewPause>().FailGame();
         Run(0.5f);
+        Assert.True(UI.viewAlert.gameObject.activeSelf);   // J46's battle alert
+        Assert.False(UI.viewPause.gameObject.activeSelf);
+        Assert.Equal(Lng.GetText("你确定要退出吗？所有进度都将丢失。"), UI.viewAlert.txtDesc.text);
         Active<UIBattle_ViewAlert>().OnCancel();   // back to the pause menu, nothing lost
         Run(0.5f);
         Assert.NotNull(Active<UIBattle_ViewPause>());
+        Assert.Equal(0f, Time.timeScale);
         Assert.False(B.TowerL.IsDead());
         Active<UIBattle_ViewPause>().FailGame();
         Run(0.5f);
         Active<UIBattle_ViewAlert>().OnOk();
         Run(4f);
         Assert.True(B.isBattleEnd);
+        Assert.Equal(1f, Time.timeScale);
         Active<UIBattle_ViewPopDialog>().BtnOK();
         Run(1f);
         Assert.NotNull(Active<UIMatch_FailView>());
@@ -441,26 +402,12 @@ public class BattleTests : GameTest
         {
             Active<UIMatch_WinView>().BtnOKClicked();
             Run(1f);
-            MatchBattleFromMap();
-            B.TowerL.Die();
-            Run(4f);
+            StartMatchBattle();
+            CloseBattleDialog();
+            KillBase(enemy: false);
         });
         Assert.Equal(0, adPages);
         Assert.Empty(EngineLoop.exceptions);
-    }
-
-    static void MatchBattleFromMap()
-    {
-        var m = Active<UIMatch>();
-        m.ShowVSView();
-        m.StartBattle();
-        Run(0.5f);
-        Active<UIUpgrade>().BtnReady();
-        Run(0.5f);
-        Click("BtnGo");
-        Run(0.5f);
-        Active<UIBattle_ViewPopDialog>().BtnOK();
-        Run(0.5f);
     }
 
     static int CountAdPages(Action a)
@@ -475,11 +422,7 @@ public class BattleTests : GameTest
     [Fact]
     public void SurvivalBattleIsWonOnceTheTimelineIsSpentAndItsUnitsAreGone()
     {
-        OpenMode(3);
-        Click("BtnNext");
-        Run(2f);
-        Click("BtnNext");
-        Run(2f);
+        EndlessFloorOne();
         Assert.Equal(1, B.gd.winType);
         RunUntil(85f);
         foreach (var u in B.units.Where(u => u.gd.team == 1).ToList()) u.Die();
@@ -526,21 +469,6 @@ public class BattleTests : GameTest
         Assert.Equal(3, swords.Select(u => u.formationPos).Distinct().Count());
         Assert.All(swords, u => Assert.True(B.fTeam0.IsInFormation(u)));
         Assert.Empty(EngineLoop.exceptions);
-    }
-
-    static void Drag(Vector2 p1, Vector2 p2, int frames)
-    {
-        for (int i = 0; i <= frames; i++)
-        {
-            var p = Vector2.Lerp(p1, p2, (float)i / frames);
-            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
-            Input.SetMouse(p, true);
-            EngineLoop.Frame(1f / 30f);
-        }
-        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
-        Input.SetMouse(p2, false);
-        EngineLoop.Frame(1f / 30f);
-        Input.SetTouches();
     }
 }
 

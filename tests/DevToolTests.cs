@@ -30,7 +30,7 @@ public class DevToolTests : GameTest
         Assert.Equal(new[] { "UIBattle_ViewGuide.Start" }, sites);
     }
 
-    [Fact]
+    [Fact] // J48
     public void LoadingSceneBarFollowsProgressThenMainSceneStarts()
     {
         StartScene(MainScene.LoadingName);
@@ -50,7 +50,7 @@ public class DevToolTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J50
     public void TestBattleBuildsDebugBattleAndSpawnsPerSide()
     {
         StartScene(DevScenes.TestBattleName);

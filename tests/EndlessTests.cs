@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using WB01.GD;
@@ -9,14 +8,6 @@ using Xunit;
 public class EndlessTests : GameTest
 {
     // ---- helpers ----
-
-    static void EnterEndless()
-    {
-        Active<UILogin>().SetSelectMode(true);
-        Run(1);
-        Active<UILogin>().SelectMode(3);
-        Run(2);
-    }
 
     /// <summary>A run as a save holds it after floor - 1 floors were cleared.</summary>
     static GD_Endless SavedRun(int floor, bool roadblock, params int[] carried)
@@ -43,15 +34,13 @@ public class EndlessTests : GameTest
         Run(3);
     }
 
-    static JToken SavedEndless() => JObject.Parse(PlayerPrefs.GetString("SaveData"))["endless"];
-
     // ---- J20 ----
 
     [Fact]
     public void J20_NoRun_NewRunIsSavedIntroPlaysThenFloorOne()
     {
-        EnterEndless();
-        Assert.Equal(1, (int)SavedEndless()["curSceneId"]);
+        OpenMode(3);
+        Assert.Equal(1, SavedRole().endless.curSceneId);
         Assert.Equal(300, MainData.role.endless.startGold);
         Assert.True(Active<UIEndless>().storyView.gameObject.activeSelf);
         Assert.True(GBattle.instance == null);
@@ -74,7 +63,7 @@ public class EndlessTests : GameTest
     public void J20_SavedRun_OpensNextDayView()
     {
         SavedRun(4, false, 8).killCount = 37;
-        EnterEndless();
+        OpenMode(3);
         var nd = Active<UIEndless_NextDay>();
         Assert.NotNull(nd);
         Assert.True(nd.viewLoad.activeSelf);
@@ -94,7 +83,7 @@ public class EndlessTests : GameTest
     public void J21_NextFloor_RecreatesCarriedUnitsRoadblockAndRoster()
     {
         SavedRun(2, true, 8, 2, 2, 3);
-        EnterEndless();
+        OpenMode(3);
         Click("BtnNextDay");
 
         var b = GBattle.instance;
@@ -127,7 +116,7 @@ public class EndlessTests : GameTest
         MainData.role.SetItemNum((int)物品.医疗兵, 1);
         MainData.role.SetItemNum((int)物品.斯巴达, 1);
         int rmb = MainData.role.rmb;
-        EnterEndless();
+        OpenMode(3);
         Click("BtnNextDay");
         Active<UIBattle_ViewEndless>().CloseUI();
         Active<UIBattle>().UseItem((int)物品.医疗兵);
@@ -145,7 +134,7 @@ public class EndlessTests : GameTest
         Assert.Equal(0, e.GetSkillLv(0));                        // the roadblock is bought per floor
         var kept = e.units.Where(u => u.team == 0).Select(u => u.sdId).OrderBy(x => x).ToArray();
         Assert.Equal(new[] { 2, 8 }, kept);                      // not the medic, not the elite
-        Assert.Equal(3, (int)SavedEndless()["curSceneId"]);
+        Assert.Equal(3, SavedRole().endless.curSceneId);
         Assert.Equal(1, MainData.role.achievements[(int)GAchievement.成就.撑过1个夜晚]);
 
         var ui = Active<UIEndless>();
@@ -167,7 +156,7 @@ public class EndlessTests : GameTest
     public void J22_FloorLost_FailViewWithDaysAndKillsRunCleared()
     {
         SavedRun(5, false, 8).killCount = 40;
-        EnterEndless();
+        OpenMode(3);
         Click("BtnNextDay");
         Active<UIBattle_ViewEndless>().CloseUI();
         var b = GBattle.instance;
@@ -180,37 +169,42 @@ public class EndlessTests : GameTest
         Assert.EndsWith(":4", ui.failDay.text);
         Assert.EndsWith(":40", ui.failKill.text);
         Assert.Null(MainData.role.endless);
-        Assert.Equal(JTokenType.Null, SavedEndless().Type);
+        Assert.Null(SavedRole().endless);
         Assert.True(GBattle.instance == null);
 
         // entering again starts a new run
         ui.BackToLoginUI();
         Run(1);
-        EnterEndless();
+        OpenMode(3);
         Assert.Equal(1, MainData.role.endless.curSceneId);
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J22 restart, and J46's OK/CANCEL dialog
     public void J22_Restart_AsksFirst_CancelKeepsRun_OkStartsAnew()
     {
         SavedRun(6, true, 8, 2);
-        EnterEndless();
+        OpenMode(3);
         Click("BtnRestart");
-        var dlg = Active<UIPopDialog>();
-        Assert.NotNull(dlg);
-        Assert.True(dlg.btnCANCEL.activeSelf);
+        var dlg = Dialog();
+        Assert.Equal("Restart", dlg.title.text);
+        Assert.Equal("Give up the current progress and restart the abyss?", dlg.context.text);
+        Assert.False(dlg.btnOK.activeSelf);
+        Assert.Equal("OK", dlg.btnOK2.GetComponentInChildren<Text>().text);
+        Assert.Equal("Cancel", dlg.btnCANCEL.GetComponentInChildren<Text>().text);
         Click("BtnCANCEL");
-        Assert.Null(Active<UIPopDialog>());
+        Assert.Null(Dialog());
+        Assert.Equal(1f, Time.timeScale);
         Assert.Equal(6, MainData.role.endless.curSceneId);
-        Assert.Equal(6, (int)SavedEndless()["curSceneId"]);
+        Assert.Equal(6, SavedRole().endless.curSceneId);
 
         Click("BtnRestart");
         Click("BtnOK2");
+        Assert.Null(Dialog());
         Assert.Equal(1, MainData.role.endless.curSceneId);
         Assert.Empty(MainData.role.endless.units);
         Assert.Equal(0, MainData.role.endless.GetSkillLv(0));
-        Assert.Equal(1, (int)SavedEndless()["curSceneId"]);
+        Assert.Equal(1, SavedRole().endless.curSceneId);
         Assert.True(Active<UIEndless>().storyView.gameObject.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -219,7 +213,7 @@ public class EndlessTests : GameTest
     public void J22_ExitFromPause_BackToTitle_RunKept()
     {
         SavedRun(3, false, 8, 2);
-        EnterEndless();
+        OpenMode(3);
         Click("BtnNextDay");
         Active<UIBattle_ViewEndless>().CloseUI();
         Active<UIBattle>().ShowViewPause();
@@ -232,7 +226,7 @@ public class EndlessTests : GameTest
         Assert.Null(Active<UIBattle>());
         Assert.True(GBattle.instance == null);
         Assert.Equal(1, Time.timeScale);
-        Assert.Equal(3, (int)SavedEndless()["curSceneId"]);
+        Assert.Equal(3, SavedRole().endless.curSceneId);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -242,7 +236,7 @@ public class EndlessTests : GameTest
     public void FloorsAboveTen_UseSeedsElevenToTwenty_RewardGrowsEveryFiveFloors()
     {
         SavedRun(27, false, 8);
-        EnterEndless();
+        OpenMode(3);
         Click("BtnNextDay");
         Assert.Equal(18, GBattle.instance.gd.sd.id);
         Assert.Equal(MainData.allSeeds.endlessScenes[18].rewardRMB + 25, UIMatch_WinView.rewardRMB);

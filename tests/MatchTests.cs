@@ -1,5 +1,4 @@
 using System.Linq;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using WB01.GD;
@@ -7,31 +6,12 @@ using Xunit;
 
 public class MatchTests : GameTest
 {
-    // MainData.role outlives a test and InitRole keeps its match history: start from a fresh save's.
-    public MatchTests() { MainData.role.matchHistory = null; }
+    static GD_Match Saved => SavedRole().match;
 
-    static UIMatch ui => UnityEngine.Object.FindObjectsOfType<UIMatch>().First();
-    static GD_Match Saved => JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData")).match;
-
-    /// <summary>Title → tournament card, as the player does.</summary>
     static UIMatch Enter()
     {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(2);
-        Run(1f);
+        OpenMode(2);
         return Active<UIMatch>();
-    }
-
-    /// <summary>Enter, pick a difficulty and the default head: the bracket map is open.</summary>
-    static UIMatch EnterAndChoose(int diff)
-    {
-        var m = Enter();
-        m.SetDiff(diff);
-        Run(0.5f);
-        Active<UIMatch_SelectRoleView>().ChooseRole();
-        Run(0.5f);
-        return m;
     }
 
     static void TurnOn(string name)
@@ -40,28 +20,13 @@ public class MatchTests : GameTest
         Run(0.5f);
     }
 
-    /// <summary>VS → upgrade (leave with points) → battle; the opening dialog is left open.</summary>
-    static void StartFight()
-    {
-        ui.ShowVSView();
-        ui.StartBattle();
-        Run(0.5f);
-        Active<UIUpgrade>().BtnReady();
-        Run(0.5f);
-        Click("BtnGo");
-        Run(0.5f);
-    }
-
     /// <summary>A whole round: the losing side's base dies through the game's own Die, the closing dialog is confirmed.</summary>
     static void Fight(bool win)
     {
-        StartFight();
-        Active<UIBattle_ViewPopDialog>().BtnOK();
-        Run(0.5f);
-        (win ? GBattle.instance.TowerR : GBattle.instance.TowerL).Die();
-        Run(4f);
-        Active<UIBattle_ViewPopDialog>().BtnOK();
-        Run(0.5f);
+        StartMatchBattle();
+        CloseBattleDialog();
+        KillBase(enemy: win);
+        CloseBattleDialog();
     }
 
     [Fact] // J12
@@ -123,7 +88,7 @@ public class MatchTests : GameTest
     [Fact] // J14
     public void BracketMapAndVsShowThePlayerAndTheOpponent()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         var gd = MainData.role.match;
         int me = gd.players16.IndexOf(0);
         var cell = m.uimap.C16in8[me];
@@ -151,7 +116,7 @@ public class MatchTests : GameTest
     [Fact] // J15
     public void FightGoesThroughUpgradeToBattleWithOpeningDialog()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         m.ShowVSView();
         m.StartBattle();
         Run(0.5f);
@@ -178,7 +143,7 @@ public class MatchTests : GameTest
     [Fact] // J16
     public void WinFillsTheNextRoundAndShowsTheWinView()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         var p16 = MainData.role.match.players16.ToList();
         Fight(true);
         var gd = MainData.role.match;
@@ -197,7 +162,7 @@ public class MatchTests : GameTest
     [Fact] // J17
     public void WinViewPaysAndTheFinalWinsTheCrown()
     {
-        var m = EnterAndChoose(2);
+        var m = EnterMatch(2);
         int pay = (int)(MainData.allSeeds.matchScenes[MainData.role.match.matchMode].rewardRMB * 1.2f);
         Fight(true);
         int rmb = MainData.role.rmb;
@@ -219,14 +184,14 @@ public class MatchTests : GameTest
         Assert.True(MainData.role.achievements.ContainsKey((int)GAchievement.成就.赢取困难皇冠));
         Assert.True(m.endView.gameObject.activeInHierarchy);
         Assert.EndsWith(":1", m.endView.txtWinCount.text);
-        Assert.Equal(1, JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData")).matchHistory[1]);
+        Assert.Equal(1, SavedRole().matchHistory[1]);
         Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact] // J18
     public void AfterALossContinueCostsCoinsAndReturnsToTheMap()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         var p16 = MainData.role.match.players16.ToList();
         Fight(false);
         Assert.True(m.failView.gameObject.activeInHierarchy);
@@ -244,7 +209,7 @@ public class MatchTests : GameTest
     [Fact] // J18, J19 rules: with fewer than 150 coins neither continuing nor skipping the wait does anything
     public void NotEnoughCoinsContinueAndPassTimeDoNothing()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         Fight(false);
         MainData.role.rmb = 149;
         Active<UIMatch_FailView>().ContinueGame();
@@ -265,7 +230,7 @@ public class MatchTests : GameTest
     [Fact] // J19 (and J12's cooldown branch)
     public void GiveUpStartsCooldownThatOutlastsReentryAndPassTimeEnds()
     {
-        var m = EnterAndChoose(1);
+        var m = EnterMatch(1);
         Fight(false);
         var p16 = MainData.role.match.players16.ToList();
         Active<UIMatch_FailView>().DeleteData();

@@ -7,13 +7,6 @@ using Xunit;
 
 public class ShopSdkTests : GameTest
 {
-    /// <summary>Presses the named button under this object (several screens share names).</summary>
-    static void Press(Component owner, string name)
-    {
-        owner.GetComponentsInChildren<Button>().First(b => b.name == name).onClick.Invoke();
-        Run(0.5f);
-    }
-
     static UIShop OpenShop()
     {
         Active<UILogin>().ShowShop();
@@ -26,8 +19,6 @@ public class ShopSdkTests : GameTest
         Press(OpenShop(), "BtnADShop");
         return Active<UIADShop>();
     }
-
-    static UIPopDialog Dialog() => Active<UIPopDialog>();
 
     static void CloseDialog()
     {
@@ -52,7 +43,7 @@ public class ShopSdkTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J39
     public void TooFewCoinsBuysNothing()
     {
         MainData.role.rmb = 10; // a save with few coins left
@@ -99,7 +90,7 @@ public class ShopSdkTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J40
     public void DailyAdCountsStopAtTheLimitAndResetNextDay()
     {
         int today = GameUtil.SystemDay();
@@ -127,31 +118,12 @@ public class ShopSdkTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    /// <summary>Story slot 0 at a scene, fought and won the game's own way (the enemy base's Die).</summary>
-    static UIStory WinStoryBattle()
-    {
-        MainData.role.storySaves[0] = new GD_Story { units = new List<int> { 1, 2 }, JobLvUp = new Dictionary<int, int>(), curSceneId = 5, diff = 1 };
-        MainData.SaveGame();
-        Active<UILogin>().SelectMode(1);
-        Run(2f);
-        Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == 0).StartGame();
-        Run(1.5f);
-        Active<UIUpgrade>().CloseUI();
-        Run(0.5f);
-        Click("BtnFight");
-        Run(1f);
-        Active<UIBattle>().HideStartDesc();
-        Run(1f);
-        GBattle.instance.TowerR.Die();
-        Run(4f);
-        return Active<UIStory>();
-    }
-
     [Fact]
     public void J41_BigRewardAdRollsTheSlotMachineThenShowsOK()
     {
         SDK.Instance.SetDebug(SDK.Type.suc); // the SDK answers the battle's ad pages too, which else keep the lock
-        var story = WinStoryBattle();
+        var story = StoryBattle(5);
+        KillBase(enemy: true);
         Press(story.winView.transform, "BtnBigReward");
         var big = Active<UIBigADReward>();
         Assert.True(big.btnAD.activeSelf);

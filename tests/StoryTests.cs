@@ -7,60 +7,10 @@ using Xunit;
 
 public class StoryTests : GameTest
 {
-    public StoryTests()
-    {
-        // An ad left unanswered by an earlier test (SDK "none") keeps this static lock set.
-        SDKInterface.isLocked = false;
-    }
-
-    // ---- helpers ----
-
-    /// <summary>Title → mode cards → story mode (the save slots).</summary>
     static UIStory OpenStory()
     {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(1);
-        Run(1.5f);
+        OpenMode(1);
         return Active<UIStory>();
-    }
-
-    /// <summary>A save slot as a player's earlier run left it.</summary>
-    static GD_Story Slot(int idx, int scene, int diff, int sklP = 0)
-    {
-        var s = new GD_Story { units = new List<int> { 1, 2 }, JobLvUp = new Dictionary<int, int>(), curSceneId = scene, diff = diff, sklP = sklP };
-        MainData.role.storySaves[idx] = s;
-        MainData.SaveGame();
-        return s;
-    }
-
-    static UIStory_SaveCard Card(int idx) =>
-        Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == idx);
-
-    static GD_Role SavedRole() => JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
-
-    /// <summary>Continue slot 0 at the given scene, leave the upgrade screen and press Fight.</summary>
-    static UIStory FightFromSlot(int scene, int diff, int sklP = 0)
-    {
-        Slot(0, scene, diff, sklP);
-        var ui = OpenStory();
-        Card(0).StartGame();
-        Run(1.5f);
-        Active<UIUpgrade>()?.CloseUI();
-        Run(0.5f);
-        Click("BtnFight");
-        Run(1f);
-        Active<UIBattle>().HideStartDesc();   // the intro text's start button
-        Run(1f);
-        return ui;
-    }
-
-    /// <summary>Ends the running battle by killing a base the game's own way, then waits for the result.</summary>
-    static void KillBase(bool enemy)
-    {
-        var b = GBattle.instance;
-        (enemy ? b.TowerR : b.TowerL).Die();
-        Run(4f);
     }
 
     // ---- J7 ----
@@ -68,7 +18,7 @@ public class StoryTests : GameTest
     [Fact]
     public void SaveSlotsShowProgressAndDeleteEmptiesOne()
     {
-        Slot(1, 8, 3);
+        StorySlot(1, 8, 3);
         var ui = OpenStory();
         Assert.True(ui.loadView.gameObject.activeInHierarchy);
         Assert.True(Card(0).btnNewGame.activeSelf);
@@ -141,10 +91,8 @@ public class StoryTests : GameTest
     [Fact]
     public void ContinueShowsMapAtCurrentSceneAndUpgradeFromSceneTwo()
     {
-        var story = Slot(0, 5, 1, sklP: 8);
-        var ui = OpenStory();
-        Card(0).StartGame();
-        Run(1.5f);
+        var story = StorySlot(0, 5, 1, sklP: 8);
+        var ui = ContinueSlot0();
         Assert.Same(story, MainData.role.story);
         Assert.True(ui.mapView.activeInHierarchy);
         Transform P(int i) => ui.mapRoot.GetChild(i);
@@ -160,10 +108,8 @@ public class StoryTests : GameTest
     [Fact]
     public void ContinueAtSceneOneOpensNoUpgrade()
     {
-        Slot(0, 1, 1);
-        var ui = OpenStory();
-        Card(0).StartGame();
-        Run(1.5f);
+        StorySlot(0, 1, 1);
+        var ui = ContinueSlot0();
         Assert.True(ui.mapView.activeInHierarchy);
         Assert.Null(Active<UIUpgrade>());
     }
@@ -173,7 +119,7 @@ public class StoryTests : GameTest
     [Fact]
     public void FightLaunchesTheSlotsCurrentSceneFromTheMap()
     {
-        FightFromSlot(5, 1);
+        StoryBattle(5, 1);
         var b = GBattle.instance;
         Assert.NotNull(b);
         Assert.Equal(5, b.gd.sd.id);
@@ -188,11 +134,9 @@ public class StoryTests : GameTest
     [Fact]
     public void MapPicksOnlyTheCurrentSceneDuringARunAnyPointAfterIt()
     {
-        Slot(0, 5, 1);
-        Slot(1, 21, 1);                               // a finished run, as a last-scene win leaves it
-        var ui = OpenStory();
-        Card(0).StartGame();
-        Run(1.5f);
+        StorySlot(0, 5, 1);
+        StorySlot(1, 21, 1);                               // a finished run, as a last-scene win leaves it
+        var ui = ContinueSlot0();
         ui.ChangeScene(1);
         Assert.True(ui.mapRoot.GetChild(4).Find("imgFlag").gameObject.activeSelf);
         Assert.False(ui.mapRoot.GetChild(1).Find("imgFlag").gameObject.activeSelf);
@@ -213,7 +157,7 @@ public class StoryTests : GameTest
     [Fact]
     public void WinMovesOnGivesPointsAndWinOKPaysWithDifficulty()
     {
-        var ui = FightFromSlot(5, 2);
+        var ui = StoryBattle(5, 2);
         int rmb = MainData.role.rmb;
         KillBase(enemy: true);
         Assert.True(ui.winView.activeInHierarchy);
@@ -239,7 +183,7 @@ public class StoryTests : GameTest
     public void WinDoublePaysTwiceWhenTheAdAnswers()
     {
         SDK.Instance.SetDebug(SDK.Type.suc);
-        var ui = FightFromSlot(5, 3);
+        var ui = StoryBattle(5, 3);
         int rmb = MainData.role.rmb;
         KillBase(enemy: true);
         Assert.Equal("67", ui.txtRMB2.text);          // 45 × 1.5
@@ -255,7 +199,7 @@ public class StoryTests : GameTest
     [Fact]
     public void LossShowsFailViewKeepsSceneAndFailOKReturnsToMap()
     {
-        var ui = FightFromSlot(5, 1);
+        var ui = StoryBattle(5, 1);
         int rmb = MainData.role.rmb;
         KillBase(enemy: false);
         Assert.True(ui.failView.activeInHierarchy);
@@ -273,7 +217,7 @@ public class StoryTests : GameTest
     [Fact]
     public void LastSceneWinFinishesRunAndFiresDifficultyAchievements()
     {
-        var ui = FightFromSlot(20, 3, sklP: 38);
+        var ui = StoryBattle(20, 3, sklP: 38);
         KillBase(enemy: true);
         var saved = SavedRole();
         Assert.Equal(21, saved.storySaves[0].curSceneId);
@@ -287,10 +231,8 @@ public class StoryTests : GameTest
     [Fact]
     public void MapButtonsOpenUpgradeShopAndTitle()
     {
-        Slot(0, 1, 1);
-        var ui = OpenStory();
-        Card(0).StartGame();
-        Run(1.5f);
+        StorySlot(0, 1, 1);
+        var ui = ContinueSlot0();
         Click("BtnUpgrade");
         Run(1f);
         Assert.NotNull(Active<UIUpgrade>());

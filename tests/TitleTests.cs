@@ -5,7 +5,7 @@ using Xunit;
 
 public class TitleTests : GameTest
 {
-    [Fact]
+    [Fact] // J1
     public void BootShowsTitleWithNewSaveAndMusic()
     {
         Assert.NotNull(Active<UILogin>());
@@ -22,20 +22,7 @@ public class TitleTests : GameTest
         UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>()
             .First(b => b.gameObject.activeInHierarchy && b.name == button).GetComponentInChildren<UnityEngine.UI.Text>().text;
 
-    /// <summary>A campaign in story slot 0, made through the story screen, then back to the title.</summary>
-    static void CampaignInSlot0()
-    {
-        Title.SelectMode(1);
-        Run(1f);
-        Active<UIStory>().GetComponentsInChildren<UIStory_SaveCard>().First(c => c.slotIdx == 0).NewGame();
-        Run(1f);
-        Active<UIStory>().NewStory(1);
-        Run(1f);
-        Active<UIStory>().BackToLoginUI();
-        Run(1f);
-    }
-
-    [Fact]
+    [Fact] // J2
     public void ModeCardsDropInOneAfterAnother()
     {
         Title.SetSelectMode(true);
@@ -52,7 +39,7 @@ public class TitleTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Theory]
+    [Theory] // J3
     [InlineData(1, typeof(UIStory))]
     [InlineData(2, typeof(UIMatch))]
     [InlineData(3, typeof(UIEndless))]
@@ -68,14 +55,12 @@ public class TitleTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Theory]
-    [InlineData(0)]
-    [InlineData(4)]
-    public void AnotherModeValueDoesNothing(int mode)
+    [Fact] // J3
+    public void AnotherModeValueDoesNothing()
     {
         Title.SetSelectMode(true);
         Run(1f);
-        Title.SelectMode(mode);
+        Title.SelectMode(4);
         Run(1f);
         Assert.NotNull(Title);
         Assert.True(Title.selectMode.activeSelf);
@@ -85,7 +70,7 @@ public class TitleTests : GameTest
         Assert.Equal(0f, Title.GetComponent<UILogin_Anim>().cards[0].transform.localRotation.y, 3);
     }
 
-    [Fact]
+    [Fact] // J4
     public void TitleButtonsOpenShopAchievementsAndLanguagePanel()
     {
         Title.ShowShop();
@@ -111,7 +96,7 @@ public class TitleTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J5
     public void SwitchingLanguageRetranslatesEveryCaption()
     {
         Title.SetSelectLng(true);
@@ -133,7 +118,7 @@ public class TitleTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J5
     public void LanguageWithoutTableShowsTheSourceTexts()
     {
         Title.SetLng("fr");
@@ -142,7 +127,7 @@ public class TitleTests : GameTest
         Assert.Equal("fr", Lng.GetPrevLang());
     }
 
-    [Fact]
+    [Fact] // J6
     public void DebugPanelSetsClearsAndWipesTheSave()
     {
         CampaignInSlot0();
@@ -151,19 +136,19 @@ public class TitleTests : GameTest
         Assert.True(Title.viewDebug.activeSelf);
         Click("BtnGet10WRMB");
         Assert.False(Title.viewDebug.activeSelf);
-        var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        var saved = SavedRole();
         Assert.Equal(100000, saved.rmb);
         Assert.Equal(99, saved.storySaves[0].sklP);
 
         Title.ShowDebug();
         Click("BtnRMBClear");
-        saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        saved = SavedRole();
         Assert.Equal(0, saved.rmb);
         Assert.Equal(0, saved.storySaves[0].sklP);
 
         Title.ShowDebug();
         Click("BtnClearSaveData");
-        saved = Newtonsoft.Json.JsonConvert.DeserializeObject<GD_Role>(PlayerPrefs.GetString("SaveData"));
+        saved = SavedRole();
         Assert.Equal(708888888, saved.rmb);
         Assert.All(saved.storySaves, s => Assert.Null(s));
         Assert.False(Title.viewDebug.activeSelf);

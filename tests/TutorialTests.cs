@@ -1,56 +1,18 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>J47: the tutorial guides of story scenes 1 and 2, and their skip.</summary>
 public class TutorialTests : GameTest
 {
-    public TutorialTests() { SDKInterface.isLocked = false; }
-
-    const float Step = 1f / 30f;
-
-    // ---- helpers: the host's "drag" and "tap" lines, and the ways into the two battles ----
-
-    static void Drag(Vector2 p1, Vector2 p2, int frames)
-    {
-        for (int i = 0; i <= frames; i++)
-        {
-            var p = Vector2.Lerp(p1, p2, (float)i / frames);
-            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
-            Input.SetMouse(p, true);
-            EngineLoop.Frame(Step);
-        }
-        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
-        Input.SetMouse(p2, false);
-        EngineLoop.Frame(Step);
-        Input.SetTouches();
-    }
-
-    static void Tap(GUnit unit)
-    {
-        const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic;
-        var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
-        Input.SetMouse(pos, true);
-        typeof(GUnit).GetMethod("OnMouseDown", f).Invoke(unit, null);
-        EngineLoop.Frame(Step);
-        Input.SetMouse(pos, false);
-        typeof(GUnit).GetMethod("OnMouseUp", f).Invoke(unit, null);
-        Run(0.5f);
-    }
-
-    static UIBattle_BtnAddHuman BuildButton(int i) =>
-        Object.FindObjectsOfType<UIBattle_BtnAddHuman>().FirstOrDefault(x => x.name == "BtnCreateUnit_" + i && x.gameObject.activeInHierarchy);
+    // ---- helpers: the ways into the two battles ----
 
     static string Dialog(UIBattle_ViewGuide v) => v.table.activeSelf ? v.txtDialog.text : "";
 
     /// <summary>Title → story → new game (easy) → intro pictures → scene 1, intro text closed.</summary>
     static UIBattle_ViewGuide StartScene1()
     {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(1);
-        Run(1.5f);
+        OpenMode(1);
         Active<UIStory_SaveCard>().NewGame();
         Run(0.5f);
         Active<UIStory>().NewStory(1);
@@ -65,8 +27,7 @@ public class TutorialTests : GameTest
     static UIBattle_ViewGuide StartScene2()
     {
         StartScene1().BtnPassGuide();
-        GBattle.instance.TowerR.Die();
-        Run(4f);
+        KillBase(enemy: true);
         Active<UIStory>().WinOK();
         Run(1f);
         Active<UIUpgrade>().BtnReady();   // points left: the alert; its OK leaves
@@ -81,7 +42,7 @@ public class TutorialTests : GameTest
 
     // ---- the jobs ----
 
-    [Fact]
+    [Fact] // J47
     public void Scene1_GuideRunsToTheEnd()
     {
         var view = StartScene1();
@@ -226,12 +187,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void OtherModes_GuideStaysOff()
     {
-        Active<UILogin>().SetSelectMode(true);
-        Run(1f);
-        Active<UILogin>().SelectMode(3);                   // endless, floor 1
-        Run(2f);
-        Click("BtnNext"); Run(2f);
-        Click("BtnNext"); Run(2f);
+        EndlessFloorOne();
         var b = GBattle.instance;
         Assert.Equal(MainData.GMode.无尽, b.mode);
         var view = b.ui.GetComponentInChildren<UIBattle_ViewGuide>(true);

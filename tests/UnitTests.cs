@@ -12,34 +12,9 @@ using Xunit;
 /// </summary>
 public class UnitTests : GameTest
 {
-    public UnitTests() { MainData.role.matchHistory = null; }
-
     static GBattle B => GBattle.instance;
 
     // ---- helpers ----
-
-    /// <summary>Title → tournament → difficulty → head → VS → upgrade (leave) → battle; the opening dialog closed.</summary>
-    static void MatchBattle()
-    {
-        Active<UILogin>().SetSelectMode(true);
-        Run(0.5f);
-        Active<UILogin>().SelectMode(2);
-        Run(1f);
-        var m = Active<UIMatch>();
-        m.SetDiff(1);
-        Run(0.5f);
-        Active<UIMatch_SelectRoleView>().ChooseRole();
-        Run(0.5f);
-        m.ShowVSView();
-        m.StartBattle();
-        Run(0.5f);
-        Active<UIUpgrade>().BtnReady();
-        Run(0.5f);
-        Click("BtnGo");
-        Run(0.5f);
-        Active<UIBattle_ViewPopDialog>().BtnOK();
-        Run(0.5f);
-    }
 
     /// <summary>A unit of seed sid for a team, as the timeline makes it.</summary>
     static T Spawn<T>(int sid, int team) where T : GUnit => (T)B.CreateUnit(MainData.allSeeds.units[sid], team);
@@ -70,7 +45,7 @@ public class UnitTests : GameTest
     /// <summary>The battle with the enemy's own builder switched off and no roadblock, so only the units a test makes fight.</summary>
     static void QuietBattle()
     {
-        MatchBattle();
+        RunningMatchBattle();
         B.enableAI = false;
         B.roadBlock.Die();
     }
@@ -139,7 +114,6 @@ public class UnitTests : GameTest
             if (z.gd.hp != hp) { hits.Add(hp - z.gd.hp); hp = z.gd.hp; }
         }));
         Assert.True(leapt);
-        // The leap's Hit does a fixed 30 (doubled from behind); a swing does atk - def = 15.
         // The leap's Hit does a fixed 30 (zombie hp 48), a swing atk - def = 15, and death takes the rest.
         Assert.Equal(new[] { 30, 15, 3 }, hits);
         Assert.DoesNotContain(z, B.units);
@@ -261,7 +235,7 @@ public class UnitTests : GameTest
     [Fact]
     public void J34_Roadblock_TheDogGoesForIt_BothSidesWearItDown_ThenItIsGone()
     {
-        MatchBattle();
+        RunningMatchBattle();
         B.enableAI = false;
         var rb = B.roadBlock;
         B.SetAIMode(GBattle.AIMode.进攻, 1);
@@ -306,7 +280,7 @@ public class UnitTests : GameTest
         var u = Spawn<GZombie_Underland>(48, 1);
         Assert.Equal(GUnit.AIState.从地下爬出来, u.sm.curState);
         Assert.True(Math.Abs(u.transform.position.x - sw.transform.position.x) <= 2.01f);
-        Assert.Equal("Zombie-Rise-Up-Stand", Anim(u) == "Zombie-Rise-Up" ? "Zombie-Rise-Up-Stand" : Anim(u));
+        Assert.Contains(Anim(u), new[] { "Zombie-Rise-Up", "Zombie-Rise-Up-Stand" });
         Assert.True(RunUntil(() => sw.gd.hp < sw.gd.hpMax, 20));
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -399,43 +373,6 @@ public class UnitTests : GameTest
     // ---- J35: the player's own unit ----
 
     static UIBattle_UserInterface UI => B.ui.userInterface;
-
-    /// <summary>A tap on a unit, as the host's "tap" line sends it (mouse down and up over it).</summary>
-    static void Tap(GUnit unit)
-    {
-        var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
-        Input.SetMouse(pos, true);
-        Message(unit, "OnMouseDown");
-        EngineLoop.Frame(1f / 30f);
-        Input.SetMouse(pos, false);
-        Message(unit, "OnMouseUp");
-        Run(0.2f);
-    }
-
-    static void Message(Component c, string name)
-    {
-        for (var t = c.GetType(); t != null; t = t.BaseType)
-        {
-            var m = t.GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            if (m != null) { m.Invoke(c, null); return; }
-        }
-    }
-
-    /// <summary>One finger from p1 to p2 over frames, then lifted, as the host's "drag" line does.</summary>
-    static void Drag(Vector2 p1, Vector2 p2, int frames)
-    {
-        for (int i = 0; i <= frames; i++)
-        {
-            var p = Vector2.Lerp(p1, p2, (float)i / frames);
-            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
-            Input.SetMouse(p, true);
-            EngineLoop.Frame(1f / 30f);
-        }
-        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
-        Input.SetMouse(p2, false);
-        EngineLoop.Frame(1f / 30f);
-        Input.SetTouches();
-    }
 
     static string[] Buttons() => new[] { UI.btnAtk, UI.btnMine, UI.btnBlock, UI.btnJump, UI.btnSummon, UI.btnThrowSpear }
         .Where(b => b.gameObject.activeSelf).Select(b => b.name)

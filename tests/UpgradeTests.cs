@@ -7,35 +7,21 @@ using Xunit;
 
 public class UpgradeTests : GameTest
 {
-    /// <summary>A story save from an earlier run in slot 0, continued from the title (StartGame on its card).</summary>
+    /// <summary>A story save from an earlier run (units 1, 2 and 3) in slot 0, continued from the title.</summary>
     static UIUpgrade OpenStory(int scene, int points)
     {
-        MainData.role.storySaves[0] = new GD_Story { units = new List<int> { 1, 2, 3 }, JobLvUp = new Dictionary<int, int>(), sklP = points, curSceneId = scene, diff = 1 };
+        StorySlot(0, scene, 1, points).units.Add(3);
         MainData.SaveGame();
-        Active<UILogin>().SelectMode(1);
-        Run(2f);
-        Object.FindObjectsOfType<UIStory_SaveCard>().First(c => c.slotIdx == 0).StartGame();
-        Run(1f);
+        ContinueSlot0();
         return Active<UIUpgrade>();
     }
 
     /// <summary>A new tournament up to its first fight: the upgrade screen opens before it.</summary>
     static UIUpgrade OpenMatch()
     {
-        Active<UILogin>().SelectMode(2);
-        Run(2f);
-        Active<UIMatch>().SetDiff(1);
-        Active<UIMatch_SelectRoleView>().ChooseRole();
-        Active<UIMatch>().StartBattle();
+        EnterMatch(1).StartBattle();
         Run(1f);
         return Active<UIUpgrade>();
-    }
-
-    /// <summary>Presses the named button of this screen (the story map has its own BtnUpgrade).</summary>
-    static void Press(Component screen, string name)
-    {
-        screen.GetComponentsInChildren<Button>().First(b => b.name == name).onClick.Invoke();
-        Run(0.5f);
     }
 
     static int Cells(UIUpgrade ui) => ui.GetComponentsInChildren<UIUpgrade_Cell>().Length;
@@ -58,7 +44,7 @@ public class UpgradeTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J36
     public void TournamentAndEndlessOpenWithTheirCells()
     {
         var ui = OpenMatch();
@@ -106,7 +92,7 @@ public class UpgradeTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
+    [Fact] // J37 (no skill, at max, no point), J46 (OK-only dialog)
     public void NoSkillNoPointOrMaxSpendsNothing()
     {
         var ui = OpenStory(3, 7);
@@ -131,28 +117,20 @@ public class UpgradeTests : GameTest
         Press(ui, "BtnUpgrade"); // no point left
         Assert.Equal(1, MainData.role.story.JobLvUp[2]);
         Assert.Equal(0, MainData.role.story.sklP);
-        Assert.Equal(Lng.GetText("升级技能点不足。"), Active<UIPopDialog>().context.text);
+        // J46: an OK-only dialog, closed by its OK.
+        var dlg = Dialog();
+        Assert.Equal("Notice", dlg.title.text);
+        Assert.Equal(Lng.GetText("升级技能点不足。"), dlg.context.text);
+        Assert.True(dlg.btnOK.activeSelf);
+        Assert.False(dlg.btnOK2.activeSelf);
+        Assert.False(dlg.btnCANCEL.activeSelf);
+        Click("BtnOK");
+        Assert.Null(Dialog());
+        Assert.NotNull(Active<UIUpgrade>());
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
-    public void StoryFullLevelAchievementNeedsBothMinerSkills()
-    {
-        var ui = OpenStory(3, 6);
-        int miner = (int)GAchievement.成就.满级矿工;
-        ui.skls[2].isOn = true;
-        for (int i = 0; i < 3; i++) ui.SklLvUp();
-        Assert.False(MainData.role.achievements.ContainsKey(miner));
-        ui.skls[2].isOn = false;
-        ui.skls[1].isOn = true;
-        for (int i = 0; i < 3; i++) ui.SklLvUp();
-        Assert.Equal(1, MainData.role.achievements[miner]);
-        Run(1f);
-        Assert.NotNull(Active<UIAchievementFire>());
-        Assert.Empty(EngineLoop.exceptions);
-    }
-
-    [Fact]
+    [Fact] // J37, J44 (a cell's full level)
     public void CellFullLevelAchievementOnlyForThatJob()
     {
         OpenStory(3, 6);

@@ -1,10 +1,15 @@
 // Prefab builder for the UIBattle screen: HUD labels, build and item buttons, the buff cell, the
 // army order buttons, the pause/alert/dialog/endless views, the tutorial view and the direct-control
-// panel. Buttons' persistent calls are the methods named in the comments (the host calls them by type).
+// panel. Buttons and toggles hold their persistent calls (PersistentCall, as the screen builders do):
+// targets are inside this prefab, so clones call their own copies. Not wired here: the item buttons
+// (btnSeed clones, wired by UIBattle.InitUI), the army orders (GBattle.ChangeAIMode is on the battle
+// clone, outside this prefab: the host's `GBattle.ChangeAIMode N` line), and the held skill
+// buttons' pointer-down/up calls (BtnAtk_Touch, BtnMine_Touch, BtnBlock_Touch: method lines).
 using DG.Tweening;
 using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 public static partial class BattlePrefabs
 {
@@ -28,17 +33,20 @@ public static partial class BattlePrefabs
         bah.btnP = PrefabUtil.Img("Progress", bah.transform);
         bah.tCount = PrefabUtil.Label("Count", bah.transform);
         bah.btnCancel = PrefabUtil.Btn("BtnCancel", bah.transform);
+        Call(bah.btn, bah, "UnitBuilding");
+        Call(bah.btnCancel, bah, "CancelBuild");
         ui.btnCreateUnit = bah;
 
-        // Army orders: GBattle.ChangeAIMode 0 (defend), 1 (stand by), 2 (attack).
+        // Army orders: GBattle.ChangeAIMode 0 (defend), 1 (stand by), 2 (attack). GBattle is not in
+        // this prefab and UIBattle has no method for it, so these hold no call here.
         PrefabUtil.Btn("BtnDef", t);
         PrefabUtil.Btn("BtnIdle", t);
         PrefabUtil.Btn("BtnAttack", t);
-        PrefabUtil.Btn("BtnPause", t); // ShowViewPause
-        PrefabUtil.Btn("BtnShop", t); // OpenShop
+        Call(PrefabUtil.Btn("BtnPause", t), ui, "ShowViewPause");
+        Call(PrefabUtil.Btn("BtnShop", t), ui, "OpenShop");
 
         // Items: btnShowItems (ShowItems) opens btnItemList by scaling it from x 0 to 1.
-        PrefabUtil.Btn("btnShowItems", t);
+        Call(PrefabUtil.Btn("btnShowItems", t), ui, "ShowItems");
         var list = PrefabUtil.UI("btnItemList", t);
         list.transform.localScale = new Vector3(0, 1, 1);
         var show = list.AddComponent<DOTweenAnimation>();
@@ -61,22 +69,22 @@ public static partial class BattlePrefabs
 
         ui.startDesc = PrefabUtil.Img("StartDesc", t, false).gameObject;
         ui.startDescText = PrefabUtil.Label("Text", ui.startDesc.transform);
-        PrefabUtil.Btn("BtnStart", ui.startDesc.transform); // HideStartDesc
+        Call(PrefabUtil.Btn("BtnStart", ui.startDesc.transform), ui, "HideStartDesc");
 
         ui.viewPause = BuildViewPause(t);
         ui.viewAlert = UIAdd<UIBattle_ViewAlert>("ViewAlert", t);
         ui.viewAlert.txtDesc = PrefabUtil.Label("txtDesc", ui.viewAlert.transform);
-        PrefabUtil.Btn("BtnOk", ui.viewAlert.transform); // OnOk
-        PrefabUtil.Btn("BtnCancel", ui.viewAlert.transform); // OnCancel
+        Call(PrefabUtil.Btn("BtnOk", ui.viewAlert.transform), ui.viewAlert, "OnOk");
+        Call(PrefabUtil.Btn("BtnCancel", ui.viewAlert.transform), ui.viewAlert, "OnCancel");
         ui.viewDialog = UIAdd<UIBattle_ViewPopDialog>("ViewPopDialog", t);
         ui.viewDialog.imgIcon = PrefabUtil.Img("imgIcon", ui.viewDialog.transform);
         ui.viewDialog.popText = PrefabUtil.Label("popText", ui.viewDialog.transform);
-        PrefabUtil.Btn("BtnOK", ui.viewDialog.transform); // BtnOK
+        Call(PrefabUtil.Btn("BtnOK", ui.viewDialog.transform), ui.viewDialog, "BtnOK");
         ui.viewEndless = UIAdd<UIBattle_ViewEndless>("ViewEndless", t);
         var cell = PrefabUtil.Img("Cell", ui.viewEndless.transform, false);
         PrefabUtil.Label("Text", cell.transform);
         ui.viewEndless.cellSeed = cell.gameObject;
-        PrefabUtil.Btn("BtnClose", ui.viewEndless.transform); // CloseUI
+        Call(PrefabUtil.Btn("BtnClose", ui.viewEndless.transform), ui.viewEndless, "CloseUI");
 
         BuildViewGuide(t);
 
@@ -88,21 +96,23 @@ public static partial class BattlePrefabs
     static UIBattle_ViewPause BuildViewPause(Transform parent)
     {
         var v = UIAdd<UIBattle_ViewPause>("ViewPause", parent);
-        // Both toggles: OnChangeToggle.
+        // Both toggles: OnChangeToggle (it reads both values).
         v.togBGM = PrefabUtil.Add<Toggle>("togBGM", v.transform);
         v.togBGM.isOn = true;
+        Call(v.togBGM, v, "OnChangeToggle");
         v.togSOUND = PrefabUtil.Add<Toggle>("togSOUND", v.transform);
         v.togSOUND.isOn = true;
+        Call(v.togSOUND, v, "OnChangeToggle");
         v.btnsStory = PrefabUtil.UI("btnsStory", v.transform);
-        PrefabUtil.Btn("BtnBack", v.btnsStory.transform); // BackGame
-        PrefabUtil.Btn("BtnRestart", v.btnsStory.transform); // RestartGame
-        PrefabUtil.Btn("BtnExit", v.btnsStory.transform); // ExitSaveGame
+        Call(PrefabUtil.Btn("BtnBack", v.btnsStory.transform), v, "BackGame");
+        Call(PrefabUtil.Btn("BtnRestart", v.btnsStory.transform), v, "RestartGame");
+        Call(PrefabUtil.Btn("BtnExit", v.btnsStory.transform), v, "ExitSaveGame");
         v.btnsMatch = PrefabUtil.UI("btnsMatch", v.transform);
-        PrefabUtil.Btn("BtnBack", v.btnsMatch.transform); // BackGame
-        PrefabUtil.Btn("BtnGiveUp", v.btnsMatch.transform); // FailGame
+        Call(PrefabUtil.Btn("BtnBack", v.btnsMatch.transform), v, "BackGame");
+        Call(PrefabUtil.Btn("BtnGiveUp", v.btnsMatch.transform), v, "FailGame");
         v.btnsEndless = PrefabUtil.UI("btnsEndless", v.transform);
-        PrefabUtil.Btn("BtnBack", v.btnsEndless.transform); // BackGame
-        PrefabUtil.Btn("BtnExit", v.btnsEndless.transform); // ExitSaveGame
+        Call(PrefabUtil.Btn("BtnBack", v.btnsEndless.transform), v, "BackGame");
+        Call(PrefabUtil.Btn("BtnExit", v.btnsEndless.transform), v, "ExitSaveGame");
         return v;
     }
 
@@ -115,7 +125,7 @@ public static partial class BattlePrefabs
         var move = UIAdd<Guide_MoveScreen>("guideMoveScreen", g.transform, false);
         move.hand = PrefabUtil.Img("hand", move.transform).gameObject;
         g.guideMoveScreen = move.gameObject;
-        PrefabUtil.Btn("BtnPass", g.table.transform); // BtnPassGuide
+        Call(PrefabUtil.Btn("BtnPass", g.table.transform), g, "BtnPassGuide");
     }
 
     /// <summary>The direct-control panel: skill buttons (each with an "Image" cooldown child), the joystick and the drag-to-shoot pad.</summary>
@@ -123,14 +133,16 @@ public static partial class BattlePrefabs
     {
         var u = UIAdd<UIBattle_UserInterface>("UserInterface", parent, false);
         var t = u.transform;
-        u.btnClose = PrefabUtil.Btn("BtnClose", t); // CloseUserInterface
-        u.btnAtk = SkillButton("BtnAtk", t); // BtnAtk_OnClick; held: BtnAtk_Touch
-        u.btnMine = SkillButton("BtnMine", t); // BtnMine_OnClick; held: BtnMine_Touch
-        u.btnBlock = SkillButton("BtnBlock", t); // held: BtnBlock_Touch
-        u.btnJump = SkillButton("BtnJump", t); // BtnJump_OnClick
-        u.btnSummon = SkillButton("BtnSummon", t); // BtnSummon_OnClick
-        u.btnThrowSpear = SkillButton("BtnThrowSpear", t); // BtnThrowSpear_OnClick
-        u.btnShutdown = SkillButton("BtnShutdown", t); // BtnShutdown_OnClick
+        // A click calls the *_OnClick method; the held (pointer-down/up) calls are method lines.
+        u.btnClose = PrefabUtil.Btn("BtnClose", t);
+        Call(u.btnClose, u, "CloseUserInterface");
+        u.btnAtk = SkillButton("BtnAtk", t, u, "BtnAtk_OnClick"); // held: BtnAtk_Touch
+        u.btnMine = SkillButton("BtnMine", t, u, "BtnMine_OnClick"); // held: BtnMine_Touch
+        u.btnBlock = SkillButton("BtnBlock", t, null, null); // held only: BtnBlock_Touch
+        u.btnJump = SkillButton("BtnJump", t, u, "BtnJump_OnClick");
+        u.btnSummon = SkillButton("BtnSummon", t, u, "BtnSummon_OnClick");
+        u.btnThrowSpear = SkillButton("BtnThrowSpear", t, u, "BtnThrowSpear_OnClick");
+        u.btnShutdown = SkillButton("BtnShutdown", t, u, "BtnShutdown_OnClick");
 
         var shoot = UIAdd<UIBattle_TouchShootArrow>("BtnShootArrow", t);
         ((RectTransform)shoot.transform).sizeDelta = new Vector2(1280, 720);
@@ -151,11 +163,21 @@ public static partial class BattlePrefabs
         return PrefabUtil.UI(name, parent, active).AddComponent<T>();
     }
 
-    static Button SkillButton(string name, Transform parent)
+    static Button SkillButton(string name, Transform parent, Object target, string method)
     {
         var b = PrefabUtil.Btn(name, parent);
         var cd = PrefabUtil.Img("Image", b.transform);
         cd.fillAmount = 0;
+        if (target != null) Call(b, target, method);
         return b;
+    }
+
+    /// <summary>The persistent call a prefab button or toggle holds: target.method(args).</summary>
+    static void Call(Selectable s, Object target, string method, params string[] args)
+    {
+        var c = s.gameObject.AddComponent<PersistentCall>();
+        c.target = target;
+        c.method = method;
+        c.args = args;
     }
 }

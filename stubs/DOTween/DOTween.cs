@@ -142,7 +142,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static Sequence Append(this Sequence s, Tween t) { s.Append(t); return s; }
     }
 
     public static class TweenExtensions

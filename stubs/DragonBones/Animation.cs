@@ -38,13 +38,7 @@ namespace DragonBones
             foreach (var d in data) _data[d.name] = d;
         }
 
-        public bool isPlaying { get { return _states.Exists(s => s.isPlaying); } }
         public string lastAnimationName { get { return _last != null ? _last.name : null; } }
-
-        public bool HasAnimation(string animationName)
-        {
-            return animationName != null && _data.ContainsKey(animationName);
-        }
 
         /// <summary>Replaces the states of layer 0 (and any state of the same animation); null when the data lacks the animation.</summary>
         public AnimationState Play(string animationName, int playTimes = -1)
@@ -81,24 +75,10 @@ namespace DragonBones
             return s;
         }
 
-        public AnimationState GetState(string animationName)
-        {
-            for (int i = _states.Count - 1; i >= 0; i--)
-                if (_states[i].name == animationName) return _states[i];
-            return null;
-        }
-
         /// <summary>The live states in creation order, fading-out ones included.</summary>
         public List<AnimationState> GetStates()
         {
             return _states;
-        }
-
-        /// <summary>Pauses the named state, or every state when the name is null.</summary>
-        public void Stop(string animationName = null)
-        {
-            foreach (var s in _states)
-                if (animationName == null || s.name == animationName) s.Stop();
         }
 
         internal void AdvanceTime(float passedTime)
@@ -133,7 +113,7 @@ namespace DragonBones
         readonly List<string> _boneMask = new List<string>();
         int _loop;
         float _time;
-        bool _started, _paused, _completed, _fadingOut, _fadeEventSent;
+        bool _started, _completed, _fadingOut, _fadeEventSent;
         float _fadeInTime, _fadeOutTime, _fadeTime;
         int _seeks;
         internal bool removed;
@@ -149,9 +129,7 @@ namespace DragonBones
         }
 
         public string name { get { return _data.name; } }
-        public float totalTime { get { return _data.duration; } }
-        public bool isCompleted { get { return _completed; } }
-        public bool isPlaying { get { return !_paused && !_completed && !_fadingOut && !removed; } }
+        public bool isPlaying { get { return !_completed && !_fadingOut && !removed; } }
 
         /// <summary>The time within the current loop; setting it seeks (no events for the skipped part) and lets a completed state play on.</summary>
         public float currentTime
@@ -177,16 +155,6 @@ namespace DragonBones
             _fadeEventSent = false;
             _fadeOutTime = fadeOutTime < 0 ? 0 : fadeOutTime;
             _fadeTime = 0;
-        }
-
-        public void Play()
-        {
-            _paused = false;
-        }
-
-        public void Stop()
-        {
-            _paused = true;
         }
 
         internal void Remove()

@@ -6,13 +6,6 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public class BaseEventData
     {
         protected readonly EventSystem m_EventSystem;
@@ -21,14 +14,11 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
         /// <summary>The topmost raycast-target graphic's object under the pointer, or null.</summary>
         public GameObject pointerEnter { get; set; }
     }
@@ -201,7 +191,6 @@ namespace UnityEngine.EventSystems
                     bool created = GetPointerData(touch.fingerId, out data, true);
                     data.delta = created || touch.phase == TouchPhase.Began ? Vector2.zero : touch.position - data.position;
                     data.position = touch.position;
-                    data.button = PointerEventData.InputButton.Left;
                     data.pointerEnter = EventSystem.RaycastGraphics(touch.position);
                     if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) RemovePointerData(data);
                 }
@@ -212,7 +201,6 @@ namespace UnityEngine.EventSystems
             Vector2 pos = Input.mousePosition;
             mouse.delta = createdMouse ? Vector2.zero : pos - mouse.position;
             mouse.position = pos;
-            mouse.button = PointerEventData.InputButton.Left;
             mouse.pointerEnter = EventSystem.RaycastGraphics(pos);
         }
     }

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
+    public enum CanvasUpdate { PreRender = 3 }
 
     [RequireComponent(typeof(CanvasRenderer)), RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
@@ -186,8 +186,6 @@ namespace UnityEngine.UI
         public Color32 color;
         public Vector2 uv0;
         public Vector2 uv1;
-        public Vector2 uv2;
-        public Vector2 uv3;
 
         public static UIVertex simpleVert = new UIVertex
         {

@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Filled = 3 }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type = Type.Simple;
@@ -15,7 +15,6 @@ namespace UnityEngine.UI
             set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); }
         }
 
-        public Type type { get { return m_Type; } set { if (m_Type == value) return; m_Type = value; SetVerticesDirty(); } }
 
         public float fillAmount
         {

@@ -17,13 +17,6 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) { Calls.Add(call); }
 
-        protected void RemoveCall(Delegate call)
-        {
-            int i = Calls.LastIndexOf(call);
-            if (i >= 0) Calls.RemoveAt(i);
-        }
-
-        public void RemoveAllListeners() { Calls.Clear(); }
 
         /// <summary>A snapshot, so listeners added or removed during an invoke take effect on the next one.</summary>
         protected Delegate[] GetCalls() { return Calls.ToArray(); }
@@ -33,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -45,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {

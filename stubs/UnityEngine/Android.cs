@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { throw new NotSupportedException("No Android runtime"); }
         protected AndroidJavaObject() { }
         public void CallStatic(string methodName, params object[] args) => throw new NotSupportedException("No Android runtime");
         public void Dispose() { }

@@ -111,6 +111,5 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         // ---- hierarchy ----
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentT)) return;
@@ -126,18 +125,6 @@ namespace UnityEngine
             if (o is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
         }
 
-        // Parent rect in the parent's local space; a root (canvas) rect spans its own size.
-        Rect ParentRect => parentT is RectTransform p ? p.rect : new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, 0, 0);
-        Vector2 AnchorReference
-        {
-            get
-            {
-                if (!(parentT is RectTransform)) return Vector2.zero;
-                Rect pr = ParentRect;
-                return new Vector2(pr.x + pr.width * (anchorMin.x + (anchorMax.x - anchorMin.x) * pivot.x),
-                                   pr.y + pr.height * (anchorMin.y + (anchorMax.y - anchorMin.y) * pivot.y));
-            }
-        }
         public Rect rect
         {
             get
@@ -150,11 +137,6 @@ namespace UnityEngine
                 }
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-        public Vector2 anchoredPosition
-        {
-            get { Vector2 r = AnchorReference; Vector3 p = localPosition; return new Vector2(p.x - r.x, p.y - r.y); }
-            set { Vector2 r = AnchorReference; localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z); }
         }
     }
 }
