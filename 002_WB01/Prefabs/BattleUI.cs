@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 public static partial class BattlePrefabs
 {
-    public static UIBattle BuildUIBattle()
+    public static UIBattle BuildUIBattle(GBattle gb)
     {
         var ui = PrefabUtil.Add<UIBattle>("UIBattle", null, false);
         var t = ui.transform;
@@ -37,11 +37,11 @@ public static partial class BattlePrefabs
         Call(bah.btnCancel, bah, "CancelBuild");
         ui.btnCreateUnit = bah;
 
-        // Army orders: GBattle.ChangeAIMode 0 (defend), 1 (stand by), 2 (attack). GBattle is not in
-        // this prefab and UIBattle has no method for it, so these hold no call here.
-        PrefabUtil.Btn("BtnDef", t);
-        PrefabUtil.Btn("BtnIdle", t);
-        PrefabUtil.Btn("BtnAttack", t);
+        // Army orders: the battle template's ChangeAIMode 0 (defend), 1 (stand by), 2 (attack), which
+        // acts on the running battle (GBattle.instance).
+        Call(PrefabUtil.Btn("BtnDef", t), gb, "ChangeAIMode", "0");
+        Call(PrefabUtil.Btn("BtnIdle", t), gb, "ChangeAIMode", "1");
+        Call(PrefabUtil.Btn("BtnAttack", t), gb, "ChangeAIMode", "2");
         Call(PrefabUtil.Btn("BtnPause", t), ui, "ShowViewPause");
         Call(PrefabUtil.Btn("BtnShop", t), ui, "OpenShop");
 

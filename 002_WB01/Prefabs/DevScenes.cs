@@ -30,12 +30,13 @@ public static class DevScenes
     {
         var um = MainScene.Build();
         um.enabled = false;
-        var uibattle = BattlePrefabs.BuildUIBattle();
+        var gb = um.views.OfType<UIStory>().First().gb;
+        var uibattle = BattlePrefabs.BuildUIBattle(gb);
         uibattle.transform.SetParent(um.UILayer, false);
         var tb = PrefabUtil.Add<TestBattle>("TestBattle");
         tb.um = um;
         tb.uibattle = uibattle;
-        tb.battle = um.views.OfType<UIStory>().First().gb;
+        tb.battle = gb;
         tb.左 = tb.右 = true;
         // The inspector settings for one side only or invincibility, as switched-off copies the
         // host reaches as TestBattle#1..3: their spawn methods act on the running battle.

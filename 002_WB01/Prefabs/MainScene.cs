@@ -61,7 +61,7 @@ public static class MainScene
             Views.Endless(gb),
             Views.Upgrade(),
             Views.Shop(),
-            BattlePrefabs.BuildUIBattle(),
+            BattlePrefabs.BuildUIBattle(gb),
             Views.Achievement(),
             Views.AchievementFire(),
             Views.PopDialog(),
