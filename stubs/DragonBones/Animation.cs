@@ -17,10 +17,8 @@ namespace DragonBones
         public const string FRAME_EVENT = "frameEvent";
         public const string SOUND_EVENT = "soundEvent";
 
-        public string type;
         /// <summary>The frame or sound event's name (null for the other types).</summary>
         public string name;
-        public Armature armature;
         public AnimationState animationState;
     }
 
@@ -97,7 +95,7 @@ namespace DragonBones
         {
             var proxy = _armature.proxy;
             if (proxy == null || !proxy.HasDBEventListener(type)) return;
-            proxy.DispatchDBEvent(type, new EventObject { type = type, name = name, armature = _armature, animationState = state });
+            proxy.DispatchDBEvent(type, new EventObject { name = name, animationState = state });
         }
     }
 

@@ -8,7 +8,6 @@ namespace DragonBones
 {
     public class Armature : IAnimatable
     {
-        public string name;
         public bool flipX;
         public Animation animation;
         internal UnityArmatureComponent proxy;
@@ -43,17 +42,17 @@ namespace DragonBones
         {
             ArmatureData data;
             if (!ArmatureData.all.TryGetValue(armatureName, out data)) return null;
-            var a = new Armature { name = armatureName };
+            var a = new Armature();
             foreach (var slotName in data.slots)
             {
-                var s = new UnitySlot { name = slotName, armature = a };
+                var s = new UnitySlot();
                 foreach (var skin in data.skins)
                     foreach (var camp in new[] { "", "D" })
                         for (int lv = 1; lv <= data.levels; lv++)
                             s._displayDatas.Add(new DisplayData { name = skin + camp + "_" + slotName + "_" + lv.ToString("00") });
                 a._slots[slotName] = s;
             }
-            foreach (var boneName in data.bones) a._bones[boneName] = new Bone { name = boneName, armature = a };
+            foreach (var boneName in data.bones) a._bones[boneName] = new Bone();
             a.animation = new Animation(a, data.animations);
             return a;
         }
@@ -66,8 +65,6 @@ namespace DragonBones
 
     public abstract class Slot
     {
-        public string name;
-        public Armature armature;
         /// <summary>-1 shows nothing.</summary>
         public int displayIndex;
         public readonly List<DisplayData> _displayDatas = new List<DisplayData>();
@@ -79,8 +76,6 @@ namespace DragonBones
 
     public class Bone
     {
-        public string name;
-        public Armature armature;
         /// <summary>The animation-independent pose offset (rotation in radians).</summary>
         public readonly BoneOffset offset = new BoneOffset();
     }

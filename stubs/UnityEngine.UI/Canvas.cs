@@ -59,13 +59,10 @@ namespace UnityEngine
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
     }
 
-    /// <summary>Draws nothing: keeps what the graphic last sent.</summary>
+    /// <summary>Draws nothing.</summary>
     public sealed class CanvasRenderer : Component
     {
-        Mesh m_Mesh;
         Material[] m_Materials = new Material[1];
-        Texture m_Texture;
-        float m_Alpha = 1f;
 
         public bool cull { get; set; }
 
@@ -75,16 +72,12 @@ namespace UnityEngine
             set { System.Array.Resize(ref m_Materials, Mathf.Max(0, value)); }
         }
 
-        public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
+        public void SetMesh(Mesh mesh) { }
         public void SetMaterial(Material material, int index) { m_Materials[index] = material; }
-        public void SetTexture(Texture texture) { m_Texture = texture; }
-        public void SetAlpha(float alpha) { m_Alpha = alpha; }
+        public void SetTexture(Texture texture) { }
+        public void SetAlpha(float alpha) { }
 
-        public void Clear()
-        {
-            m_Mesh = null;
-            m_Texture = null;
-        }
+        public void Clear() { }
     }
 
     public static class RectTransformUtility

@@ -8,8 +8,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -17,8 +16,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public int pointerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         /// <summary>The topmost raycast-target graphic's object under the pointer, or null.</summary>
         public GameObject pointerEnter { get; set; }
     }
@@ -188,19 +185,15 @@ namespace UnityEngine.EventSystems
                 foreach (var touch in Input.touches)
                 {
                     PointerEventData data;
-                    bool created = GetPointerData(touch.fingerId, out data, true);
-                    data.delta = created || touch.phase == TouchPhase.Began ? Vector2.zero : touch.position - data.position;
-                    data.position = touch.position;
+                    GetPointerData(touch.fingerId, out data, true);
                     data.pointerEnter = EventSystem.RaycastGraphics(touch.position);
                     if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) RemovePointerData(data);
                 }
                 return;
             }
             PointerEventData mouse;
-            bool createdMouse = GetPointerData(kMouseLeftId, out mouse, true);
+            GetPointerData(kMouseLeftId, out mouse, true);
             Vector2 pos = Input.mousePosition;
-            mouse.delta = createdMouse ? Vector2.zero : pos - mouse.position;
-            mouse.position = pos;
             mouse.pointerEnter = EventSystem.RaycastGraphics(pos);
         }
     }

@@ -28,7 +28,6 @@ namespace UnityEngine
         public static void Frame(float dt)
         {
             Time.Advance(dt);
-            Input.BeginFrame();
 
             fixedAccumulator += Time.deltaTime;
             while (Time.timeScale > 0 && fixedAccumulator >= Time.fixedDeltaTime)

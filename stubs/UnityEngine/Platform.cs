@@ -40,17 +40,16 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool pressed, lastPressed, down, up;
+        static bool pressed;
         static Touch[] current = new Touch[0];
         public static Vector3 mousePosition { get; private set; }
 
-        // Stand-in only: the host/tests set the mouse; Down/Up are true in the next frame only.
+        // Stand-in only: the host/tests set the mouse.
         public static void SetMouse(Vector3 pos, bool isPressed) { mousePosition = pos; pressed = isPressed; }
         // Stand-in only: the touches the following frames see (until set again).
         public static void SetTouches(params Touch[] touches) { current = touches ?? new Touch[0]; }
 
-        internal static void BeginFrame() { down = pressed && !lastPressed; up = !pressed && lastPressed; lastPressed = pressed; }
-        internal static void Reset() { pressed = lastPressed = down = up = false; current = new Touch[0]; mousePosition = Vector3.zero; }
+        internal static void Reset() { pressed = false; current = new Touch[0]; mousePosition = Vector3.zero; }
 
         public static bool GetMouseButton(int button) => button == 0 && pressed;
         public static int touchCount => current.Length;
