@@ -64,7 +64,7 @@ public class AchievementDialogTests : GameTest
         Assert.Empty(Pop.showList);
         Run(5f);
         Assert.Null(Pop);
-        Assert.Single(Resources.FindObjectsOfTypeAll(typeof(UIAchievementFire)).Cast<UIAchievementFire>().Where(f => f != null && f.transform.parent == manager.TOPLayer));
+        Assert.Single(Resources.FindObjectsOfTypeAll(typeof(UIAchievementFire)).Cast<UIAchievementFire>(), f => f != null && f.transform.parent == manager.TOPLayer);
     }
 
     [Fact] // J45

@@ -338,9 +338,9 @@ public class BattleTests : GameTest
         Active<UIBattle_ViewAlert>().OnOk();
         Run(4f);
         Assert.True(B.isBattleEnd);
-        Assert.Equal(1f, Time.timeScale);
         Active<UIBattle_ViewPopDialog>().BtnOK();
         Run(1f);
+        Assert.Equal(1f, Time.timeScale);
         Assert.NotNull(Active<UIMatch_FailView>());
         Assert.Empty(EngineLoop.exceptions);
     }

@@ -232,7 +232,7 @@ public class EndlessTests : GameTest
 
     // ---- rules ----
 
-    [Fact]
+    [Fact] // J21
     public void FloorsAboveTen_UseSeedsElevenToTwenty_RewardGrowsEveryFiveFloors()
     {
         SavedRun(27, false, 8);

@@ -159,7 +159,7 @@ public class UpgradeTests : GameTest
         Run(1f);
         Assert.Null(Active<UIUpgrade>());
         Assert.NotNull(Active<UIBattle>());
-        Assert.Single(Object.FindObjectsOfType<GBattle>().Where(b => b.gameObject.activeInHierarchy));
+        Assert.Single(Object.FindObjectsOfType<GBattle>(), b => b.gameObject.activeInHierarchy);
         Assert.Empty(EngineLoop.exceptions);
     }
 }
