@@ -27,7 +27,7 @@ using Object = UnityEngine.Object;
 
 static class Program
 {
-    const float Step = 1f / 30f;
+    const float Step = PlayerInput.Step;
     const float Settle = 0.5f;
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
@@ -63,8 +63,8 @@ static class Program
             case "click": Find<Button>(a[1]).onClick.Invoke(); break;
             case "toggle": Find<Toggle>(a[1]).isOn = true; break;
             case "tap": Tap(a[1]); break;
-            case "touch": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 1); break;
-            case "drag": Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 10); break;
+            case "touch": PlayerInput.Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 1); break;
+            case "drag": PlayerInput.Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 10); break;
             default: CallMethod(a); break;
         }
     }
@@ -113,38 +113,7 @@ static class Program
         int idx;
         var unit = int.TryParse(who, out idx) ? units.ElementAtOrDefault(idx) : units.FirstOrDefault(u => u.gameObject.name == who);
         if (unit == null) throw new Exception("no team 0 unit " + who + " (" + string.Join(", ", units.Select(u => u.gameObject.name)) + ")");
-        var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
-        Input.SetMouse(pos, true);
-        Message(unit, "OnMouseDown");
-        EngineLoop.Frame(Step);
-        Input.SetMouse(pos, false);
-        Message(unit, "OnMouseUp");
-    }
-
-    static void Message(Component c, string name)
-    {
-        for (var t = c.GetType(); t != null; t = t.BaseType)
-        {
-            var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            if (m != null) { m.Invoke(c, null); return; }
-        }
-    }
-
-    /// <summary>One finger (and the mouse) from p1 to p2 over frames frames, then lifted.</summary>
-    static void Drag(Vector2 p1, Vector2 p2, int frames)
-    {
-        for (int i = 0; i <= frames; i++)
-        {
-            var p = Vector2.Lerp(p1, p2, frames == 0 ? 1 : (float)i / frames);
-            var phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved;
-            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = phase });
-            Input.SetMouse(p, true);
-            EngineLoop.Frame(Step);
-        }
-        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
-        Input.SetMouse(p2, false);
-        EngineLoop.Frame(Step);
-        Input.SetTouches();
+        PlayerInput.Tap(unit);
     }
 
     /// <summary>The active screens under UIManager's layers: their visible texts, buttons and toggles.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using WB01.GD;
@@ -16,7 +15,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected UIManager manager;
-    protected const float Step = 1f / 30f;
+    protected const float Step = PlayerInput.Step;
 
     protected GameTest()
     {
@@ -188,39 +187,12 @@ public abstract class GameTest : IDisposable
         UnityEngine.Object.FindObjectsOfType<UIBattle_BtnAddHuman>().FirstOrDefault(b => b.gameObject.activeInHierarchy && b.name == "BtnCreateUnit_" + i);
 
     /// <summary>One finger (and the mouse) from p1 to p2 over frames, then lifted: the host's "drag" line.</summary>
-    protected static void Drag(Vector2 p1, Vector2 p2, int frames)
-    {
-        for (int i = 0; i <= frames; i++)
-        {
-            var p = Vector2.Lerp(p1, p2, (float)i / frames);
-            Input.SetTouches(new Touch { fingerId = 0, position = p, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
-            Input.SetMouse(p, true);
-            EngineLoop.Frame(Step);
-        }
-        Input.SetTouches(new Touch { fingerId = 0, position = p2, phase = TouchPhase.Ended });
-        Input.SetMouse(p2, false);
-        EngineLoop.Frame(Step);
-        Input.SetTouches();
-    }
+    protected static void Drag(Vector2 p1, Vector2 p2, int frames) => PlayerInput.Drag(p1, p2, frames);
 
     /// <summary>A tap on a unit (mouse down and up over it): the host's "tap" line.</summary>
     protected static void Tap(GUnit unit)
     {
-        var pos = Camera.main.WorldToScreenPoint(unit.transform.position);
-        Input.SetMouse(pos, true);
-        Message(unit, "OnMouseDown");
-        EngineLoop.Frame(Step);
-        Input.SetMouse(pos, false);
-        Message(unit, "OnMouseUp");
+        PlayerInput.Tap(unit);
         Run(0.2f);
-    }
-
-    static void Message(Component c, string name)
-    {
-        for (var t = c.GetType(); t != null; t = t.BaseType)
-        {
-            var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            if (m != null) { m.Invoke(c, null); return; }
-        }
     }
 }
