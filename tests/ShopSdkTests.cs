@@ -145,18 +145,36 @@ public class ShopSdkTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact]
-    public void J42_OfflineRewardFromTimeAwayThenDoubleByAd()
+    /// <summary>The program ends and starts again on the save it left.</summary>
+    void Restart()
     {
-        // restart with a save whose last tick lies 2 reward periods (3.6e9 s each) back
-        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 7.3e9);
-        MainData.SaveGame();
         var save = PlayerPrefs.GetString("SaveData");
         EngineLoop.Reset();
         PlayerPrefs.SetString("SaveData", save);
         UILogin.offlineView = null;
         manager = MainScene.Build();
         Run(1f);
+    }
+
+    [Fact] // J42: quitting records the time the next start rewards from
+    public void QuitRecordsTheTimeAwayFromNow()
+    {
+        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 7.3e9); // a reward of 2 were the time not recorded
+        MainData.SaveGame();
+        Application.Quit();
+        Restart();
+        Assert.True(GameUtil.SystemTime() - MainData.role.prevTimeTick < 1000);
+        Assert.False(UILogin.offlineView.view.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact]
+    public void J42_OfflineRewardFromTimeAwayThenDoubleByAd()
+    {
+        // restart with a save whose last tick lies 2 reward periods (3.6e9 s each) back
+        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 7.3e9);
+        MainData.SaveGame();
+        Restart();
 
         var off = UILogin.offlineView;
         Assert.True(off.view.activeSelf);

@@ -487,23 +487,19 @@ public class UnitTests : GameTest
         var ar = Spawn<GArcher>(3, 0);
         Run(6);   // out of its spawn point behind the base, into the battle area
         Tap(ar);
-        var pad = UI.btnShootArrow.GetComponent<UIBattle_TouchShootArrow>();
         Assert.Same(ar, B.userControlUnit);
-        // Drag back and down from (900, 400) to (500, 200): the shot goes the other way, up and to the right.
-        Input.SetMouse(new Vector3(900, 400), true);
-        pad.OnMouseDown();
-        for (int i = 1; i <= 10; i++)
-        {
-            Input.SetMouse(Vector2.Lerp(new Vector2(900, 400), new Vector2(500, 200), i / 10f), true);
-            pad.OnMouseDrag();
-            EngineLoop.Frame(1f / 30f);
-        }
-        Assert.True(pad.imgLine.gameObject.activeSelf);
+        var shots = new List<(float arc, float power, bool isShoot)>();
+        var shoot = UI.shootFunc;
+        UI.shootFunc = (arc, power, isShoot) => { shots.Add((arc, power, isShoot)); shoot(arc, power, isShoot); };
+        // Drag back and down on the shoot pad from (900, 400) to (500, 200): the engine sends the pad
+        // OnMouseDown/Drag/Up, and the shot goes the other way, up and to the right.
+        Drag(new Vector2(900, 400), new Vector2(500, 200), 10);
         Assert.False(ar.IsFlipX());
-        Assert.Empty(B.arrows);
-        Input.SetMouse(new Vector2(500, 200), false);
-        pad.OnMouseUp();
-        Assert.False(pad.imgLine.gameObject.activeSelf);
+        var last = shots.Last();
+        Assert.True(shots.Count(s => !s.isShoot) >= 10 && last.isShoot);
+        Assert.Equal(360 - Vector2.Angle(Vector2.right, new Vector2(-400, -200)), last.arc, 2);
+        Assert.Equal(new Vector2(400, 200).magnitude, last.power, 1);
+        Assert.False(UI.btnShootArrow.GetComponent<UIBattle_TouchShootArrow>().imgLine.gameObject.activeSelf);
         GArrow arrow = null;
         Assert.True(RunUntil(() => (arrow = B.arrows.FirstOrDefault(a => a.team == 0)) != null, 2));
         Assert.Equal(0, arrow.mode);   // the Parabola path

@@ -92,6 +92,18 @@ public class UpgradeTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
+    [Fact] // J37: the avatar wears the level bought
+    public void ABoughtLevelChangesThatAvatarsGear()
+    {
+        var ui = OpenStory(3, 2);
+        var slot = ui.units[2].GetComponentInChildren<DragonBones.UnityArmatureComponent>().armature.GetSlot("武器");
+        Assert.Equal("剑士_武器_01", slot._displayDatas[slot.displayIndex].name);
+        ui.skls[3].isOn = true; // 剑士_剑
+        Press(ui, "BtnUpgrade");
+        Assert.Equal("剑士_武器_02", slot._displayDatas[slot.displayIndex].name);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
     [Fact] // J37 (no skill, at max, no point), J46 (OK-only dialog)
     public void NoSkillNoPointOrMaxSpendsNothing()
     {

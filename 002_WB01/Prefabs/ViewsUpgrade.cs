@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 public static partial class Views
 {
-    /// <summary>units[i] is the avatar of unit id i (0 the roadblock, 8 the base).</summary>
-    static readonly string[] upgradeJobs = { "路障", "矿工", "剑士", "弓手", "矛兵", "法师", "巨人", "医生", "基地" };
+    /// <summary>units[i] is the avatar of unit id i (0 the roadblock, 8 the base), named as that unit's displays are (its skinName).</summary>
+    static readonly string[] upgradeJobs = { "路障", "矿工", "剑士", "射手", "斯巴达", "法师", "巨人", "医生", "基地" };
     static readonly string[] upgradeArmatures = { "Roadblock", "Miner", "Swordwrath", "Archidon", "Spearton", "Magikill", "Giant", "Pastor", "Tower" };
 
     public static UIUpgrade Upgrade()
@@ -31,6 +31,16 @@ public static partial class Views
         {
             var av = Sub<UIUpgrade_Avatar>("Unit" + i, avatars);
             av.职业 = upgradeJobs[i];
+            // The slots each unit class sets for the same skills (GMiner, GSwordman, GArcher, GSparta, GWizard, GTower).
+            switch (i)
+            {
+                case 1: Gear(av, 技能.矿工_搞, "武器", 技能.矿工_包, "布袋"); break;
+                case 2: Gear(av, 技能.剑士_剑, "武器", 技能.剑士_头盔, "头盔"); break;
+                case 3: Gear(av, 技能.弓手_弓, "箭袋", 技能.弓手_弓, "武器"); break;
+                case 4: Gear(av, 技能.矛兵_头盔, "头盔", 技能.矛兵_盾, "盾", 技能.矛兵_矛, "武器"); break;
+                case 5: Gear(av, 技能.法师_召唤, "头盔", 技能.法师_杖, "武器"); break;
+                case 8: Gear(av, 技能.基地_产出, "皇冠"); break;
+            }
             Armature(upgradeArmatures[i], av.transform);
             ui.units.Add(av.gameObject);
         }
@@ -56,5 +66,15 @@ public static partial class Views
         Btn("BtnGo", ui.alert.transform, "确定", ui, "CloseUI");
         Btn("BtnCancel", ui.alert.transform, "取消", ui, "BtnAlertCancel");
         return ui;
+    }
+
+    static void Gear(UIUpgrade_Avatar av, 技能 skl1, string part1, 技能 skl2 = 技能.矿工_包, string part2 = "", 技能 skl3 = 技能.矿工_包, string part3 = "")
+    {
+        av.位置1 = skl1;
+        av.部位1 = part1;
+        av.位置2 = skl2;
+        av.部位2 = part2;
+        av.位置3 = skl3;
+        av.部位3 = part3;
     }
 }

@@ -13,6 +13,8 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         static float fixedAccumulator;
+        static GameObject mouseTarget;
+        static bool mouseWasDown, focusSent;
 
         public static event Action onLateTick;
         public static event Action onReset;
@@ -43,6 +45,8 @@ namespace UnityEngine
                     if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; any = true; mb.SendMessageInternal("Start"); }
                 if (!any) break;
             }
+            if (!focusSent) { focusSent = true; Broadcast("OnApplicationFocus", true); }
+            SendMouseEvents();
             foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) mb.SendMessageInternal("Update");
             StepCoroutines(false);
             foreach (var mb in behaviours.ToArray()) if (mb.live && mb.started && !mb.destroyed) mb.SendMessageInternal("LateUpdate");
@@ -62,6 +66,8 @@ namespace UnityEngine
             pendingDestroy.Clear();
             exceptions.Clear();
             fixedAccumulator = 0;
+            mouseTarget = null;
+            mouseWasDown = focusSent = false;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.ResetMemory();
@@ -70,6 +76,36 @@ namespace UnityEngine
         }
 
         internal static void LogException(Exception e) => exceptions.Add(e);
+
+        /// <summary>A message to every live behaviour (OnApplicationFocus).</summary>
+        internal static void Broadcast(string name, params object[] args)
+        {
+            foreach (var mb in behaviours.ToArray()) if (mb.live && !mb.destroyed) mb.SendMessageInternal(name, args);
+        }
+
+        // ---- mouse messages ----
+        // From the mouse state: OnMouseDown to the topmost UI object under the pointer (or its nearest
+        // parent) that defines it, then OnMouseDrag each frame while the button is held and OnMouseUp on
+        // release, both to that same object.
+        static void SendMouseEvents()
+        {
+            bool down = Input.GetMouseButton(0);
+            if (down && !mouseWasDown)
+            {
+                var hit = EventSystems.EventSystem.RaycastGraphics(Input.mousePosition);
+                for (var t = hit != null ? hit.transform : null; t != null && mouseTarget == null; t = t.parent)
+                    if (t.gameObject.GetComponents<MonoBehaviour>().Any(mb => MonoBehaviour.FindMessage(mb.GetType(), "OnMouseDown") != null)) mouseTarget = t.gameObject;
+                SendMouse("OnMouseDown");
+            }
+            else if (down) SendMouse("OnMouseDrag");
+            else if (mouseWasDown) { SendMouse("OnMouseUp"); mouseTarget = null; }
+            mouseWasDown = down;
+        }
+        static void SendMouse(string name)
+        {
+            if (mouseTarget == null) return;
+            foreach (var mb in mouseTarget.GetComponents<MonoBehaviour>()) if (mb.live) mb.SendMessageInternal(name);
+        }
 
         // ---- destroy ----
         internal static void ScheduleDestroy(Object obj, float t) => pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0, t)));

@@ -15,9 +15,11 @@ namespace UnityEngine
         // Settable here (stand-in): the host or a test picks the language the game sees.
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static event Action quitting;
-        // Unity ends the player; here the prefs are written (when PlayerPrefs.filePath is set) and `quitting` is raised.
+        // Unity ends the player; here OnApplicationFocus(false) is sent, the prefs are written (when
+        // PlayerPrefs.filePath is set) and `quitting` is raised.
         public static void Quit()
         {
+            EngineLoop.Broadcast("OnApplicationFocus", false);
             if (PlayerPrefs.filePath != null) PlayerPrefs.Save();
             quitting?.Invoke();
         }
