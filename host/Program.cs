@@ -1,18 +1,21 @@
 // The host: does Unity's part and nothing else. Builds a scene from the prefab builders, runs the
 // stand-in frame loop at a fixed step and takes a player's actions as typed lines on stdin, one per
 // line; after each it prints the active screens and their visible texts. The log (Debug.Log) goes
-// to the console. Lines:
-//   Type.Method args...   call a public method of the first active component of that type
+// to the console. A line does only what a player can do; any other prints one "! ..." line. Lines:
+//   Type.Method args...   the persistent call an active, interactable Button or Toggle holds: that
+//                         public method of the first active component of that type, with those
+//                         args (a toggle's call takes the toggle's value: true or false)
 //   Type#N.Method args... the same on the Nth (0-based) active one
-//   click NAME            invoke onClick of the active Button whose object is named NAME
-//   toggle NAME           turn on the active Toggle named NAME
+//   click NAME[#N]        invoke onClick of the (Nth) active, interactable Button named NAME
+//   toggle NAME[#N] [off] turn on (off) the (Nth) active, interactable Toggle named NAME
 //   tap UNITNAME|INDEX    press and release (OnMouseDown/OnMouseUp) a unit of team 0
 //   touch X Y             a tap of one finger (and the mouse) at screen point X Y
 //   drag X1 Y1 X2 Y2 [N]  a one-finger drag over N frames (default 10)
 //   wait SECONDS          let game time pass
 //   quit                  Application.Quit (the save is written to ./PlayerPrefs.json)
 //   # ...                 a comment
-// Usage: dotnet run --project host [SCENE]   (SCENE: Main, the default, or Loading)
+// Usage: dotnet run --project host [SCENE]   (SCENE: Main, the default, Loading, or a developer
+// scene: TestBattle, AnimTest, DevTools)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,7 +40,9 @@ static class Program
         PlayerPrefs.filePath = Path.GetFullPath("PlayerPrefs.json");
         MainScene.Register();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : MainScene.Name);
-        EngineLoop.Run(1f, Step);
+        EngineLoop.Run(2 * Step, Step); // the scene is built at the end of the first frame, started in the next
+        PrintScreen();
+        EngineLoop.Run(1f - 2 * Step, Step);
         PrintScreen();
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -48,7 +53,8 @@ static class Program
             if (line == "quit") break;
             var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             try { Do(a); }
-            catch (Exception e) { Console.WriteLine("! " + ((e as TargetInvocationException)?.InnerException ?? e)); }
+            catch (TargetInvocationException e) { Console.WriteLine("! " + e.InnerException); }
+            catch (Exception e) { Console.WriteLine("! " + e.Message); }
             if (a[0] != "wait") EngineLoop.Run(Settle, Step);
             PrintScreen();
         }
@@ -61,7 +67,7 @@ static class Program
         {
             case "wait": EngineLoop.Run(F(a[1]), Step); break;
             case "click": Find<Button>(a[1]).onClick.Invoke(); break;
-            case "toggle": Find<Toggle>(a[1]).isOn = true; break;
+            case "toggle": Find<Toggle>(a[1]).isOn = a.Length < 3 || a[2] != "off"; break;
             case "tap": Tap(a[1]); break;
             case "touch": PlayerInput.Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[1]), F(a[2])), 1); break;
             case "drag": PlayerInput.Drag(new Vector2(F(a[1]), F(a[2])), new Vector2(F(a[3]), F(a[4])), a.Length > 5 ? int.Parse(a[5]) : 10); break;
@@ -83,12 +89,18 @@ static class Program
             .Where(c => c != null && (!activeOnly || c.gameObject.activeInHierarchy)).ToList();
     }
 
-    static T Find<T>(string name) where T : Component
+    /// <summary>The (Nth) active Button or Toggle named NAME[#N]; one a player cannot press is refused.</summary>
+    static T Find<T>(string name) where T : Selectable
     {
-        var c = All<T>().FirstOrDefault(x => x.gameObject.name == name);
-        if (c == null) throw new Exception("no active " + typeof(T).Name + " named " + name);
+        int n = 0, hash = name.IndexOf('#');
+        if (hash >= 0) { n = int.Parse(name.Substring(hash + 1)); name = name.Substring(0, hash); }
+        var c = All<T>().Where(x => x.gameObject.name == name).ElementAtOrDefault(n);
+        if (c == null) throw new Exception("no active " + typeof(T).Name + " named " + name + (n > 0 ? "#" + n : ""));
+        if (!Pressable(c)) throw new Exception(name + " is not interactable");
         return c;
     }
+
+    static bool Pressable(Selectable c) { return c.enabled && c.interactable; }
 
     /// <summary>Type[#N].Method args: the persistent call a button would make.</summary>
     static void CallMethod(string[] a)
@@ -102,8 +114,21 @@ static class Program
         if (type == null) throw new Exception("no component type " + typeName);
         var list = All(type);
         if (list.Count <= n) throw new Exception("no active " + typeName + "#" + n);
-        var result = PersistentCall.Invoke(list[n], method, a.Skip(1).ToArray());
+        var args = a.Skip(1).ToArray();
+        if (!All<PersistentCall>().Any(c => c.target == list[n] && c.method == method && Holds(c, args)))
+            throw new Exception("no active, interactable button or toggle holds " + string.Join(" ", a));
+        var result = PersistentCall.Invoke(list[n], method, args);
         if (result != null) Console.WriteLine("= " + result);
+    }
+
+    /// <summary>A pressable button holding exactly these args, or a toggle whose call takes its value.</summary>
+    static bool Holds(PersistentCall c, string[] args)
+    {
+        var b = c.GetComponent<Button>();
+        if (b != null && Pressable(b) && c.args.SequenceEqual(args)) return true;
+        var t = c.GetComponent<Toggle>();
+        return t != null && Pressable(t) && args.Length == c.args.Length + 1 && c.args.SequenceEqual(args.Take(c.args.Length))
+            && (bool)PersistentCall.Parse(args[args.Length - 1], typeof(bool)) == t.isOn;
     }
 
     /// <summary>A tap on a unit of team 0 (by object name or by index among them).</summary>

@@ -2,9 +2,8 @@
 // army order buttons, the pause/alert/dialog/endless views, the tutorial view and the direct-control
 // panel. Buttons and toggles hold their persistent calls (PersistentCall, as the screen builders do):
 // targets are inside this prefab, so clones call their own copies. Not wired here: the item buttons
-// (btnSeed clones, wired by UIBattle.InitUI), the army orders (GBattle.ChangeAIMode is on the battle
-// clone, outside this prefab: the host's `GBattle.ChangeAIMode N` line), and the held skill
-// buttons' pointer-down/up calls (BtnAtk_Touch, BtnMine_Touch, BtnBlock_Touch: method lines).
+// (btnSeed clones, wired by UIBattle.InitUI). The held skill buttons hold their pointer-down/up
+// calls (BtnAtk_Touch, BtnMine_Touch, BtnBlock_Touch) as well.
 using DG.Tweening;
 using DG.Tweening.Core;
 using UnityEngine;
@@ -136,9 +135,12 @@ public static partial class BattlePrefabs
         // A click calls the *_OnClick method; the held (pointer-down/up) calls are method lines.
         u.btnClose = PrefabUtil.Btn("BtnClose", t);
         Call(u.btnClose, u, "CloseUserInterface");
-        u.btnAtk = SkillButton("BtnAtk", t, u, "BtnAtk_OnClick"); // held: BtnAtk_Touch
-        u.btnMine = SkillButton("BtnMine", t, u, "BtnMine_OnClick"); // held: BtnMine_Touch
-        u.btnBlock = SkillButton("BtnBlock", t, null, null); // held only: BtnBlock_Touch
+        u.btnAtk = SkillButton("BtnAtk", t, u, "BtnAtk_OnClick");
+        Held(u.btnAtk, u, "BtnAtk_Touch");
+        u.btnMine = SkillButton("BtnMine", t, u, "BtnMine_OnClick");
+        Held(u.btnMine, u, "BtnMine_Touch");
+        u.btnBlock = SkillButton("BtnBlock", t, null, null);
+        Held(u.btnBlock, u, "BtnBlock_Touch");
         u.btnJump = SkillButton("BtnJump", t, u, "BtnJump_OnClick");
         u.btnSummon = SkillButton("BtnSummon", t, u, "BtnSummon_OnClick");
         u.btnThrowSpear = SkillButton("BtnThrowSpear", t, u, "BtnThrowSpear_OnClick");
@@ -146,6 +148,7 @@ public static partial class BattlePrefabs
 
         var shoot = UIAdd<UIBattle_TouchShootArrow>("BtnShootArrow", t);
         ((RectTransform)shoot.transform).sizeDelta = new Vector2(1280, 720);
+        shoot.gameObject.AddComponent<Image>(); // what the pointer hits: OnMouseDown/Drag/Up
         shoot.imgLine = PrefabUtil.Img("imgLine", shoot.transform, false);
         u.btnShootArrow = shoot.gameObject;
 
@@ -170,6 +173,14 @@ public static partial class BattlePrefabs
         cd.fillAmount = 0;
         if (target != null) Call(b, target, method);
         return b;
+    }
+
+    /// <summary>A held button's pointer-down and pointer-up calls, method(true) and method(false): a
+    /// click makes both; a typed line makes one.</summary>
+    static void Held(Selectable s, Object target, string method)
+    {
+        Call(s, target, method, "true");
+        Call(s, target, method, "false");
     }
 
     /// <summary>The persistent call a prefab button or toggle holds: target.method(args).</summary>

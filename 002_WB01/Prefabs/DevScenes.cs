@@ -43,7 +43,23 @@ public static class DevScenes
         Setting(tb, "TestBattle_Left", true, false, false);
         Setting(tb, "TestBattle_Right", false, true, false);
         Setting(tb, "TestBattle_Invincible", true, true, true);
+        foreach (var d in Object.FindObjectsOfType<TestBattle>()) TestButtons(d, um.TOPLayer.parent);
         return tb;
+    }
+
+    /// <summary>
+    /// The developer's buttons for a behaviour's parameterless Test_ methods (what its inspector
+    /// offers): one button per method, named after it and holding its call, under the canvas.
+    /// </summary>
+    static void TestButtons(Component target, Transform canvas)
+    {
+        var panel = PrefabUtil.UI(target.name + "_Tests", canvas).transform;
+        foreach (var m in target.GetType().GetMethods().Where(m => m.Name.StartsWith("Test_") && m.GetParameters().Length == 0))
+        {
+            var c = PrefabUtil.Btn(m.Name, panel).gameObject.AddComponent<PersistentCall>();
+            c.target = target;
+            c.method = m.Name;
+        }
     }
 
     static void Setting(TestBattle driver, string name, bool left, bool right, bool invincible)
@@ -73,6 +89,7 @@ public static class DevScenes
         test.gameObject.AddComponent<AnimTest2>();
         test.anim = anim;
         test.txt = PrefabUtil.Label("States", test.transform);
+        TestButtons(test, canvas.transform);
         return test;
     }
 
@@ -100,7 +117,8 @@ public static class DevScenes
         t.C = PrefabUtil.Go("C", t.transform).transform;
         PrefabUtil.Add<test121>("test121", tools.transform);
 
-        BuildPathMaker(um.TOPLayer.parent);
+        var pm = BuildPathMaker(um.TOPLayer.parent);
+        foreach (var c in tools.GetComponentsInChildren<MonoBehaviour>().Append(pm)) TestButtons(c, um.TOPLayer.parent);
         return tools;
     }
 
