@@ -104,7 +104,7 @@ public static partial class Views
     {
         var img = Img(name, parent);
         var t = img.gameObject.AddComponent<Toggle>();
-        t.graphic = Img("Checkmark", img.transform);
+        Img("Checkmark", img.transform);
         var g = parent.GetComponent<ToggleGroup>();
         if (g == null)
         {

@@ -62,22 +62,9 @@ namespace UnityEngine
     /// <summary>Draws nothing.</summary>
     public sealed class CanvasRenderer : Component
     {
-        Material[] m_Materials = new Material[1];
-
         public bool cull { get; set; }
 
-        public int materialCount
-        {
-            get { return m_Materials.Length; }
-            set { System.Array.Resize(ref m_Materials, Mathf.Max(0, value)); }
-        }
-
         public void SetMesh(Mesh mesh) { }
-        public void SetMaterial(Material material, int index) { m_Materials[index] = material; }
-        public void SetTexture(Texture texture) { }
-        public void SetAlpha(float alpha) { }
-
-        public void Clear() { }
     }
 
     public static class RectTransformUtility

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UI): Text, laid out as one quad per character.
+// Stand-in for Unity's UI (UnityEngine.UI): Text.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
@@ -41,24 +41,5 @@ namespace UnityEngine.UI
         public bool supportRichText { get { return m_RichText; } set { if (m_RichText == value) return; m_RichText = value; SetVerticesDirty(); } }
         public TextAnchor alignment { get { return m_Alignment; } set { if (m_Alignment == value) return; m_Alignment = value; SetVerticesDirty(); } }
         public bool alignByGeometry { get { return m_AlignByGeometry; } set { if (m_AlignByGeometry == value) return; m_AlignByGeometry = value; SetVerticesDirty(); } }
-
-        /// <summary>
-        /// Every character of the text (rich-text tags included, as Unity's older generator did) gets
-        /// one quad of fontSize height and half that width; a newline starts the next line.
-        /// </summary>
-        protected override void OnPopulateMesh(VertexHelper toFill)
-        {
-            toFill.Clear();
-            if (font == null) return;
-            var r = GetPixelAdjustedRect();
-            float w = fontSize * 0.5f, h = fontSize;
-            float x = r.xMin, y = r.yMax;
-            foreach (var ch in text)
-            {
-                if (ch == '\n') { x = r.xMin; y -= h; }
-                toFill.AddQuad(new Vector2(x, y - h), new Vector2(x + w, y), Vector2.zero, Vector2.one, color);
-                if (ch != '\n') x += w;
-            }
-        }
     }
 }
