@@ -1,46 +1,18 @@
 // Stand-in for Unity's UI (UnityEngine.UI): the engine-side UI types Canvas, CanvasGroup, CanvasRenderer and RectTransformUtility.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0 }
-
+    /// <summary>A screen-space overlay canvas (the builders nest none).</summary>
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
-        [SerializeField] Camera m_Camera;
-        [SerializeField] int m_SortingOrder;
-
-        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-
-        public bool isRootCanvas
-        {
-            get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                var c = this;
-                for (var p = transform.parent; p != null; p = p.parent)
-                {
-                    var pc = p.GetComponent<Canvas>();
-                    if (pc != null) c = pc;
-                }
-                return c;
-            }
-        }
-
         /// <summary>
-        /// An overlay root canvas covers the screen, as Unity drives it: centred on the screen, one unit a pixel,
+        /// An overlay canvas covers the screen, as Unity drives it: centred on the screen, one unit a pixel,
         /// so its world positions are screen positions.
         /// </summary>
         internal void DriveOverlayRect()
         {
             var rt = transform as RectTransform;
-            if (rt == null || m_RenderMode != RenderMode.ScreenSpaceOverlay || !isRootCanvas) return;
+            if (rt == null) return;
             rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
             rt.rotation = Quaternion.identity;
             rt.localScale = Vector3.one;
@@ -51,12 +23,8 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] float m_Alpha = 1f;
-        [SerializeField] bool m_BlocksRaycasts = true;
-        [SerializeField] bool m_IgnoreParentGroups;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
     }
 
     /// <summary>Draws nothing.</summary>
@@ -79,9 +47,8 @@ namespace UnityEngine
             var canvas = rect.GetComponentInParent<Canvas>();
             if (canvas != null)
             {
-                canvas = canvas.rootCanvas;
                 canvas.DriveOverlayRect();
-                if (canvas.renderMode == RenderMode.ScreenSpaceOverlay) cam = null;
+                cam = null;
             }
             Ray ray = cam != null ? cam.ScreenPointToRay(screenPoint) : new Ray(new Vector3(screenPoint.x, screenPoint.y, -100f), Vector3.forward);
             Vector3 normal = rect.rotation * Vector3.back;

@@ -76,44 +76,27 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
-        /// The topmost enabled raycast-target graphic whose rect holds the screen point, on an enabled canvas and
-        /// not under a CanvasGroup that blocks no raycasts; higher canvas sortingOrder first, then later in the
-        /// hierarchy (drawn on top).
+        /// The topmost enabled raycast-target graphic whose rect holds the screen point, on an enabled canvas; of
+        /// several, the one later in the hierarchy (drawn on top).
         /// </summary>
         internal static GameObject RaycastGraphics(Vector2 screenPoint)
         {
             Graphic best = null;
-            int bestOrder = 0;
             List<int> bestPath = null;
             foreach (var g in Graphic.s_Active.ToArray())
             {
                 if (g == null || !g.raycastTarget || !g.IsActive() || g.rectTransform == null) continue;
                 var canvas = g.canvas;
-                if (canvas == null || !canvas.isActiveAndEnabled || !BlocksRaycasts(g.transform)) continue;
-                var root = canvas.rootCanvas;
-                var cam = root.renderMode == RenderMode.ScreenSpaceOverlay ? null : root.worldCamera;
-                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, cam)) continue;
+                if (canvas == null || !canvas.isActiveAndEnabled) continue;
+                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, null)) continue;
                 var path = HierarchyPath(g.transform);
-                if (best == null || root.sortingOrder > bestOrder || (root.sortingOrder == bestOrder && ComparePaths(path, bestPath) > 0))
+                if (best == null || ComparePaths(path, bestPath) > 0)
                 {
                     best = g;
-                    bestOrder = root.sortingOrder;
                     bestPath = path;
                 }
             }
             return best != null ? best.gameObject : null;
-        }
-
-        static bool BlocksRaycasts(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.blocksRaycasts) return false;
-                if (g.ignoreParentGroups) break;
-            }
-            return true;
         }
 
         static List<int> HierarchyPath(Transform t)
