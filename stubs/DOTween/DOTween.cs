@@ -8,11 +8,10 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast }
+    /// <summary>The eases the scripts name, the default (OutQuad) and the sequences' (Linear).</summary>
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
+        Linear, InQuad, OutQuad, OutQuint, OutExpo
     }
 
     public static class DOTween
@@ -167,61 +166,19 @@ namespace DG.Tweening
 
     static class EaseManager
     {
-        const float Back = 1.70158f;
-
         public static float Evaluate(Ease e, float t)
         {
             switch (e)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1) / 2;
-                case Ease.InQuad: case Ease.InCubic: case Ease.InQuart: case Ease.InQuint:
-                    return Pow(t, Power(e));
-                case Ease.Unset: case Ease.OutQuad: case Ease.OutCubic: case Ease.OutQuart: case Ease.OutQuint:
-                    return 1 - Pow(1 - t, Power(e));
-                case Ease.InOutQuad: case Ease.InOutCubic: case Ease.InOutQuart: case Ease.InOutQuint:
-                    return t < 0.5f ? Pow(2, Power(e) - 1) * Pow(t, Power(e)) : 1 - Pow(2 - 2 * t, Power(e)) / 2;
-                case Ease.InExpo: return t <= 0 ? 0 : Pow(2, 10 * t - 10);
+                case Ease.InQuad: return Pow(t, 2);
+                case Ease.OutQuad: return 1 - Pow(1 - t, 2);
+                case Ease.OutQuint: return 1 - Pow(1 - t, 5);
                 case Ease.OutExpo: return t >= 1 ? 1 : 1 - Pow(2, -10 * t);
-                case Ease.InOutExpo:
-                    return t <= 0 ? 0 : t >= 1 ? 1 : t < 0.5f ? Pow(2, 20 * t - 10) / 2 : (2 - Pow(2, -20 * t + 10)) / 2;
-                case Ease.InCirc: return 1 - (float)Math.Sqrt(1 - t * t);
-                case Ease.OutCirc: return (float)Math.Sqrt(1 - (t - 1) * (t - 1));
-                case Ease.InOutCirc:
-                    return t < 0.5f ? (1 - (float)Math.Sqrt(1 - 4 * t * t)) / 2 : ((float)Math.Sqrt(1 - Pow(2 - 2 * t, 2)) + 1) / 2;
-                case Ease.InBack: return (Back + 1) * t * t * t - Back * t * t;
-                case Ease.OutBack: return 1 + (Back + 1) * Pow(t - 1, 3) + Back * Pow(t - 1, 2);
-                case Ease.InOutBack:
-                    {
-                        const float s = Back * 1.525f;
-                        return t < 0.5f ? 4 * t * t * ((s + 1) * 2 * t - s) / 2 : (Pow(2 * t - 2, 2) * ((s + 1) * (2 * t - 2) + s) + 2) / 2;
-                    }
-                case Ease.InBounce: return 1 - OutBounce(1 - t);
-                case Ease.OutBounce: return OutBounce(t);
-                case Ease.InOutBounce: return t < 0.5f ? (1 - OutBounce(1 - 2 * t)) / 2 : (1 + OutBounce(2 * t - 1)) / 2;
             }
             return t;
         }
 
-        static int Power(Ease e)
-        {
-            if (e <= Ease.InOutQuad) return 2;
-            if (e <= Ease.InOutCubic) return 3;
-            return e <= Ease.InOutQuart ? 4 : 5;
-        }
-
         static float Pow(float a, float b) { return (float)Math.Pow(a, b); }
-
-        static float OutBounce(float t)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (t < 1 / d) return n * t * t;
-            if (t < 2 / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-            if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-            t -= 2.625f / d;
-            return n * t * t + 0.984375f;
-        }
     }
 }
