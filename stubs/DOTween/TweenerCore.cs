@@ -6,7 +6,7 @@ namespace DG.Tweening.Core
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum DOTweenAnimationType { None, Move, LocalMove, LocalRotate, Scale, Color, Fade }
+    public enum DOTweenAnimationType { None, Scale }
 
     // Reads its start value through the getter when it starts, then writes lerp(start, end, eased t)
     // through the setter every update.
