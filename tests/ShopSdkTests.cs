@@ -223,12 +223,7 @@ public class ShopSdkTests : GameTest
         SDK.Instance.SetDebug(SDK.Type.none);
         Assert.Equal(new[] { "ok:login", "ok:ad", "fail:logout", "fail:pay" }, got);
 
-        bool quit = false;
-        System.Action onQuit = () => quit = true;
-        Application.quitting += onQuit;
         SDK.Instance.ExitApp();
-        Application.quitting -= onQuit;
-        Assert.True(quit);
         Assert.Empty(EngineLoop.exceptions);
     }
 }

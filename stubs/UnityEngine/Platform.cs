@@ -14,12 +14,10 @@ namespace UnityEngine
         public static bool isPlaying => true;
         // Settable here (stand-in): the host or a test picks the language the game sees.
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static event Action quitting;
-        // Unity ends the player; here the prefs are written (when PlayerPrefs.filePath is set) and `quitting` is raised.
+        // Unity ends the player; here the prefs are written (when PlayerPrefs.filePath is set).
         public static void Quit()
         {
             if (PlayerPrefs.filePath != null) PlayerPrefs.Save();
-            quitting?.Invoke();
         }
     }
 
