@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// 地图触摸：每帧读取第一个手指（没有触摸时用鼠标左键），发出按下、拖动、抬起事件。
-/// 第一个参数是手指下响应该事件的物体，点在地图本身上时为 null。
+/// 第一个参数总是 null（不找手指下的物体）。
 /// 从 UI 上开始的触摸（摇杆、按钮）整个被忽略，直到抬起。
 /// 第一次订阅事件时自动创建读取输入的物体（切场景不销毁）。
 /// </summary>
@@ -76,7 +76,6 @@ public static class MapTouch
             pressed = true;
             ignored = GameUtil.IsTouchOnUI(fingerId, "UI");
             touch = new TouchData();
-            touch.fingerId = fingerId;
             touch.rawPos = raw;
             touch.pos = TouchData.TransRawToPos(raw);
             touch.lastPos = touch.pos;

@@ -11,7 +11,6 @@ public class TouchData
     /// </summary>
     public const float designHeight = 720f;
 
-    public int fingerId;
     public Vector3 pos;
     /// <summary>
     /// 上一次事件时的 pos
@@ -24,7 +23,6 @@ public class TouchData
     /// </summary>
     public static Vector3 TransPosToRaw(Vector3 pos)
     {
-        if (Screen.height <= 0) return pos;
         return pos * (Screen.height / designHeight);
     }
 
@@ -33,7 +31,6 @@ public class TouchData
     /// </summary>
     public static Vector3 TransRawToPos(Vector3 raw)
     {
-        if (Screen.height <= 0) return raw;
         return raw * (designHeight / Screen.height);
     }
 }
