@@ -15,8 +15,6 @@ public static class Lng
 
     public static string GetText(string key)
     {
-        if (key == null)
-            return null;
         CheckInit();
         string val;
         if (dict.TryGetValue(key, out val))

@@ -30,7 +30,6 @@ public static class Parabola
     /// </summary>
     public static float CalcArcByTargetPos(float min, float max, float power, Vector3 from, Vector3 to, int steps)
     {
-        if (steps < 1) steps = 1;
         bool left = to.x < from.x;
         float dx = Mathf.Abs(to.x - from.x);
         float lo = min;

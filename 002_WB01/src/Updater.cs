@@ -45,13 +45,10 @@ public class UpdaterProxy : MonoBehaviour
 
     void Update()
     {
-        if (updater == null)
-            return;
         UnityAction action;
         while (updater.actions.TryDequeue(out action))
         {
-            if (action != null)
-                action();
+            action();
         }
     }
 }
