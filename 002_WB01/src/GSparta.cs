@@ -148,7 +148,7 @@ public class GSparta : GUnit
 
     protected override bool CanCastSkill()
     {
-        // The throw needs the skill off cooldown (sklCD at or below 0), the target on nearly the same row (under 0.2)
+        // The throw needs the skill off cooldown, the target on nearly the same row (under 0.2)
         // and at more than 2 but at most sklRange away.
         return aiData.sklCD <= 0 && this.aiData.disY < 0.2f && this.aiData.disX <= this.aiData.sklRange && this.aiData.disX > 2.0f;
     }
