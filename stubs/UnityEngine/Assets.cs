@@ -19,16 +19,10 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Shader shader { get; set; }
-        public Material(Material source) { name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
+        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; }
-    }
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
     }
     public class Font : Object { }
     public class Mesh : Object { }
