@@ -23,13 +23,6 @@ public class DevToolTests : GameTest
 
     static int Count<T>() where T : Object => Resources.FindObjectsOfTypeAll(typeof(T)).Length;
 
-    /// <summary>The debug battle's fresh role has no story, so only the story guide's Start fails.</summary>
-    static void AssertOnlyDebugBattleFaults()
-    {
-        var sites = EngineLoop.exceptions.Select(e => e.TargetSite.DeclaringType.Name + "." + e.TargetSite.Name).ToList();
-        Assert.Equal(new[] { "UIBattle_ViewGuide.Start" }, sites);
-    }
-
     [Fact] // J48
     public void LoadingSceneBarFollowsProgressThenMainSceneStarts()
     {
@@ -72,7 +65,22 @@ public class DevToolTests : GameTest
         Run(0.5f);
         var spawned = gb.units.Skip(2).Select(u => u.gd.sd.name + ":" + u.gd.team).ToArray();
         Assert.Equal(new[] { "剑士:0", "剑士:1", "矿工:0", "射手:1", "地底僵尸:1" }, spawned);
-        AssertOnlyDebugBattleFaults();
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact] // J50
+    public void TestBattleRunsInNoModeWithoutStoryTextThenInstantWin()
+    {
+        StartScene(DevScenes.TestBattleName);
+        Run(1f);
+        var gb = GBattle.instance;
+        Assert.Equal(MainData.GMode.经典普通, gb.mode);
+        Assert.False(gb.ui.startDesc.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Active<TestBattle>().Test_直接胜利();
+        Run(3f);
+        Assert.True(gb.ui.lockScreen.activeSelf);
+        Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]
@@ -80,7 +88,6 @@ public class DevToolTests : GameTest
     {
         StartScene(DevScenes.TestBattleName);
         Run(1f);
-        Active<UIBattle>().HideStartDesc();
         var gb = GBattle.instance;
         Driver("TestBattle_Invincible").Test_巨人();
         Assert.All(gb.units, u => Assert.Equal(999999, u.gd.hp));
@@ -88,9 +95,9 @@ public class DevToolTests : GameTest
         Active<TestBattle>().Test_直接失败();
         Run(3f);
         Assert.True(gb.isBattleEnd);
-        Assert.Equal("bgm_fail", Object.FindObjectsOfType<GAudio>()[0].audioSource.clip.name);
+        Assert.Equal("bgm_battle", Object.FindObjectsOfType<GAudio>()[0].audioSource.clip.name);   // no mode's end
         Assert.Null(Active<UILogin>());                  // no handler: nothing opens
-        AssertOnlyDebugBattleFaults();
+        Assert.Empty(EngineLoop.exceptions);
     }
 
     [Fact]

@@ -26,6 +26,7 @@ public class MainData
     /// </summary>
     public enum GMode
     {
+        经典普通 = 0,
         故事 = 1,
         锦标赛 = 2,
         无尽 = 3,

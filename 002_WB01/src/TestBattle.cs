@@ -89,7 +89,7 @@ public class TestBattle : MonoBehaviour
         uibattle.gameObject.SetActive(false);
         var newUI = Instantiate(uibattle, uibattle.transform.parent);
         newUI.gameObject.SetActive(true);
-        this.battle.CreateNewBattle(battle, newUI, MainData.GMode.故事, 1, 进攻策略.超过敌人战斗人口进攻, 撤退策略.五成撤退, 0);
+        this.battle.CreateNewBattle(battle, newUI, MainData.GMode.经典普通, 1, 进攻策略.超过敌人战斗人口进攻, 撤退策略.五成撤退, 0);
         // Cleared after creation so nothing is notified when this battle ends.
         this.battle.onBattleEnd = null;
         if (默认进攻)
