@@ -180,6 +180,22 @@ public class EndlessTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
+    [Fact] // J20-J22
+    public void J22_FloorLost_FailViewRestart_IntroPlaysAgainIntoFloorOne()
+    {
+        EndlessFloorOne();
+        KillBase(enemy: false);
+        var ui = Active<UIEndless>();
+        Press(ui.failView.transform, "BtnRestart");
+        Run(1);
+        Assert.Same(ui.storyView.pics[0], ui.storyView.img.sprite);
+        Click("BtnNext"); Run(2);
+        Click("BtnNext"); Run(2);
+        Assert.Equal(1, GBattle.instance.gd.sd.id);
+        Assert.Null(Active<UIEndless>());
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
     [Fact] // J22 restart, and J46's OK/CANCEL dialog
     public void J22_Restart_AsksFirst_CancelKeepsRun_OkStartsAnew()
     {

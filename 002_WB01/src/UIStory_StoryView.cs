@@ -19,6 +19,8 @@ public class UIStory_StoryView : MonoBehaviour
         gameObject.SetActive(true);
         _onEnd = onEnd;
         cimg = 0;
+        isLock = false;
+        img.sprite = pics[0];
     }
 
     public void Next()
@@ -29,8 +31,7 @@ public class UIStory_StoryView : MonoBehaviour
         UIManager.instance.FadeOut(() =>
         {
             cimg++;
-            // After the last picture the view closes and onEnd runs; isLock stays set, and Play
-            // does not reset it.
+            // After the last picture the view closes and onEnd runs; isLock stays set.
             if (cimg < pics.Length) {
                 img.sprite = pics[cimg];
                 UIManager.instance.FadeIn(() =>
