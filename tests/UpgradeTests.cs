@@ -92,6 +92,23 @@ public class UpgradeTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
+    [Fact] // J37, J34
+    public void CastleHpPointsRaiseTheBaseMaxHpInBattle()
+    {
+        var ui = OpenStory(3, 2);
+        ui.skls[14].isOn = true; // 基地_生命
+        Press(ui, "BtnUpgrade");
+        Press(ui, "BtnUpgrade");
+        ui.CloseUI();
+        Run(1f);
+        Click("BtnFight");
+        Run(1f);
+        var tower = GBattle.instance.TowerL.gd;
+        Assert.Equal(tower.sd.hp + (int)(tower.sd.hp * 0.2f), tower.hpMax);
+        Assert.Equal(tower.hpMax, tower.hp);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
     [Fact] // J37 (no skill, at max, no point), J46 (OK-only dialog)
     public void NoSkillNoPointOrMaxSpendsNothing()
     {

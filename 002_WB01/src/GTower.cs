@@ -34,8 +34,9 @@ public class GTower : GUnit
 
         var skillLvH = GetUnitLv(技能.基地_生命);
         var hpRate = 1 + skillLvH * 0.1f;
-        // The hp skill only enlarges the tower by 10% per level; it does not change gd.hp here.
+        // The hp skill enlarges the tower and adds 10% max HP per level.
         this.transform.localScale = transform.localScale * hpRate;
+        gd.hpMaxPlus = (int)(gd.hpMax * skillLvH * 0.1f);
 
         aiData.animDeath = "death";
 
