@@ -205,6 +205,19 @@ public class ShopSdkTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
+    [Fact] // J43
+    public void NativeSuccessResultPaysThePendingAdAndUnlocks()
+    {
+        var ad = OpenADShop();
+        int rmb = MainData.role.rmb;
+        Press(ad, "BtnADVideo"); // SDK "none": the ad waits for the native answer
+        SDKReciver.instance.Result("{\"code\":2}");
+        Run(0.5f);
+        Assert.False(SDKInterface.isLocked);
+        Assert.Equal(rmb + 100, MainData.role.rmb);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
     [Fact]
     public void J49_SdkCallsAnswerAsSetDebugSays()
     {

@@ -9,6 +9,7 @@ public class SDKReciver : MonoBehaviour
     {
         SDKInterface.SDKInit();
         instance = this;
+        onSucc = () => SDKInterface.OnSucc(null);
     }
 
     public void Result(string json)
