@@ -119,7 +119,7 @@ public class ShopSdkTests : GameTest
     }
 
     [Fact]
-    public void J41_BigRewardAdRollsTheSlotMachineThenShowsOK()
+    public void J41_BigRewardAdRollsTheSlotMachineThenOKPaysThePrize()
     {
         SDK.Instance.SetDebug(SDK.Type.suc); // the SDK answers the battle's ad pages too, which else keep the lock
         var story = StoryBattle(5);
@@ -139,8 +139,10 @@ public class ShopSdkTests : GameTest
         Run(2.5f);
         Assert.True(big.btnOK.activeSelf);
         Assert.True(big.titleX.gameObject.activeSelf);
+        int rmb = MainData.role.rmb;
         Press(big, "BtnOK");
-        Assert.False(big.gameObject.activeSelf);
+        Assert.Equal(rmb + UIBigADReward.baseReward * rate, SavedRole().rmb);
+        Assert.True(big == null); // closed
         Assert.True(story.winView.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }

@@ -70,8 +70,8 @@ public static partial class Views
         ui.anim = Armature("SlotMachine", tr);
         ui.btnAD = Btn("BtnAD", tr, "观看广告", ui, "OnAD").gameObject;
         ui.titleX = Txt("TitleX", tr);
-        // OK hides the panel: BtnClose/BtnCloseFail pay through SetData's callbacks, which no script sets.
-        ui.btnOK = BtnHide("BtnOK", tr, ui.gameObject, "确定").gameObject;
+        // OK pays through the callbacks UIStory and UIMatch hand their nested panels (SetData), then closes it.
+        ui.btnOK = Btn("BtnOK", tr, "确定", ui, "BtnClose").gameObject;
         BtnHide("BtnClose", tr, ui.gameObject, "返回");
         return ui;
     }

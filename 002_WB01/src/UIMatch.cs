@@ -36,6 +36,11 @@ public class UIMatch : UIBase
         base.Show();
         ClearView();
         SetMap(false);
+        winView.GetComponentInChildren<UIBigADReward>(true).SetData(rate =>
+        {
+            MainData.role.rmb += UIBigADReward.baseReward * rate;
+            MainData.SaveGame();
+        }, () => { });
 
         //已经放弃当前赛使，并且cd已完，则移除数据
         if (MainData.role.match != null && MainData.role.match.cd == 0)

@@ -50,6 +50,11 @@ public class UIStory : UIBase
         loadView.UpdateView();
         loadView.gameObject.SetActive(true);
         GetComponent<UIStory_Anim>().Anim_CardDrop();
+        winView.GetComponentInChildren<UIBigADReward>(true).SetData(rate =>
+        {
+            MainData.role.rmb += UIBigADReward.baseReward * rate;
+            MainData.SaveGame();
+        }, () => { });
     }
 
     public void Continue(int slotIdx)
