@@ -119,7 +119,7 @@ public class ShopSdkTests : GameTest
     }
 
     [Fact]
-    public void J41_BigRewardAdRollsTheSlotMachineThenShowsOK()
+    public void J41_BigRewardAdRollsTheSlotMachineThenOKPaysThePrize()
     {
         SDK.Instance.SetDebug(SDK.Type.suc); // the SDK answers the battle's ad pages too, which else keep the lock
         var story = StoryBattle(5);
@@ -139,8 +139,10 @@ public class ShopSdkTests : GameTest
         Run(2.5f);
         Assert.True(big.btnOK.activeSelf);
         Assert.True(big.titleX.gameObject.activeSelf);
+        int rmb = MainData.role.rmb;
         Press(big, "BtnOK");
-        Assert.False(big.gameObject.activeSelf);
+        Assert.Equal(rmb + UIBigADReward.baseReward * rate, SavedRole().rmb);
+        Assert.True(big == null); // closed
         Assert.True(story.winView.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
@@ -220,6 +222,19 @@ public class ShopSdkTests : GameTest
         Assert.False(SDKInterface.isLocked);
         Assert.Equal(Lng.GetText("提示"), Dialog().title.text);
         Assert.Equal(rmb + 50, MainData.role.rmb);
+        Assert.Empty(EngineLoop.exceptions);
+    }
+
+    [Fact] // J43
+    public void NativeSuccessResultPaysThePendingAdAndUnlocks()
+    {
+        var ad = OpenADShop();
+        int rmb = MainData.role.rmb;
+        Press(ad, "BtnADVideo"); // SDK "none": the ad waits for the native answer
+        SDKReciver.instance.Result("{\"code\":2}");
+        Run(0.5f);
+        Assert.False(SDKInterface.isLocked);
+        Assert.Equal(rmb + 100, MainData.role.rmb);
         Assert.Empty(EngineLoop.exceptions);
     }
 

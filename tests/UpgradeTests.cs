@@ -92,15 +92,27 @@ public class UpgradeTests : GameTest
         Assert.Empty(EngineLoop.exceptions);
     }
 
-    [Fact] // J37: the avatar wears the level bought
-    public void ABoughtLevelChangesThatAvatarsGear()
+    [Fact] // J37, J34: a level bought shows on that avatar's gear; castle HP points raise the base's max HP in battle
+    public void BoughtLevelsShowOnTheAvatarAndTheCastleHpReachesTheBattle()
     {
-        var ui = OpenStory(3, 2);
+        var ui = OpenStory(3, 3);
         var slot = ui.units[2].GetComponentInChildren<DragonBones.UnityArmatureComponent>().armature.GetSlot("武器");
         Assert.Equal("剑士_武器_01", slot._displayDatas[slot.displayIndex].name);
         ui.skls[3].isOn = true; // 剑士_剑
         Press(ui, "BtnUpgrade");
         Assert.Equal("剑士_武器_02", slot._displayDatas[slot.displayIndex].name);
+
+        ui.skls[3].isOn = false;
+        ui.skls[14].isOn = true; // 基地_生命
+        Press(ui, "BtnUpgrade");
+        Press(ui, "BtnUpgrade");
+        ui.CloseUI();
+        Run(1f);
+        Click("BtnFight");
+        Run(1f);
+        var tower = GBattle.instance.TowerL.gd;
+        Assert.Equal(tower.sd.hp + (int)(tower.sd.hp * 0.2f), tower.hpMax);
+        Assert.Equal(tower.hpMax, tower.hp);
         Assert.Empty(EngineLoop.exceptions);
     }
 
