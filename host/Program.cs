@@ -4,7 +4,8 @@
 // to the console. A line does only what a player can do; any other prints one "! ..." line. Lines:
 //   Type.Method args...   the persistent call an active, interactable Button or Toggle holds: that
 //                         public method of the first active component of that type, with those
-//                         args (a toggle's call takes the toggle's value: true or false)
+//                         args (a toggle's call takes the toggle's value: true or false); a
+//                         button's call presses the button, a held button's pointer call runs alone
 //   Type#N.Method args... the same on the Nth (0-based) active one
 //   click NAME[#N]        invoke onClick of the (Nth) active, interactable Button named NAME
 //   toggle NAME[#N] [off] turn on (off) the (Nth) active, interactable Toggle named NAME
@@ -115,8 +116,11 @@ static class Program
         var list = All(type);
         if (list.Count <= n) throw new Exception("no active " + typeName + "#" + n);
         var args = a.Skip(1).ToArray();
-        if (!All<PersistentCall>().Any(c => c.target == list[n] && c.method == method && Holds(c, args)))
-            throw new Exception("no active, interactable button or toggle holds " + string.Join(" ", a));
+        var holder = All<PersistentCall>().FirstOrDefault(c => c.target == list[n] && c.method == method && Holds(c, args));
+        if (holder == null) throw new Exception("no active, interactable button or toggle holds " + string.Join(" ", a));
+        // A button's call is made by pressing it: all the calls it holds run, as a click runs them.
+        var button = holder is PointerCall ? null : holder.GetComponent<Button>();
+        if (button != null) { button.onClick.Invoke(); return; }
         var result = PersistentCall.Invoke(list[n], method, args);
         if (result != null) Console.WriteLine("= " + result);
     }

@@ -175,12 +175,16 @@ public static partial class BattlePrefabs
         return b;
     }
 
-    /// <summary>A held button's pointer-down and pointer-up calls, method(true) and method(false): a
-    /// click makes both; a typed line makes one.</summary>
+    /// <summary>A held button's pointer-down and pointer-up calls, method(true) and method(false).</summary>
     static void Held(Selectable s, Object target, string method)
     {
-        Call(s, target, method, "true");
-        Call(s, target, method, "false");
+        foreach (var arg in new[] { "true", "false" })
+        {
+            var c = s.gameObject.AddComponent<PointerCall>();
+            c.target = target;
+            c.method = method;
+            c.args = new[] { arg };
+        }
     }
 
     /// <summary>The persistent call a prefab button or toggle holds: target.method(args).</summary>

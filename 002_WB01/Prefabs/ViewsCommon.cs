@@ -49,6 +49,12 @@ public class PersistentCall : MonoBehaviour
     }
 }
 
+/// <summary>A held button's pointer-down or pointer-up call (what an EventTrigger entry holds): a click does not run it.</summary>
+public class PointerCall : PersistentCall
+{
+    void Awake() { }
+}
+
 public static partial class Views
 {
     /// <summary>A caption translated by Lng: its text is the Chinese source key.</summary>
