@@ -178,21 +178,13 @@ public static partial class BattlePrefabs
     /// <summary>A held button's pointer-down and pointer-up calls, method(true) and method(false).</summary>
     static void Held(Selectable s, Object target, string method)
     {
-        foreach (var arg in new[] { "true", "false" })
-        {
-            var c = s.gameObject.AddComponent<PointerCall>();
-            c.target = target;
-            c.method = method;
-            c.args = new[] { arg };
-        }
+        PersistentCall.Add<PointerCall>(s.gameObject, target, method, "true");
+        PersistentCall.Add<PointerCall>(s.gameObject, target, method, "false");
     }
 
     /// <summary>The persistent call a prefab button or toggle holds: target.method(args).</summary>
     static void Call(Selectable s, Object target, string method, params string[] args)
     {
-        var c = s.gameObject.AddComponent<PersistentCall>();
-        c.target = target;
-        c.method = method;
-        c.args = args;
+        PersistentCall.Add<PersistentCall>(s.gameObject, target, method, args);
     }
 }

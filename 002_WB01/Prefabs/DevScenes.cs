@@ -55,11 +55,7 @@ public static class DevScenes
     {
         var panel = PrefabUtil.UI(target.name + "_Tests", canvas).transform;
         foreach (var m in target.GetType().GetMethods().Where(m => m.Name.StartsWith("Test_") && m.GetParameters().Length == 0))
-        {
-            var c = PrefabUtil.Btn(m.Name, panel).gameObject.AddComponent<PersistentCall>();
-            c.target = target;
-            c.method = m.Name;
-        }
+            PersistentCall.Add<PersistentCall>(PrefabUtil.Btn(m.Name, panel).gameObject, target, m.Name);
     }
 
     static void Setting(TestBattle driver, string name, bool left, bool right, bool invincible)

@@ -25,6 +25,15 @@ public class PersistentCall : MonoBehaviour
         if (t != null) t.onValueChanged.AddListener(v => Invoke(target, method, args, v));
     }
 
+    /// <summary>Adds a call of kind T to a button or toggle object: target.method(args).</summary>
+    public static void Add<T>(GameObject go, Object target, string method, params string[] args) where T : PersistentCall
+    {
+        var c = go.AddComponent<T>();
+        c.target = target;
+        c.method = method;
+        c.args = args;
+    }
+
     /// <summary>Calls target's public method of that name whose parameters fit args (parsed to their types).</summary>
     public static object Invoke(object target, string method, string[] args, object value = null)
     {
@@ -93,10 +102,7 @@ public static partial class Views
     /// <summary>Adds a persistent call to a button or toggle object.</summary>
     static void Call(GameObject go, Object target, string method, params string[] args)
     {
-        var c = go.AddComponent<PersistentCall>();
-        c.target = target;
-        c.method = method;
-        c.args = args;
+        PersistentCall.Add<PersistentCall>(go, target, method, args);
     }
 
     /// <summary>A close button that hides panel (GameObject.SetActive(false)).</summary>

@@ -43,6 +43,13 @@ public class UIBigADReward : UIBase
         this.onFail = fail;
     }
 
+    /// <summary>The prize the story and tournament win views pay: baseReward * rate diamonds, saved.</summary>
+    public static void PayRole(int rate)
+    {
+        MainData.role.rmb += baseReward * rate;
+        MainData.SaveGame();
+    }
+
 
     public void OnAD()
     {

@@ -36,11 +36,7 @@ public class UIMatch : UIBase
         base.Show();
         ClearView();
         SetMap(false);
-        winView.GetComponentInChildren<UIBigADReward>(true).SetData(rate =>
-        {
-            MainData.role.rmb += UIBigADReward.baseReward * rate;
-            MainData.SaveGame();
-        }, () => { });
+        winView.GetComponentInChildren<UIBigADReward>(true).SetData(UIBigADReward.PayRole, () => { });
 
         //已经放弃当前赛使，并且cd已完，则移除数据
         if (MainData.role.match != null && MainData.role.match.cd == 0)

@@ -50,11 +50,7 @@ public class UIStory : UIBase
         loadView.UpdateView();
         loadView.gameObject.SetActive(true);
         GetComponent<UIStory_Anim>().Anim_CardDrop();
-        winView.GetComponentInChildren<UIBigADReward>(true).SetData(rate =>
-        {
-            MainData.role.rmb += UIBigADReward.baseReward * rate;
-            MainData.SaveGame();
-        }, () => { });
+        winView.GetComponentInChildren<UIBigADReward>(true).SetData(UIBigADReward.PayRole, () => { });
     }
 
     public void Continue(int slotIdx)
