@@ -44,6 +44,7 @@ public static class DevScenes
         Setting(tb, "TestBattle_Right", false, true, false);
         Setting(tb, "TestBattle_Invincible", true, true, true);
         foreach (var d in Object.FindObjectsOfType<TestBattle>()) TestButtons(d, um.TOPLayer.parent);
+        TestButtons(gb, um.TOPLayer.parent);
         return tb;
     }
 
