@@ -489,9 +489,11 @@ internal sealed class IOS : ISDK
             {
                 SdkCallBack scb = callBack[key];
                 callBack.Remove(key);
-                // successAction is invoked without a null check. An SdkCallBack built with a null
-                // success delegate throws here while the lock is still held.
-                scb.successAction(param);
+                // A null success delegate simply ignores that outcome.
+                if (scb.successAction != null)
+                {
+                    scb.successAction(param);
+                }
             }
         }
     }
@@ -512,9 +514,11 @@ internal sealed class IOS : ISDK
             {
                 SdkCallBack scb = callBack[key];
                 callBack.Remove(key);
-                // failAction is invoked without a null check. A null fail delegate throws here
-                // inside the lock.
-                scb.failAction(param);
+                // A null fail delegate simply ignores that outcome.
+                if (scb.failAction != null)
+                {
+                    scb.failAction(param);
+                }
             }
         }
     }
@@ -630,8 +634,7 @@ internal sealed class Other : ISDK
     public void CallPay(string param, SdkCallBack sdkCallBack, string defaultActionParam)
     {
         Debug.LogWarningFormat("call method=CallPay,param={0}", param);
-        // The guard checks only successAction, yet the fail branch calls failAction. With type
-        // fail, a null failAction throws.
+        // The guard checks only successAction; a null failAction ignores a failure.
         if (sdkCallBack != null && sdkCallBack.successAction != null)
         {
             // When type is none, neither callback fires, so the caller waits just as if native
@@ -642,7 +645,7 @@ internal sealed class Other : ISDK
                 // payload on this platform.
                 sdkCallBack.successAction(defaultActionParam);
             }
-            else if (SDK.Instance.type == SDK.Type.fail)
+            else if (SDK.Instance.type == SDK.Type.fail && sdkCallBack.failAction != null)
             {
                 sdkCallBack.failAction(defaultActionParam);
             }
@@ -667,7 +670,7 @@ internal sealed class Other : ISDK
             {
                 sdkCallBack.successAction(defaultActionParam);
             }
-            else if (SDK.Instance.type == SDK.Type.fail)
+            else if (SDK.Instance.type == SDK.Type.fail && sdkCallBack.failAction != null)
             {
                 sdkCallBack.failAction(defaultActionParam);
             }
@@ -683,7 +686,7 @@ internal sealed class Other : ISDK
             {
                 sdkCallBack.successAction(defaultActionParam);
             }
-            else if (SDK.Instance.type == SDK.Type.fail)
+            else if (SDK.Instance.type == SDK.Type.fail && sdkCallBack.failAction != null)
             {
                 sdkCallBack.failAction(defaultActionParam);
             }
@@ -700,7 +703,7 @@ internal sealed class Other : ISDK
             {
                 sdkCallBack.successAction(defaultActionParam);
             }
-            else if (SDK.Instance.type == SDK.Type.fail)
+            else if (SDK.Instance.type == SDK.Type.fail && sdkCallBack.failAction != null)
             {
                 sdkCallBack.failAction(defaultActionParam);
             }
@@ -719,7 +722,7 @@ internal sealed class Other : ISDK
             {
                 sdkCallBack.successAction(defaultActionParam);
             }
-            else if (SDK.Instance.type == SDK.Type.fail)
+            else if (SDK.Instance.type == SDK.Type.fail && sdkCallBack.failAction != null)
             {
                 sdkCallBack.failAction(defaultActionParam);
             }
