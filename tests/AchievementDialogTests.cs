@@ -40,6 +40,7 @@ public class AchievementDialogTests : GameTest
         Assert.Same(GSpritesData.instance.cjIcons[id], Pop.imgIcon.sprite);
         Run(1.2f);
         Assert.Equal(0f, Pop.transform.localPosition.y, 2);
+        Assert.Equal(1f, Pop.cg.alpha, 2);   // it stays in full view while it rests
         Run(4f);
         Assert.Null(Pop);
 

@@ -203,6 +203,13 @@ public class BattleTests : GameTest
         for (int i = 0; i < 3; i++) UI.UseItem(8);
         Run(0.5f);
         Assert.Equal(GBattle.AIMode.待命, GBattle.aiMode[1]);
+        // Our army at its cap does not hold back its builds: the room it counts is its own.
+        MainData.role.SetItemNum(9, 1);
+        UI.UseItem(9);
+        enemy.gold = 10000;
+        while (enemy.buildList.Count > 0) EngineLoop.Frame(1f / 30f);
+        Run(1f);
+        Assert.NotEmpty(enemy.buildList);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -450,6 +457,15 @@ public class BattleTests : GameTest
         Run(0.5f);
         float x2 = Camera.main.transform.position.x;
         Assert.True(x2 > x1);                                      // inertia
+        var cam = Camera.main.gameObject;
+        cam.SetActive(false);                                      // no camera for a moment: the inertia waits
+        Run(0.2f);
+        Assert.DoesNotContain(EngineLoop.exceptions, e => e.StackTrace.Contains(nameof(MapPinch)));
+        EngineLoop.exceptions.Clear();                             // the backgrounds that follow the camera
+        cam.SetActive(true);
+        Run(0.2f);
+        Assert.True(Camera.main.transform.position.x > x2);
+        x2 = Camera.main.transform.position.x;
         Run(3f);
         float x3 = Camera.main.transform.position.x;
         Run(1f);

@@ -255,6 +255,7 @@ public class EndlessTests : GameTest
         OpenMode(3);
         Click("BtnNextDay");
         Assert.Equal(18, GBattle.instance.gd.sd.id);
+        Assert.Equal(1.05f, GBattle.instance.gd.atkRate, 3);   // floors 20 to 29: 5% harder
         Assert.Equal(MainData.allSeeds.endlessScenes[18].rewardRMB + 25, UIMatch_WinView.rewardRMB);
         Assert.Empty(EngineLoop.exceptions);
     }

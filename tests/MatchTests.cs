@@ -156,6 +156,17 @@ public class MatchTests : GameTest
         Assert.Equal(p16.IndexOf(0) / 2, gd.players8.IndexOf(0));
         Assert.Equal(gd.players8, Saved.players8);
         Assert.Equal(1, Saved.currentStep);
+
+        // Left for the title and entered again, the run goes on with its bracket drawn.
+        Active<UIMatch_WinView>().BtnOKClicked();
+        Run(0.5f);
+        m.BackToLoginUI();
+        Run(0.5f);
+        m = Enter();
+        Assert.True(m.baseView.gameObject.activeInHierarchy);
+        Assert.Equal(1, MainData.role.match.currentStep);
+        Assert.Equal(p16, MainData.role.match.players16);
+        Assert.Equal("你", m.uimap.C8in4[gd.players8.IndexOf(0)].name.text);
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -161,7 +161,7 @@ public class ShopSdkTests : GameTest
     [Fact] // J42: quitting records the time the next start rewards from
     public void QuitRecordsTheTimeAwayFromNow()
     {
-        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 7.3e9); // a reward of 2 were the time not recorded
+        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 2 * 86400); // a reward of 2 were the time not recorded
         MainData.SaveGame();
         Application.Quit();
         Restart();
@@ -173,8 +173,8 @@ public class ShopSdkTests : GameTest
     [Fact]
     public void J42_OfflineRewardFromTimeAwayThenDoubleByAd()
     {
-        // restart with a save whose last tick lies 2 reward periods (3.6e9 s each) back
-        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 7.3e9);
+        // restart with a save whose last tick lies two days back: 2 reward periods of 60000 s
+        MainData.role.prevTimeTick = (float)(GameUtil.SystemTime() - 2 * 86400);
         MainData.SaveGame();
         Restart();
 

@@ -143,6 +143,7 @@ public class StoryTests : GameTest
 
         ui.Continue(1);
         Run(1.5f);
+        Assert.True(ui.mapRoot.GetChild(7).GetChild(0).GetComponent<UnityEngine.UI.Button>().enabled);
         ui.ChangeScene(7);
         Assert.True(ui.mapRoot.GetChild(7).Find("imgFlag").gameObject.activeSelf);
         Assert.True(ui.mapRoot.GetChild(19).Find("imgSword").gameObject.activeSelf);
@@ -193,6 +194,15 @@ public class StoryTests : GameTest
         ui.WinOK();
         Run(1f);
         Assert.Equal(rmb + 134, MainData.role.rmb);
+        // The next win may be doubled again.
+        Active<UIUpgrade>().CloseUI();
+        Run(0.5f);
+        Click("BtnFight");
+        Run(1f);
+        Active<UIBattle>().HideStartDesc();
+        Run(1f);
+        KillBase(enemy: true);
+        Assert.True(ui.btnDouble.activeSelf);
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -13,6 +13,7 @@ public class TitleTests : GameTest
         Assert.NotNull(MainData.role);
         Assert.True(PlayerPrefs.HasKey("SaveData"));
         Assert.NotNull(UILogin.offlineView);
+        Assert.False(UILogin.offlineView.view.activeSelf);   // a new save has been away for no time
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -82,6 +82,15 @@ public class UnitTests : GameTest
         Assert.Equal(5000 - 5 * swing, mine.mineCount);
         Assert.True(miner.transform.localPosition.x < B.TowerL.transform.localPosition.x - 5.375f);
         Assert.Contains("+100", Pops());
+
+        // Taken over beside its deposit, the miner may mine it only while it has gold left.
+        Assert.True(RunUntil(() => miner.curMines > 0, 40));
+        Tap(miner);
+        var btnMine = UI.btnMine.GetComponent<UnityEngine.UI.Button>();
+        Assert.True(btnMine.interactable);
+        mine.mineCount = 0;
+        Run(0.2f);
+        Assert.False(btnMine.interactable);
         Assert.Empty(EngineLoop.exceptions);
     }
 
@@ -477,6 +486,12 @@ public class UnitTests : GameTest
         UI.BtnSummon_OnClick();
         Assert.True(RunUntil(() => Team(0).Count(u => u is GSummon_man) == 2, 3));
         Assert.True(Fill(UI.btnSummon) > 0.8f);
+        // A summoned man taken over swings with no enemy in reach.
+        UI.CloseUserInterface();
+        Run(0.2f);
+        Tap(Team(0).First(u => u is GSummon_man));
+        UI.BtnAtk_OnClick();
+        Run(1f);
         Assert.Empty(EngineLoop.exceptions);
     }
 

@@ -56,8 +56,8 @@ public class GArrow : GActor {
         this.endPos = endPos;
         this.dmgForStatus = dmgForStatus;
         this.maxH = maxH;
-        // This clamps only the parameter copy; the field already holds the unclamped end point.
-        if(endPos.y > startPos.y)endPos.y = startPos.y;
+        // The end point is kept no higher than the start point.
+        if(endPos.y > startPos.y)this.endPos.y = startPos.y;
         mode = 1;
         _dt = 0;
         this.isUserControl = isUserControl;

@@ -1091,7 +1091,7 @@ public class GBattle:MonoBehaviour {
       if (buildId >= 0) {
         var uSD = MainData.allSeeds.units[buildId];
         if (team.gold >= uSD.cost 
-        && curTeam + uSD.people <= team.maxPeople + 0.2f) {
+        && curEnemy + uSD.people <= team.maxPeople + 0.2f) {
           BuildUnit(buildId, 1);
           buildId = -1;
         }

@@ -366,8 +366,9 @@ public class GMiner : GUnit
             GActor actor = GBattle.instance.mineList[i];
             float yDis = Mathf.Abs(transform.localPosition.y - actor.transform.localPosition.y);
             float xDis = Mathf.Abs(transform.localPosition.x - actor.transform.localPosition.x);
-            // The mine button is enabled only within 1 on x and 0.2 on y of a deposit.
-            if (yDis < 0.2f && xDis < 1.0f)
+            // The mine button is enabled only within 1 on x and 0.2 on y of a deposit that has gold
+            // left.
+            if (yDis < 0.2f && xDis < 1.0f && ((GMine)actor).mineCount > 0)
             {
                 userInterface.btnMine.GetComponent<Button>().interactable = true;
                 isUserNearMine = true;

@@ -11,7 +11,7 @@ public class GRoadblock : GUnit
     {
         // The passed gd is replaced; the stats come from sdId 17, and hp is set from that gd's
         // hpMax.
-        gd = new GD_Unit();
+        this.gd = gd = new GD_Unit();
         aiData = new AIData();
         gd.sdId = 17;
         gd.hp = gd.hpMax;

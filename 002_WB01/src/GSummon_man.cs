@@ -72,9 +72,11 @@ public class GSummon_man : GUnit
     }
     public override void AI_Enter_攻击()
     {
-        // Turns to face the target before the swing, so atkTarget must not be null on entering the
-        // attack state.
-        this.LookUnit(this.aiData.atkTarget.gameObject);
+        // Turns to face the target before the swing, when there is one.
+        if (this.aiData.atkTarget != null)
+        {
+            this.LookUnit(this.aiData.atkTarget.gameObject);
+        }
 
         // Each swing picks either attack animation with even odds.
         string anim = Random.Range(0, 100) < 50 ? this.anim_Atk1 : this.anim_Atk2;

@@ -159,7 +159,8 @@ public class GTower : GUnit
             if (hhh > 1)
             {
                 hhh--;
-                this.gd.hp += 1;
+                if (this.gd.hp < this.gd.hpMax)
+                    this.gd.hp += 1;
 
             }
         }

@@ -534,6 +534,7 @@ public class GUnit : GActor
         if (s == null)
         {
             Debug.LogError("找不到slot: " + slotName);
+            return;
         }
 
         int idx = -1;
@@ -673,7 +674,7 @@ public class GUnit : GActor
         sm.Register(AIState.死亡, AI_Enter_死亡);
         sm.Register(AIState.拉弓, AI_Enter_拉弓);
         sm.Register(AIState.装弹, AI_Enter_装弹);
-        sm.Register(AIState.装弹, AI_Enter_拉弓_Hold);
+        sm.Register(AIState.拉弓_Hold, AI_Enter_拉弓_Hold, null, AI_Update_拉弓_Hold);
         sm.Register(AIState.击飞, AI_Enter_击飞, null, AI_Update_击飞);
         sm.Register(AIState.爬起来, AI_Enter_爬起来);
 
@@ -1949,7 +1950,6 @@ public class GUnit : GActor
         dir.y = 0;
         dir.z = 0;
         dir.Normalize();
-        dir *= transform.localScale.x;
 
         pos = targetPos - dir * range;
         pos.y = targetPos.y;

@@ -122,7 +122,7 @@ public class GWizard : GUnit
                                 minDis = dis;
                                 pos = unit.transform.localPosition;
                             }
-                            if (unit is GRoadblock)
+                            if (unit is GRoadblock && dis == minDis)
                             {
                                 // For a roadblock the blast point stays at the wizard's own
                                 // height.
@@ -172,8 +172,8 @@ public class GWizard : GUnit
     public void UpdateUserSkill()
     {
         var enableSummon = CanCastSkillNoTarget();
-        userInterface.btnBlock.GetComponent<Button>().enabled = enableSummon;
-        userInterface.btnBlock.GetComponent<Image>().color = enableSummon ? Color.white : Color.white * 0.5f;
+        userInterface.btnSummon.GetComponent<Button>().enabled = enableSummon;
+        userInterface.btnSummon.GetComponent<Image>().color = enableSummon ? Color.white : Color.white * 0.5f;
         // Chooses a target each UI update: the first living unit not on team 0 that can be
         // attacked, so the attack button always has a target.
         aiData.atkTarget = null;

@@ -71,6 +71,8 @@ public class MainData
         role.storySaves.Add(null);
         role.storySaves.Add(null);
         role.storySaves.Add(null);
+        // A new save has been away for no time yet.
+        role.prevTimeTick = (float)GameUtil.SystemTime();
      
     }
 

@@ -100,6 +100,8 @@ public class MapPinch : MonoBehaviour
     {
         if (_fp != 0)
         {
+            if (Camera.main == null) //切换界面的时候,镜头可能是没有的
+                return;
             var camTrs = Camera.main.transform;
             MoveCameraTrs(new Vector3(_fp, 0, 0));
             // Speed decays 10% per frame; it never reaches exactly zero, only shrinks toward it.

@@ -21,7 +21,7 @@ public static class TransformEx
         {
             if (passActiveFalse && !child.gameObject.activeSelf)
                 continue;
-            r = FindEx(child, name);
+            r = FindEx(child, name, passActiveFalse);
             if(r != null)
             {
                 return r;

@@ -40,7 +40,7 @@ public class UIAchievementFire : UIBase
         transform.DOLocalMoveY(0, 1).SetEase(Ease.OutQuint).OnComplete(() =>
         {
             cg.alpha = 1;
-            cg.DOFade(0, 0.3f);
+            cg.DOFade(0, 0.3f).SetDelay(3);
             transform.DOLocalMoveY(1000, 1).SetDelay(3).SetEase(Ease.InQuad).OnComplete(() =>
              {
                 if (showList.Count > 0)

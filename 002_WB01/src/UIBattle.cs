@@ -107,6 +107,7 @@ public class UIBattle : UIBase
         viewDialog.UpdateView(this, txt, headId, onClose);
         if (dur == 0){
             Time.timeScale = 0;
+            _popDt = 0;
         } else {
             _popDt = dur;
         }

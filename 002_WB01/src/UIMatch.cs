@@ -39,7 +39,7 @@ public class UIMatch : UIBase
         winView.GetComponentInChildren<UIBigADReward>(true).SetData(UIBigADReward.PayRole, () => { });
 
         //已经放弃当前赛使，并且cd已完，则移除数据
-        if (MainData.role.match != null && MainData.role.match.cd == 0)
+        if (MainData.role.match != null && MainData.role.match.cd != 0 && MainData.role.match.cd <= GameUtil.SystemTime())
             MainData.role.match = null;
 
         //如果为空，显示难度界面，开新赛事。

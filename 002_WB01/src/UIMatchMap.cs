@@ -111,7 +111,11 @@ public class UIMatchMap : MonoBehaviour
                         drawteType = 2;
                     }
                 }
-                clist[i].SetNull();
+                if (uid == 0) {
+                    clist[i].SetOur();
+                } else {
+                    clist[i].SetEnemy(uid);
+                }
             }
         }
     }

@@ -87,6 +87,8 @@ public class UIMatch_SelectRoleView : MonoBehaviour
 
     public void ChangeRole()
     {
+        // Refreshes selIdx first, so OK and the hint follow the toggle just turned on.
+        UpdateView();
         var head = MainData.allSeeds.matchheads[selIdx];
         // OK is shown only for an unlocked head; the unlock hint is shown exactly when OK is
         // hidden.
@@ -95,10 +97,6 @@ public class UIMatch_SelectRoleView : MonoBehaviour
         var unlockText = Lng.GetText("锦标赛通关{0}次后解锁");
         // For example, 2 wins against a need of 5 renders as "2/5" in place of {0}.
         txtUnlock.text = unlockText.Replace("{0}", MainData.role.GetMatchWinCount(-1) + "/" + head.needWinCount);
-
-        // Refreshes selIdx after the hint was built from the old one, so the hint reflects the
-        // previous selection.
-        UpdateView();
     }
 
     public void ChooseRole()

@@ -20,7 +20,6 @@ public class UIOfflineReward : UIBase
         float now = (float)GameUtil.SystemTime();
 
         var dt = now - MainData.role.prevTimeTick;
-        dt /= 60000;
         pt = (int)(dt / 60000);
         if (pt > 0)
         {

@@ -209,6 +209,7 @@ public class UIStory : UIBase
                 MainData.role.bigRewardRate = 1f;
             }
 
+            btnDouble.SetActive(true);
             winView.SetActive(true);
             txtTime.text = GameUtil.FormatTimeHHMMSS(useSeconds);
 
@@ -241,6 +242,7 @@ public class UIStory : UIBase
             for (int i = 0; i < sceneCnt; i++) {
                 int pkType = (selIdx == i ? 1 : 2);
                 SetPoint(mapRoot.GetChild(i).gameObject, pkType);
+                mapRoot.GetChild(i).GetChild(0).GetComponent<Button>().enabled = true;
             }
         } else {
             // During a run the selection is forced to the current scene; later points are locked

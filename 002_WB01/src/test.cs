@@ -24,7 +24,7 @@ public class test : MonoBehaviour
         // raises pB by 1.
         if (dist > 5)
         {
-            pB = pK - (pK - pA).normalized * dist * 0.5f;
+            pB = b - (b - pA).normalized * dist * 0.5f;
             pB.y += dist * maxH;
             pK = b;
         }

@@ -164,9 +164,9 @@ namespace WB01.GD
             {
                 // For example, id 27 maps to seed 18.
                 sc = (sc % 10) + 11;
-                // (sc - 10) / 10 is integer division, and sc here is at most 20, so the result is
-                // 1 only for seed 20. That gives rates of 1.05; every other seed stays at 1.
-                float hardMore = (sc - 10) / 10 * 0.05f;
+                // Each step of 10 ids past 10 adds 5%: ids 20 to 29 give rates of 1.05, 30 to 39
+                // give 1.1.
+                float hardMore = (MainData.role.endless.curSceneId - 10) / 10 * 0.05f;
                 atkRate += hardMore;
                 hpRate += hardMore;
             }
