@@ -115,13 +115,19 @@ public abstract class GameTest : IDisposable
     {
         StorySlot(0, scene, diff, sklP);
         var ui = ContinueSlot0();
+        FightFromMap();
+        return ui;
+    }
+
+    /// <summary>From the story map: the upgrade screen (if open) left → Fight → the intro text closed.</summary>
+    protected static void FightFromMap()
+    {
         Active<UIUpgrade>()?.CloseUI();
         Run(0.5f);
         Click("BtnFight");
         Run(1f);
         Active<UIBattle>().HideStartDesc();
         Run(1f);
-        return ui;
     }
 
     /// <summary>Tournament → difficulty → the default head: the bracket map is open.</summary>

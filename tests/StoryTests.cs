@@ -195,12 +195,7 @@ public class StoryTests : GameTest
         Run(1f);
         Assert.Equal(rmb + 134, MainData.role.rmb);
         // The next win may be doubled again.
-        Active<UIUpgrade>().CloseUI();
-        Run(0.5f);
-        Click("BtnFight");
-        Run(1f);
-        Active<UIBattle>().HideStartDesc();
-        Run(1f);
+        FightFromMap();
         KillBase(enemy: true);
         Assert.True(ui.btnDouble.activeSelf);
         Assert.Empty(EngineLoop.exceptions);

@@ -31,12 +31,7 @@ public class TutorialTests : GameTest
         Active<UIStory>().WinOK();
         Run(1f);
         Active<UIUpgrade>().BtnReady();   // points left: the alert; its OK leaves
-        Active<UIUpgrade>().CloseUI();
-        Run(1f);
-        Click("BtnFight");
-        Run(1f);
-        Active<UIBattle>().HideStartDesc();
-        Run(1f);
+        FightFromMap();
         return Active<UIBattle_ViewGuide>();
     }
 
