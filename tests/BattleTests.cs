@@ -461,11 +461,10 @@ public class BattleTests : GameTest
         cam.SetActive(false);                                      // no camera for a moment: the inertia waits
         Run(0.2f);
         Assert.DoesNotContain(EngineLoop.exceptions, e => e.StackTrace.Contains(nameof(MapPinch)));
-        EngineLoop.exceptions.Clear();                             // the backgrounds that follow the camera
+        EngineLoop.exceptions.Clear();                             // UpdateXWithCamera's, not under test here
         cam.SetActive(true);
         Run(0.2f);
         Assert.True(Camera.main.transform.position.x > x2);
-        x2 = Camera.main.transform.position.x;
         Run(3f);
         float x3 = Camera.main.transform.position.x;
         Run(1f);
