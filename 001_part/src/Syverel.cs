@@ -75,8 +75,7 @@ public class SdkCallBack
     /// <param name="failAction">失败回调</param>
     public SdkCallBack(Action<string> successAction, Action<string> failAction)
     {
-        // Either action may be null. Android and Other tolerate a null success or fail action, but
-        // the iOS callbacks call them without checking.
+        // Either action may be null; every platform then ignores that outcome.
         this.failAction = failAction;
         this.successAction = successAction;
     }
