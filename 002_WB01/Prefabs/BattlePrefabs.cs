@@ -18,7 +18,7 @@ public static partial class BattlePrefabs
 
         var sprites = PrefabUtil.Add<GSpritesData>("GSpritesData", sceneRoot);
         sprites.matchRoles = PrefabUtil.Blanks("matchRole_", 15);
-        sprites.matchOurHeads = PrefabUtil.Blanks("ourHead_", 6);
+        sprites.matchOurHeads = PrefabUtil.Blanks("ourHead_", Views.MatchHeads);
         sprites.cjIcons = PrefabUtil.Blanks("cj_", 41);
         sprites.itemIcons = PrefabUtil.Blanks("item_", 10);
         sprites.effList = BuildEffects();

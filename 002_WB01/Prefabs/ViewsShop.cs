@@ -55,7 +55,7 @@ public static partial class Views
         return ui;
     }
 
-    /// <summary>The big AD reward: an ad button, the slot machine armature, the reward and OK.</summary>
+    /// <summary>A UI child "Armature" showing the DragonBones armature armatureName.</summary>
     static UnityArmatureComponent Armature(string armatureName, Transform parent)
     {
         var a = PrefabUtil.UI("Armature", parent).AddComponent<UnityArmatureComponent>();
@@ -63,6 +63,7 @@ public static partial class Views
         return a;
     }
 
+    /// <summary>The big AD reward: an ad button, the slot machine armature, the reward and OK.</summary>
     public static UIBigADReward BigADReward(string name, Transform parent, bool active)
     {
         var ui = Sub<UIBigADReward>(name, parent, active);

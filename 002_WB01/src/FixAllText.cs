@@ -68,16 +68,16 @@ public class FixAllText : MonoBehaviour
 
         var stringAll = "{\n";
         // Set after the first entry so every later entry gets a leading comma.
-        bool first = false;
-        foreach (var key in dict)
+        bool needComma = false;
+        foreach (var entry in dict)
         {
-            if (first)
+            if (needComma)
             {
                 stringAll += ",\n";
             }
             // JsonConvert.ToString quotes and escapes, so the hand-built text stays valid JSON.
-            stringAll += "    " + Newtonsoft.Json.JsonConvert.ToString(key.Key) + " : " + Newtonsoft.Json.JsonConvert.ToString(key.Value);
-            first = true;
+            stringAll += "    " + Newtonsoft.Json.JsonConvert.ToString(entry.Key) + " : " + Newtonsoft.Json.JsonConvert.ToString(entry.Value);
+            needComma = true;
         }
         stringAll += "\n}\n";
 
@@ -86,9 +86,9 @@ public class FixAllText : MonoBehaviour
         
         // Parsing it back checks the written text; a malformed file throws here.
         var dict2 = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(stringAll);
-        foreach (var key in dict2)
+        foreach (var entry in dict2)
         {
-            Debug.Log(key.Key + "," + key.Value);
+            Debug.Log(entry.Key + "," + entry.Value);
         }
         var json2 = Newtonsoft.Json.JsonConvert.SerializeObject(dict2);
         Debug.Log(json2);

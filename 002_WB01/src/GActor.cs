@@ -20,7 +20,7 @@ public class GActor : MonoBehaviour
     /// <summary>
     /// Indexed by GBattle.instance._bgIdx, so the background index must stay within 0..3.
     /// </summary>
-    string[] titles = new[] { "森林", "沙漠", "火山", "雪地" };
+    string[] terrainNames = new[] { "森林", "沙漠", "火山", "雪地" };
 
     protected virtual void Start()
     {
@@ -171,15 +171,15 @@ public class GActor : MonoBehaviour
     {
         if (type == EventObject.SOUND_EVENT)
         {
-            string titleName = null;
-            // With no battle or a negative index, titleName stays null and the key becomes "_"
+            string terrainName = null;
+            // With no battle or a negative index, terrainName stays null and the key becomes "_"
             // plus the event name, which usually misses and falls through to the forest set.
             if (GBattle.instance != null && GBattle.instance._bgIdx >= 0)
             {
-                titleName = titles[GBattle.instance._bgIdx];
+                terrainName = terrainNames[GBattle.instance._bgIdx];
             }
             string soundName = null;
-            MainData.allSeeds.soundDict.dict.TryGetValue(titleName + "_" + eventObject.name, out soundName);
+            MainData.allSeeds.soundDict.dict.TryGetValue(terrainName + "_" + eventObject.name, out soundName);
             if (soundName == null)
             {
                 // The forest set is the default when a terrain has no sound of its own for this

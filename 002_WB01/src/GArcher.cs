@@ -52,8 +52,8 @@ public class GArcher : GUnit {
         aiData.animDeath_SpearL = "Archidon-Death-Headshot-Spear";
         aiData.animDeath_SpearR = "Archidon-Death-HeadshotForward-Spear";
 
-        // Random.Range with float arguments returns a value in 0..100, so each of the three cheer
-        // animations gets about a third of the picks.
+        // Random.Range with int arguments returns a whole number in 0..99, so each of the three
+        // cheer animations gets about a third of the picks.
         float rand = UnityEngine.Random.Range(0, 100);
         if (rand < 33)
         {
@@ -185,8 +185,7 @@ public class GArcher : GUnit {
 
     protected override Vector3 AI_计算远程攻击站位(GUnit target, float atkRange)
     {
-        Vector3 pos = base.AI_计算远程攻击站位(target, atkRange);
-        return pos;
+        return base.AI_计算远程攻击站位(target, atkRange);
     }
 
     public override void AI_Enter_攻击()
@@ -249,23 +248,23 @@ public class GArcher : GUnit {
         if (aiData.atkTarget == null) return;
         // Closing speed against a fleeing target is 20 minus its speed, and 20 plus its speed
         // otherwise. With a target speed of 4, that gives 16 or 24.
-        float dist = 20f + aiData.atkTarget.gd.spd;
+        float closingSpeed = 20f + aiData.atkTarget.gd.spd;
         if (IsFlipX() == aiData.atkTarget.IsFlipX()) //我和敌人方向一致
         {
-            dist = 20f - aiData.atkTarget.gd.spd;
+            closingSpeed = 20f - aiData.atkTarget.gd.spd;
         }
-        float shootDist = Mathf.Abs(transform.position.x - ((UnityEngine.Component)aiData.atkTarget).transform.position.x);
+        float shootDist = Mathf.Abs(transform.position.x - aiData.atkTarget.transform.position.x);
         // Used to estimate flight time for leading the target.
-        float shootTime = shootDist / dist;
+        float shootTime = shootDist / closingSpeed;
 
         float dir = 0;
         // Movement direction is inferred from the change since the previous position; a stationary
         // target gets no lead.
-        if (((UnityEngine.Component)aiData.atkTarget).transform.position.x < aiData.atkTarget.prevPos.x)//左
+        if (aiData.atkTarget.transform.position.x < aiData.atkTarget.prevPos.x)//左
         {
             dir = -1;
         }
-        else if (((UnityEngine.Component)aiData.atkTarget).transform.position.x > aiData.atkTarget.prevPos.x)//右
+        else if (aiData.atkTarget.transform.position.x > aiData.atkTarget.prevPos.x)//右
         {
             dir = 1;
         };
@@ -276,12 +275,12 @@ public class GArcher : GUnit {
 
         var shootPoint = transform.localPosition + Vector3.up * 1.16f;
 
-        Vector3 targetPoint = ((UnityEngine.Component)aiData.atkTarget).transform.localPosition + Vector3.up * 1.5f * transform.localScale.y;
+        Vector3 targetPoint = aiData.atkTarget.transform.localPosition + Vector3.up * 1.5f * transform.localScale.y;
         targetPoint.x += offset;
         shootDist = Mathf.Abs(shootPoint.x - targetPoint.x);
 
         GArrow arr = Instantiate<GArrow>(arrow, shootPoint, Quaternion.identity, transform.parent);
-        arr.Setup(false, gd.atk, gd.team, ((UnityEngine.Component)aiData.atkTarget).transform.localPosition.y, shootPoint, targetPoint, gd.sd.dmgRateForStatus);
+        arr.Setup(false, gd.atk, gd.team, aiData.atkTarget.transform.localPosition.y, shootPoint, targetPoint, gd.sd.dmgRateForStatus);
 
         shootPos = targetPoint;
     }
