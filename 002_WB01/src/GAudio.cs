@@ -26,7 +26,7 @@ public class GAudio : MonoBehaviour
 
     public AudioSource audioSource;
     public AudioClip[] clips;
-    static GAudio _gauido;
+    static GAudio _instance;
 
     int prevBgm = -1;
 
@@ -39,29 +39,29 @@ public class GAudio : MonoBehaviour
     {
         // Static calls go to whichever instance ran Start last; calling them before any Start
         // throws.
-        _gauido = this;
+        _instance = this;
     }
 
     public static void PlayBGM(int bgmId)
     {
-        _gauido._PlayBGM(bgmId);
+        _instance._PlayBGM(bgmId);
     }
 
     public static void StopBGM()
     {
-        _gauido._StopBGM();
+        _instance._StopBGM();
     }
 
     static public void PauseBGM()
     {
-        _gauido.audioSource.volume = _gauido.BGM音量;
-        _gauido.audioSource.Pause();
+        _instance.audioSource.volume = _instance.BGM音量;
+        _instance.audioSource.Pause();
     }
 
     static public void UnPauseBGM()
     {
-        _gauido.audioSource.volume = _gauido.BGM音量;
-        _gauido.audioSource.UnPause();
+        _instance.audioSource.volume = _instance.BGM音量;
+        _instance.audioSource.UnPause();
     }
 
     void _PlayBGM(int bgmId)
@@ -73,7 +73,7 @@ public class GAudio : MonoBehaviour
             audioSource.clip = clips[bgmId];
             audioSource.loop = true;
             // Tracks 3 and 4, the victory and defeat music, play once instead of looping.
-            if (bgmId == 3 || bgmId == 4)
+            if (bgmId == 胜利 || bgmId == 失败)
             {
                 audioSource.loop = false;
             }
@@ -98,7 +98,7 @@ public class GAudio : MonoBehaviour
     public static void PlaySound(AudioClip clip)
     {
         if (clip != null && SoundON)
-            _gauido._PlaySound(clip);
+            _instance._PlaySound(clip);
     }
 
     void _PlaySound(AudioClip clip)
@@ -111,7 +111,7 @@ public class GAudio : MonoBehaviour
     {
         if (!SoundON)
             return;
-        _gauido._PlaySoundByName(name, pos, power*_gauido.音效音量);
+        _instance._PlaySoundByName(name, pos, power*_instance.音效音量);
     }
 
     void _PlaySoundByName(string name, Vector3 pos, float power)

@@ -9,7 +9,6 @@ public class GAutoRotation : MonoBehaviour
     {
         // Axis is scaled by speed, so its length matters too; the Vector3.up default with speed 1
         // turns 1 degree per second.
-        var v = rotAxis * Time.deltaTime * arcPreSecound;
-        transform.Rotate(v);
+        transform.Rotate(rotAxis * Time.deltaTime * arcPreSecound);
     }
 }

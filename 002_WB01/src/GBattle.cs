@@ -182,7 +182,7 @@ public class GBattle:MonoBehaviour {
 
     MapPinch.允许拖动 = true;
 
-    GAudio.PlayBGM(1);
+    GAudio.PlayBGM(GAudio.关卡中);
   }
 
   public void ResetGame() {
@@ -388,7 +388,8 @@ public class GBattle:MonoBehaviour {
   }
 
   void CheckBattleEnd() {
-    // -1 , no end , 0 team0 win, 1 team1 win
+    // -1 no end, 0 destroy the enemy base, 1 hold out until the timeline is spent and every enemy
+    // is dead
     if (gd.winType == -1) return;
     // Losing the left base is checked before the team 0 win conditions, so team 1 wins if both
     // happen on the same frame.
@@ -398,12 +399,12 @@ public class GBattle:MonoBehaviour {
     }
 
     switch (gd.winType) {
-    case 0:
+    case (int)胜利条件.摧毁基地:
       if (TowerR.IsDead()) {
         BattleEnd(0);
       }
       break;
-    case 1:
+    case (int)胜利条件.坚守到底:
       // wait for timeline end
       if (isTimelineEnd) {
         // Team 1 units that are still in the list but already dead count as gone.
@@ -474,7 +475,7 @@ public class GBattle:MonoBehaviour {
         if (onBattleEnd != null) {
           onBattleEnd(winTeam);
         }
-        GAudio.PlayBGM(winTeam == 0 ? 3 : 4);
+        GAudio.PlayBGM(winTeam == 0 ? GAudio.胜利 : GAudio.失败);
         // Both the story and endless modes report the result at once. Tournament mode reports it
         // only after the enemy dialog closes.
         break;
@@ -486,7 +487,7 @@ public class GBattle:MonoBehaviour {
           if (onBattleEnd != null) {
             onBattleEnd(winTeam);
           }
-          GAudio.PlayBGM(winTeam == 0 ? 3 : 4);
+          GAudio.PlayBGM(winTeam == 0 ? GAudio.胜利 : GAudio.失败);
         }));
         break;
     }
@@ -514,7 +515,7 @@ public class GBattle:MonoBehaviour {
 
   void UpdateArrowRain() {
     // Item id 3 drives the arrow rain. One arrow spawns per frame for as long as that buff lasts.
-    var time = GetItemDuration(3);
+    var time = GetItemDuration((int)物品.箭雨);
     if (time <= 0) {
       return;
     }
@@ -849,18 +850,18 @@ public class GBattle:MonoBehaviour {
         break;
       case 物品.特战队: // 特种部队
         for (int i = 0; i < 4; i++) {
-          AddHuman (12);
-          AddHuman (11);
+          AddHuman ((int)单位.精英射手);
+          AddHuman ((int)单位.精英矛兵);
         }
         break;
       case 物品.斯巴达: // 斯巴达
-        AddHuman (13);
+        AddHuman ((int)单位.精英斯巴达);
         break;
       case 物品.壮壮:
-        AddHuman (14);
+        AddHuman ((int)单位.精英巨人);
         break;
       case 物品.医疗兵: // 医疗员
-        AddHuman (7);
+        AddHuman ((int)单位.医生);
         break;
       }
     }
@@ -880,8 +881,7 @@ public class GBattle:MonoBehaviour {
     // For an item that was never used, time stays 0 and the duration is -currTime, which counts as
     // inactive.
     useItemTick.TryGetValue(id, out time);
-    var left = time - currTime;
-    return left;
+    return time - currTime;
   }
 
   public Text PopTextHurt(string text, Vector3 pos) {
@@ -1076,14 +1076,14 @@ public class GBattle:MonoBehaviour {
       if (buildId == -1) {
         // While it has fewer miners than enemyMine, the AI builds miners (unit 1) first. Otherwise
         // it picks a random allowed unit, but never a sixth miner.
-        if (gd.rUnits.Contains(1)
+        if (gd.rUnits.Contains((int)单位.矿工)
         && enemyMiner < gd.enemyMine) {
-          buildId = 1;
+          buildId = (int)单位.矿工;
         } else {
           var k = UnityEngine.Random.Range(0, gd.rUnits.Count);
           buildId = gd.rUnits[k];
         }
-        if (buildId == 1
+        if (buildId == (int)单位.矿工
         && enemyMiner >= 5) {
           buildId = -1;
         }

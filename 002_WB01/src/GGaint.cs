@@ -108,9 +108,9 @@ public class GGaint : GUnit
                     }
                     // Damage is attack minus defence with no floor, so a defence above attack
                     // gives a negative value.
-                    float dialateHurt = gd.atk - unit.gd.def;
+                    float dmg = gd.atk - unit.gd.def;
                     {
-                        unit.Behurt(this, dialateHurt, transform.localPosition, IsFlipX(), true);
+                        unit.Behurt(this, dmg, transform.localPosition, IsFlipX(), true);
                         unit.BeStrikeFly(power, UnityEngine.Random.Range(-0.1f, 0.1f));
 
                         // 成就 巨人首胜
@@ -207,9 +207,8 @@ public class GGaint : GUnit
         lockUserControl = true;
         aiData.isBlocking = false;
         
-        string anim = anim_Atk2;
         // 播放动作
-        base.PlayAnim(anim, 1);
+        base.PlayAnim(anim_Atk2, 1);
 
         sm.ChangeState(GUnit.AIState.技能);
     }

@@ -269,7 +269,7 @@ public class GMiner : GUnit
         this.onMining = true;
 
         // While item 1 is active, mining runs at double speed.
-        if (GBattle.instance.GetItemDuration(1)>0)
+        if (GBattle.instance.GetItemDuration((int)物品.矿加速)>0)
         {
             si *= 2;
         }

@@ -71,7 +71,7 @@ public class GPastor : GUnit
         {
             return null;
         }
-        GUnit tuni = null;
+        GUnit nearestFriend = null;
 
         Vector3 myPos = transform.localPosition;
         float nearestFriendDis = 0;
@@ -106,13 +106,13 @@ public class GPastor : GUnit
             // Missing health counts as closeness: an ally 8 away at 30% HP scores 8 minus 7, which
             // is 1, and beats a full-range ally 3 away at 90% HP, which scores 2.
             disX -= (1-(float)unit.gd.hp / (float)unit.gd.hpMax)*10;
-            if (disX < nearestFriendDis || tuni == null)
+            if (disX < nearestFriendDis || nearestFriend == null)
             {
-                tuni = unit;
+                nearestFriend = unit;
                 nearestFriendDis = disX;
             }
         }
-        return tuni;
+        return nearestFriend;
     }
 
 

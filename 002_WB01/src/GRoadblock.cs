@@ -13,9 +13,9 @@ public class GRoadblock : GUnit
         // hpMax.
         this.gd = gd = new GD_Unit();
         aiData = new AIData();
-        gd.sdId = 17;
+        gd.sdId = (int)单位.路障;
         gd.hp = gd.hpMax;
-        gd.team = -1;
+        gd.team = (int)阵营.路障;
 
         title.hp.gameObject.SetActive(false);
         title.wk.gameObject.SetActive(false);
@@ -34,9 +34,9 @@ public class GRoadblock : GUnit
     {
         this.gd = new GD_Unit();
         aiData = new AIData();
-        this.gd.sdId = 17;
+        this.gd.sdId = (int)单位.路障;
         this.gd.hp = gd.hpMax;
-        this.gd.team = -1;
+        this.gd.team = (int)阵营.路障;
 
         title.hp.gameObject.SetActive(false);
         title.wk.gameObject.SetActive(false);

@@ -200,8 +200,8 @@ public class GSparta : GUnit
             var y0 = this.offsetPos.y;
             if (this.formationPos.x == 1)
             {
-                // Second column stands 0.4 behind the front unit, scaled by own size, and 0.3
-                // lower than it so the two sprites stagger.
+                // Second column stands 0.4 behind the front unit, scaled by own size, level with
+                // it: the 0.3 taken off y0 here is added back below.
                 x0 += (this.gd.team == 0 ? (-0.4f) : 0.4f) * transform.localScale.x;
                 y0 = team.map[this.formationPos.y][this.formationPos.x - 1].transform.localPosition.y - 0.3f;
             }
@@ -230,7 +230,7 @@ public class GSparta : GUnit
         var diff = this.aiData.atkTarget.prevPos - this.aiData.atkTarget.transform.localPosition; //目标的移动
         // Leads the target by its last move direction, scaled to a quarter of the horizontal
         // distance; at 8 units away the lead is 2 units.
-        var offsetPT = diff.normalized * Mathf.Abs(this.transform.localPosition.x - this.aiData.atkTarget.transform.localPosition.x) / 4f;
+        var offsetPT = diff.normalized * Mathf.Abs(this.transform.localPosition.x - this.aiData.atkTarget.transform.localPosition.x) / 提前量;
         var offsetX = offsetPT.x;
 
         var posFrom = this.transform.localPosition + Vector3.up * 1.16f;
@@ -357,9 +357,7 @@ public class GSparta : GUnit
         this.aiData.atkCD = gd.atkCD;
 
 
-        string anim = anim_Attack1;
-
-        this.PlayAnim(anim, this.gd.atkSpd, -1, 0.2f);
+        this.PlayAnim(anim_Attack1, this.gd.atkSpd, -1, 0.2f);
         this.sm.ChangeState(AIState.攻击);
 
 

@@ -93,7 +93,8 @@ public class GSummon_man : GUnit
                     this.GetClosestTarget();
                 }
 
-                // Unlike the other units, this skips dead targets so a corpse is never hit again.
+                // Unlike GSwordman and GSparta, this skips dead targets so a corpse is never hit
+                // again.
                 if (this.aiData.atkTarget != null && this.gameObject.activeSelf && this.CanAttack() && !this.aiData.atkTarget.IsDead())
                 {
 
