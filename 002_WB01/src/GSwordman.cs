@@ -126,27 +126,29 @@ public class GSwordman : GUnit
 
 
         // While item effect 2 lasts, attacks play at double speed.
-        var atkSpd = GBattle.instance.GetItemDuration(2) > 0 ? 2 : 1;
+        var atkSpd = GBattle.instance.GetItemDuration((int)物品.狂热) > 0 ? 2 : 1;
         string anim = Random.Range(0, 100) < 50 ? this.anim_Atk1 : this.anim_Atk2;
         this.PlayAnim(anim, this.gd.atkSpd * atkSpd, -1, 0.2f);
     }
 
     public override void AI_Enter_技能()
     {
-        // With sklRange 5 the leap moves 4.5 units per second in the facing direction.
+        // jumpSpd is sklRange minus 0.5 (4.5 with sklRange 5); the leap itself moves no faster
+        // than gd.spd per second, since AI_Update_技能 passes gd.spd to MoveTo.
         jumpSpd = sklRange - 0.5f;
         string anim = Random.Range(0, 100) < 50 ? this.anim_Jump1 : this.anim_Jump2;
         this.PlayAnim(anim, 2, -1, 0.1f);//飞起来
     }
     public override void AI_Update_技能()
     {
-        var fliX = this.IsFlipX() ? Vector3.left : Vector3.right;
-        var dis = fliX * jumpSpd * Time.deltaTime;
+        var faceDir = this.IsFlipX() ? Vector3.left : Vector3.right;
+        var dis = faceDir * jumpSpd * Time.deltaTime;
         var pos = this.transform.localPosition + dis;
 
 
 
-        // MoveTo is given a point only one frame ahead, so jumpSpd sets the real distance covered.
+        // MoveTo is given a point only one frame ahead and steps at gd.spd, so the leap covers
+        // the smaller of jumpSpd and gd.spd per second.
         this.MoveTo(pos, gd.spd, null);
 
         this.SyncZ();
@@ -167,7 +169,7 @@ public class GSwordman : GUnit
                 {
                     var realdmg = gd.atk - this.aiData.atkTarget.gd.def;
                     // A hit during the leap deals a fixed 30 damage instead of atk minus def and
-                    // pushes the target 5 units away from the swordsman.
+                    // pushes the target away from the swordsman with push power 5.
                     if (this.sm.curState == AIState.技能)
                     {
                         realdmg = 30;
@@ -229,7 +231,8 @@ public class GSwordman : GUnit
         }
 
         imgJump.fillAmount = Mathf.Clamp01(aiData.sklCD / gd.sklCD);
-        // Under manual control the leap is driven from here, since the AI update does not run.
+        // Under manual control this runs on top of sm.Update, which GUnit.Update calls for every
+        // unit, so AI_Update_技能 runs twice per frame.
         if (sm.curState == AIState.技能)
         {
             AI_Update_技能();
@@ -250,7 +253,7 @@ public class GSwordman : GUnit
         this.aiData.atkCD = gd.atkCD;
 
 
-        var atkSpd = GBattle.instance.GetItemDuration(2) > 0 ? 2 : 1;
+        var atkSpd = GBattle.instance.GetItemDuration((int)物品.狂热) > 0 ? 2 : 1;
         string anim = Random.Range(0, 100) < 50 ? this.anim_Atk1 : this.anim_Atk2;
 
         this.PlayAnim(anim, this.gd.atkSpd * atkSpd, -1, 0.2f);
@@ -283,7 +286,7 @@ public class GSwordman : GUnit
         {
             return;
         }
-        // Set before the state change, because the manual path does not go through AI_Enter_技能.
+        // AI_Enter_技能, called by the ChangeState below, sets jumpSpd again.
         jumpSpd = sklRange - 0.5f;
         this.aiData.sklCD = gd.sklCD;
         this.lockUserControl = true;

@@ -15,7 +15,7 @@ public class GTower : GUnit
 {
     public SyncZ[] walls;
 
-    float hhh;
+    float healCarry;
     int goldPre10 = 20;
     float dt = 10;
     public override void InitData(GD_Unit gd)
@@ -137,7 +137,7 @@ public class GTower : GUnit
         }
 
         // While item effect 5 lasts all damage is ignored.
-        if (GBattle.instance.GetItemDuration(5) > 0)
+        if (GBattle.instance.GetItemDuration((int)物品.基地) > 0)
         {
             return;
         }
@@ -151,14 +151,14 @@ public class GTower : GUnit
         {
             return;
         }
-        if (GBattle.instance.GetItemDuration(5) > 0)
+        if (GBattle.instance.GetItemDuration((int)物品.基地) > 0)
         {
-            // Heals 1% of current hp per second, carried in hhh until a whole point builds up; at
-            // hp 500 that is 5 hp per second.
-            hhh += Time.deltaTime * this.gd.hp * 0.01f;
-            if (hhh > 1)
+            // Heals 1% of current hp per second, carried in healCarry until a whole point builds
+            // up; at hp 500 that is 5 hp per second.
+            healCarry += Time.deltaTime * this.gd.hp * 0.01f;
+            if (healCarry > 1)
             {
-                hhh--;
+                healCarry--;
                 if (this.gd.hp < this.gd.hpMax)
                     this.gd.hp += 1;
 

@@ -30,7 +30,7 @@ public class GTowerArcher : GUnit
     {
         gd = new WB01.GD.GD_Unit();
         gd.team = team;
-        gd.sdId = 18;
+        gd.sdId = (int)单位.城堡弓手;
         InitData(gd);
     }
     public override void InitData(WB01.GD.GD_Unit gd)

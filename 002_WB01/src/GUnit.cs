@@ -173,8 +173,7 @@ public class GUnit : GActor
     private float MovePlayScale(float spd)
     {
         // Animation speed scales with move speed, so speed 3 plays at normal rate.
-        float animScale = spd / 3;
-        return animScale;
+        return spd / 3;
     }
 
     public virtual void SetOnPosion(bool val)
@@ -1561,7 +1560,7 @@ public class GUnit : GActor
 
     protected void AI_拉弓检测()
     {
-        bool oldBlockState = aiData.isDrawing;
+        bool oldDrawState = aiData.isDrawing;
         // Drawing tracks whether a live target is held, and is cleared while falling back.
         if (!aiData.fallBack)
         {
@@ -1571,7 +1570,7 @@ public class GUnit : GActor
         {
             aiData.isDrawing = false;
         }
-        aiData.needDrawAction = oldBlockState != aiData.isDrawing;
+        aiData.needDrawAction = oldDrawState != aiData.isDrawing;
     }
 
     protected bool IsInBattleArea(GameObject obj)
@@ -1634,8 +1633,8 @@ public class GUnit : GActor
             }
 
             // Distance is x plus y, with a 5-unit bonus for an enemy in the same formation row. A
-            // negative score can therefore win. The first candidate is always taken because myDis
-            // starts at 0.
+            // negative score can therefore win. The first candidate is always taken because find
+            // is still null.
             if (distanceX < myDis || find == null)
             {
                 find = findTarget;
@@ -1817,7 +1816,7 @@ public class GUnit : GActor
         else
         {
             // Ranged units follow their own front melee line. Units in front-row slot 0 are the
-            // ones tracked, even though this unit is counted too. If there is none, the sentinel
+            // ones tracked. If there is none, the sentinel
             // values remain and the unit heads to one unit short of the enemy tower.
             float maxFront0 = -9999;
             float minFront1 = 9999;
@@ -1855,10 +1854,10 @@ public class GUnit : GActor
             : new Vector3(minFront1, 0, 0);
             if (curPos.x == 9999 || curPos.x == -9999)
             {
-                GUnit myTower = this.gd.team == 0 ? GBattle.instance.TowerR : GBattle.instance.TowerL;
+                GUnit enemyTower = this.gd.team == 0 ? GBattle.instance.TowerR : GBattle.instance.TowerL;
 
 
-                float x = myTower.transform.localPosition.x;
+                float x = enemyTower.transform.localPosition.x;
                 x += (this.gd.team == 0 ? -1 : 1);
 
                 curPos = new Vector3(x - offsetPos.x, 0, 0);

@@ -85,15 +85,13 @@ public class GWizard : GUnit
                 // otherwise it casts the blast.
                 if (this.sm.curState == GUnit.AIState.技能)
                 {
-                    // In the AI path the cooldown starts on the Hit event; User_Skill already sets
-                    // it before the animation plays.
+                    // The Hit event sets the cooldown again; AI_思考 and User_Skill already set
+                    // it when the skill state was entered.
                     this.aiData.sklCD = this.gd.sklCD;
-                    var unitId = 15;
-                    // This local gd hides the field, so the blast damage below uses this.gd only
-                    // through the field reference further down.
-                    var gd = MainData.allSeeds.units[unitId];
+                    var unitId = (int)单位.法师召唤物;
+                    var sd = MainData.allSeeds.units[unitId];
 
-                    var pl = (GUnit)GBattle.instance.CreateUnit(gd, this.gd.team, null);
+                    var pl = GBattle.instance.CreateUnit(sd, this.gd.team, null);
                     pl.transform.localPosition = this.transform.localPosition + (this.gd.team == 0 ? Vector3.right * 1.5f : Vector3.left * 1.5f);
                     pl.SyncZ();
                     this.sumList.Add(pl);
@@ -139,8 +137,6 @@ public class GWizard : GUnit
                             if (Vector3.Distance(pos, unit.transform.localPosition) > 3) continue;
                             var dir = ((unit.transform.position - this.transform.position).normalized) * 2f;
                             unit.BeStrikeFly(dir, 0f);
-                            // This gd is the summoned unit's seed data from the outer scope, not
-                            // this.gd.
                             unit.Behurt(this, gd.atk, this.transform.localPosition, this.IsFlipX(), true);
                             if (unit.IsDead() && IsControlByUser())
                                 GAchievement.FireAchievement(GAchievement.成就.巫师首胜);
@@ -202,8 +198,7 @@ public class GWizard : GUnit
         this.lockUserControl = true;
         this.aiData.isBlocking = false;
         this.aiData.atkCD = this.gd.atkCD;
-        var anim = anim_Atk1;
-        PlayAnim(anim, this.gd.atkSpd, fadeTime: 0.2f);
+        PlayAnim(anim_Atk1, this.gd.atkSpd, fadeTime: 0.2f);
         this.sm.ChangeState(GUnit.AIState.攻击);
     }
     public void User_Skill()
