@@ -69,8 +69,9 @@ public class GZombie_Dog : GUnit
         // 正则搜索
         GUnit result = null;
         Vector3 pos = transform.localPosition;
-        // f holds the best score; result == null forces the first candidate in regardless of f.
-        float f = 0;
+        // minDis holds the best score; result == null forces the first candidate in regardless of
+        // minDis.
+        float minDis = 0;
         for (int i = 0; i < GBattle.instance.units.Count; i++)
         {
             var unit = GBattle.instance.units[i];
@@ -120,10 +121,10 @@ public class GZombie_Dog : GUnit
             }
 
 
-            if (dis < f || result == null)
+            if (dis < minDis || result == null)
             {
                 result = unit;
-                f = dis;
+                minDis = dis;
             }
         }
 
@@ -151,10 +152,10 @@ public class GZombie_Dog : GUnit
                     }
                     dis += Mathf.Abs(pos2.y - pos.y);
 
-                    if (dis < f || result == null)
+                    if (dis < minDis || result == null)
                     {
                         result = unit;
-                        f = dis;
+                        minDis = dis;
                     }
                 }
             }
@@ -184,10 +185,10 @@ public class GZombie_Dog : GUnit
                     }
                     dis += Mathf.Abs(pos2.y - pos.y);
 
-                    if (dis < f || result == null)
+                    if (dis < minDis || result == null)
                     {
                         result = unit;
-                        f = dis;
+                        minDis = dis;
                     }
                 }
             }

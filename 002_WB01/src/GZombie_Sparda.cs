@@ -50,8 +50,7 @@ public class GZombie_Sparda : GUnit
         aiData.canBlock = false;
         aiData.isCloser = true;
 
-        // Only the weapon slot is cleared, so the off-hand, the shield, stays visible, unlike the
-        // other zombies.
+        // Only the weapon slot is cleared, so the off-hand, the shield, stays visible.
         SetSlot("武器", -1);
     }
 

@@ -99,7 +99,7 @@ public class GZombie_Wizard : GUnit
 		// The bolt starts 1.16 units above the feet and is parented to the unit's parent, so it
 		// keeps flying after the caster moves or dies.
 		Vector3 pos = transform.localPosition + Vector3.up * 1.16f;
-		GEnchantment_Arrow arrow = GameObject.Instantiate(eArrow,pos,Quaternion.identity,transform.parent) as GEnchantment_Arrow;
+		GEnchantment_Arrow arrow = GameObject.Instantiate(eArrow,pos,Quaternion.identity,transform.parent);
 		arrow.Setup(aiData.atkTarget,gd.team);
 	}
 	
@@ -114,7 +114,7 @@ public class GZombie_Wizard : GUnit
 			if(sm.curState == GUnit.AIState.技能){
 				aiData.sklCD = gd.sklCD;
 				// The summoned unit's data comes from slot 46 of the unit seed table.
-				SD_Unit sd = MainData.allSeeds.units[46];
+				SD_Unit sd = MainData.allSeeds.units[(int)单位.普通僵尸];
 				GUnit mon = GBattle.instance.CreateUnit(sd,gd.team,null);
 				// The helper appears 1.5 units in front of the caster: to the right for team 0, to
 				// the left otherwise.

@@ -138,7 +138,8 @@ public enum 物品
 }
 
 /// <summary>
-/// Separate numbering from 单位; the two do not share values, e.g. 路障 is 17 here and 11 there.
+/// Separate numbering from 单位: 1 to 9 mean the same in both, but from 10 on they differ,
+/// e.g. 路障 is 11 here and 17 there.
 /// </summary>
 public enum 职业
 {

@@ -52,8 +52,7 @@ public class GameUtil
     {
         var timeStamp = SystemTime();
         // Whole UTC days since the epoch; the day changes at UTC midnight, not local midnight.
-        var d1 = (int)(timeStamp / 86400);
-        return d1;
+        return (int)(timeStamp / 86400);
     }
 
     /// <summary>
@@ -228,8 +227,7 @@ public class GameUtil
         // down is zero when the ray runs parallel to the plane, and then the result is infinite or
         // NaN.
         float d = (D - up) / down;
-        Vector3 pos = ray.origin + d * ray.direction;
-        return pos;
+        return ray.origin + d * ray.direction;
     }
 
     public static string currentSceneName
@@ -335,8 +333,7 @@ public class GameUtil
     public static T Str2Enum<T>(string str)
     {
         // Throws for a name that is not in T, and T must be an enum type.
-        var e = (T)Enum.Parse(typeof(T), str);
-        return e;
+        return (T)Enum.Parse(typeof(T), str);
     }
 
     /// <summary>
@@ -435,8 +432,7 @@ public class GameUtil
         float r = Convert.ToInt32(colorStr.Substring(0, 2), 16) / 255f;
         float g = Convert.ToInt32(colorStr.Substring(2, 2), 16) / 255f;
         float b = Convert.ToInt32(colorStr.Substring(4, 2), 16) / 255f;
-        Color c = new Color(r, g, b);
-        return c;
+        return new Color(r, g, b);
     }
 
     /// <summary>

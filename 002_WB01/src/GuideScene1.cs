@@ -204,8 +204,8 @@ public class GuideScene1 : Guide
 	}
 
 	/// <summary>
-	/// Skipping the guide undoes each change it made: AI, the second button, map dragging, pause
-	/// and hidden controls.
+	/// Skipping the guide undoes its changes to AI, the second button, map dragging, pause and
+	/// the close buttons; btnShowItems, hidden in Start, stays hidden.
 	/// </summary>
 	public override void PassGuide(){
 		base.PassGuide();

@@ -71,8 +71,8 @@ public class GuideScene2 : Guide
 
 		//奖励黄金
 		var btnList = ui.transform.FindEx("btnItemList").gameObject;
-		var num = MainData.role.GetItemNum(1);
-		MainData.role.SetItemNum(1, num + 1);
+		var num = MainData.role.GetItemNum((int)物品.矿加速);
+		MainData.role.SetItemNum((int)物品.矿加速, num + 1);
 		ui.UpdateView();
 
 		var btnItem = ui.transform.FindEx("Item_1").gameObject;
@@ -84,7 +84,7 @@ public class GuideScene2 : Guide
 		 }, null,
 		  () =>
 		  {
-			  if (MainData.role.GetItemNum(1) == num)
+			  if (MainData.role.GetItemNum((int)物品.矿加速) == num)
 			  {
 				  view.HideDialog();
 				  view.HideArrow();
