@@ -125,7 +125,7 @@ public class TitleTests : GameTest
         Title.SetLng("fr");
         Run(0.1f);
         Assert.Equal("开始游戏", Caption("BtnStart"));
-        Assert.Equal("fr", Lng.GetPrevLang());
+        Assert.Equal("fr", Lng.GetCurLang());
     }
 
     [Fact] // J6

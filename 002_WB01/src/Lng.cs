@@ -25,7 +25,7 @@ public static class Lng
     /// <summary>
     /// 当前使用的语言。TextMultiLang 每帧比较它来发现语言切换
     /// </summary>
-    public static string GetPrevLang()
+    public static string GetCurLang()
     {
         CheckInit();
         return curLng;

@@ -141,7 +141,7 @@ namespace UnityEngine.UI {
             if (srcText == null) {
                 srcText = text;
             }
-            prevLng = Lng.GetPrevLang();
+            prevLng = Lng.GetCurLang();
             text = Lng.GetText(srcText);
             base.Start();
         }
@@ -149,8 +149,8 @@ namespace UnityEngine.UI {
         void LateUpdate() {
             // When the language changes, the text is re-translated from srcText, but only while
             // playing.
-            if (Lng.GetPrevLang() != prevLng && Application.isPlaying) {
-                prevLng = Lng.GetPrevLang();
+            if (Lng.GetCurLang() != prevLng && Application.isPlaying) {
+                prevLng = Lng.GetCurLang();
                 text = Lng.GetText(srcText);
             }
         }
