@@ -53,8 +53,7 @@ public class TestBattle : MonoBehaviour
         MainData.role.items = new Dictionary<int, int>();
         GD_Battle battle = new GD_Battle();
         battle.InitFor_DEBUG();
-        // Needs MainData.allSeeds, which Start loads; endlessScenes must hold at least two
-        // entries.
+        // Needs MainData.allSeeds, which Start loads; endlessScenes must have key 1.
         battle.sd = MainData.allSeeds.endlessScenes[1];
         battle.sceneWidth = 战场宽度;
         battle.ourMine = 我方矿数;
@@ -68,19 +67,19 @@ public class TestBattle : MonoBehaviour
         var tl = new SD_SceneTimeLine();
         tl.team = 0;
         tl.num = 1;
-        // 8 is 单位.玩家基地, so each side starts with one base.
-        tl.uid = 8;
+        // Each side starts with one base.
+        tl.uid = (int)单位.玩家基地;
         battle.timeline.Add(tl);
         tl = new SD_SceneTimeLine();
         tl.team = 1;
         tl.num = 1;
-        tl.uid = 8;
+        tl.uid = (int)单位.玩家基地;
         battle.timeline.Add(tl);
         if (路障)
         {
             var tl_road = new SD_SceneTimeLine();
-            // -1 is 阵营.路障, so the roadblock belongs to neither side.
-            tl_road.team = -1;
+            // The roadblock belongs to neither side.
+            tl_road.team = (int)阵营.路障;
             tl_road.num = 1;
             tl_road.uid = (int)单位.路障;
             battle.timeline.Add(tl_road);
@@ -94,7 +93,8 @@ public class TestBattle : MonoBehaviour
         this.battle.onBattleEnd = null;
         if (默认进攻)
         {
-            // aiMode is static and indexed by 阵营 value, so the setting holds beyond this battle.
+            // aiMode is static and indexed by 阵营 value; CreateNewBattle resets it to 待命, so it is
+            // set after the battle is created.
             GBattle.aiMode[(int)阵营.我方] = GBattle.AIMode.进攻;
             GBattle.aiMode[(int)阵营.敌方] = GBattle.AIMode.进攻;
         }

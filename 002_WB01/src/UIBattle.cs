@@ -149,8 +149,8 @@ public class UIBattle : UIBase
         Time.timeScale = 0;
     }
     /// <summary>
-    /// Shared close path for every pausing panel. It resumes time at scale 1 whatever the scale was
-    /// before.
+    /// Shared close path for the start description, pause and dialog panels. It resumes time at
+    /// scale 1 whatever the scale was before.
     /// </summary>
     public void HideStartDesc() {
         startDesc.SetActive(false);
@@ -228,7 +228,7 @@ public class UIBattle : UIBase
         view.onCloseUI = () => {
             Time.timeScale = 1;
             UpdateView();
-            GAudio.PlayBGM(1);
+            GAudio.PlayBGM(GAudio.关卡中);
         };
         view.Show();
     }
@@ -289,8 +289,7 @@ public class UIBattle_BtnAddHuman : MonoBehaviour
         {
             // This is the fraction of the front unit's build time still remaining, not elapsed.
             // Example: costTime 10, rate 1 and buildDt 2.5 give a fill of 0.25.
-            float f = h.buildDt / (sd.costTime * h.buildTimeRate);
-            btnP.fillAmount = f;
+            btnP.fillAmount = h.buildDt / (sd.costTime * h.buildTimeRate);
         }
         else if (h.buildList.Count > 0)
         {

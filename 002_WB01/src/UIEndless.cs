@@ -158,16 +158,16 @@ public class UIEndless : UIBase
                 if (unit == null
                     || unit.IsDead()
                     || unit.gd.team == 1
-                    || unit.gd.sdId == 11
-                    || unit.gd.sdId == 12
-                    || unit.gd.sdId == 13
-                    || unit.gd.sdId == 14
-                    || unit.gd.sdId == 15
-                    || unit.gd.sdId == 7
+                    || unit.gd.sdId == (int)单位.精英矛兵
+                    || unit.gd.sdId == (int)单位.精英射手
+                    || unit.gd.sdId == (int)单位.精英斯巴达
+                    || unit.gd.sdId == (int)单位.精英巨人
+                    || unit.gd.sdId == (int)单位.法师召唤物
+                    || unit.gd.sdId == (int)单位.医生
                     )
                     continue;
 
-                if (unit.gd.sdId == 83)
+                if (unit.gd.sdId == (int)单位.但丁)
                     includeA = true;
 
                 MainData.role.endless.units.Add(unit.gd);
@@ -204,8 +204,8 @@ public class UIEndless : UIBase
         else
         {
             MainData.AddGatherData("僵尸第" + MainData.role.endless.curSceneId + "关", 1, 2, -1);
-            // The battle must be read before endless is cleared below, because the fail texts show
-            // its final passDay and killCount.
+            // endless must be read before it is cleared below, because the fail texts show its
+            // final passDay and killCount.
             battle.CloseBattle();
             failDay.text = Lng.GetText("抵达层数") + ":" + MainData.role.endless.passDay;
             failKill.text = Lng.GetText("消灭丧尸") + ":" + MainData.role.endless.killCount;

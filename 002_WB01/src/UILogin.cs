@@ -27,7 +27,7 @@ public class UILogin : UIBase
         MainData.LoadAllSeeds();
         MainData.LoadGame();
 
-        GAudio.PlayBGM(0);
+        GAudio.PlayBGM(GAudio.登录界面);
 
         // A UIOfflineReward view is created only when none exists yet.
         if (offlineView == null)
@@ -52,7 +52,7 @@ public class UILogin : UIBase
         selectMode.SetActive(visible);
         // The card drop animation runs each time this is called, whether visible is true or false.
         gameObject.GetComponent<UILogin_Anim>().Anim_CardDrop();
-        GAudio.PlayBGM(0);
+        GAudio.PlayBGM(GAudio.玩法选择界面);
     }
 
     public void SetSelectLng(bool visible)

@@ -14,8 +14,8 @@ public class UILogin_Anim : MonoBehaviour
     {
         for (int i = 0; i < cards.Length; i++)
         {
-            // Each card starts 700 units up and drops to y = 0, with 0.2 s between cards: card 3
-            // starts after 0.6 s.
+            // Each card starts 700 units up and drops to y = 0, with 0.2 s between cards: the third
+            // card starts after 0.4 s.
             cards[i].transform.localPosition = new Vector3(cards[i].transform.localPosition.x, 700, cards[i].transform.localPosition.z);
             cards[i].transform.DOLocalMoveY(0, 0.5f).SetDelay(i * 0.2f);
         }

@@ -39,8 +39,7 @@ public class UIManager : MonoBehaviour
             if (views[i] != null && views[i].GetType() == typeof(T))
             {
                 // Each call makes a new clone, so calling twice gives two separate screens.
-                T obj = Instantiate<T>((T)views[i], parent);
-                return obj;
+                return Instantiate<T>((T)views[i], parent);
             }
         }
         return null;

@@ -62,7 +62,7 @@ public class UIMatch : UIBase
             }
         }
 
-        GAudio.PlayBGM(5);
+        GAudio.PlayBGM(GAudio.锦标赛);
     }
 
     public void ClearView()

@@ -2,11 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using WB01.GD;
 
+/// <summary>
+/// Header showing the current round, the difficulty and the player's portrait.
+/// </summary>
 public class UIMatch_BaseView : MonoBehaviour
 {
-    /// <summary>
-    /// Header showing the current round, the difficulty and the player's portrait.
-    /// </summary>
     public Text txtDiff;
     public Text txtTurn;
     public Image headIcon;
