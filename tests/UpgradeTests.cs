@@ -34,7 +34,7 @@ public class UpgradeTests : GameTest
     {
         var ui = OpenStory(3, 4);
         Assert.NotNull(ui);
-        Assert.Equal("4", ui.lMoney.text);
+        Assert.Equal("4", ui.lSklP.text);
         Assert.Equal(4, Cells(ui)); // units 1, 2, 3 and the base
         Assert.Equal(new[] { false, true, true, true, false, false, false, false, true }, ui.units.Select(u => u.activeSelf).ToArray());
         // unlock levels below scene 3: skills 1-5 and the base's 13-15
@@ -49,7 +49,7 @@ public class UpgradeTests : GameTest
     {
         var ui = OpenMatch();
         Assert.Equal(7, Cells(ui)); // jobs 1-6 and the base
-        Assert.Equal(MainData.allSeeds.matchScenes[MainData.role.match.matchMode].startBP.ToString(), ui.lMoney.text);
+        Assert.Equal(MainData.allSeeds.matchScenes[MainData.role.match.matchMode].startBP.ToString(), ui.lSklP.text);
         Assert.False(ui.units[0].activeSelf);
 
         // endless: a run is started, then its next-floor view's BtnUpgrade
@@ -79,7 +79,7 @@ public class UpgradeTests : GameTest
         Press(ui, "BtnUpgrade");
         Assert.Equal(1, MainData.role.match.JobLvUp[1]);
         Assert.Equal(points - 1, MainData.role.match.sklP);
-        Assert.Equal((points - 1).ToString(), ui.lMoney.text);
+        Assert.Equal((points - 1).ToString(), ui.lSklP.text);
         Assert.Equal(1f / 3f, ui.skls[1].transform.Find("ImgLv").GetComponent<Image>().fillAmount, 3);
 
         // a cell's skill button spends the tournament's point (there is no story)

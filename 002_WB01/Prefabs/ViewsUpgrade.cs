@@ -15,7 +15,7 @@ public static partial class Views
         var ui = Screen<UIUpgrade>();
         var tr = ui.transform;
         Cap("LblPoints", tr, "技能点");
-        ui.lMoney = Txt("TxtPoints", tr);
+        ui.lSklP = Txt("TxtPoints", tr);
 
         // Cell template (one clone per job) with its button template (one clone per skill).
         var cells = PrefabUtil.UI("Cells", tr).transform;

@@ -130,10 +130,10 @@ public class UIMatch_MapView : MonoBehaviour
             }
         }
 
-        Test_SetPos();
+        ScrollToOurCell();
     }
 
-    public void Test_SetPos( )
+    public void ScrollToOurCell( )
     {
         // The cell position plus its parent's position gives the position inside the content; the
         // negated value moves the player's cell toward the middle of the viewport.

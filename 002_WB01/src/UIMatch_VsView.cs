@@ -27,8 +27,8 @@ public class UIMatch_VsView : MonoBehaviour
         vsL.SetOur();
         vsR.SetEnemy(list[enemy]);
 
-        SD_Scene matchFlag = MainData.allSeeds.matchScenes[MainData.role.match.matchMode];
-        txtTitle.text = matchFlag.name;
-        txtDesc.text = matchFlag.startDesc;
+        SD_Scene matchScene = MainData.allSeeds.matchScenes[MainData.role.match.matchMode];
+        txtTitle.text = matchScene.name;
+        txtDesc.text = matchScene.startDesc;
     }
 }

@@ -9,7 +9,7 @@ public class UIMatch_WinView : MonoBehaviour
     public Image imgSlider;
 
     private UIMatch owner;
-    private UIEndless owner2;
+    private UIEndless endlessOwner;
 
     /// <summary>
     /// Static, so whoever sets the payout before the view opens decides what BtnOKClicked grants.
@@ -20,14 +20,14 @@ public class UIMatch_WinView : MonoBehaviour
     public void UpdateView(UIMatch owner, string winText)
     {
         this.owner = owner;
-        this.owner2 = null;
+        this.endlessOwner = null;
         txtWin.text = winText;
     }
 
     public void UpdateView(UIEndless owner, string winText)
     {
         this.owner = null;
-        this.owner2 = owner;
+        this.endlessOwner = owner;
         txtWin.text = winText;
     }
 
@@ -46,8 +46,8 @@ public class UIMatch_WinView : MonoBehaviour
         if (owner) {
             owner.WinMatch();
         }
-        if (owner2) {
-            owner2.WinEndless();
+        if (endlessOwner) {
+            endlessOwner.WinEndless();
         }
     }
 }

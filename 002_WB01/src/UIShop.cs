@@ -43,7 +43,7 @@ public class UIShop : UIBase
     public override void Show()
     {
         base.Show();
-        GAudio.PlayBGM(2);
+        GAudio.PlayBGM(GAudio.商店);
     }
 
     void Update()

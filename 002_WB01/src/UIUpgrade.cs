@@ -10,7 +10,7 @@ public class UIUpgrade : UIBase
     /// <summary>
     /// Rewritten only when the point count changes, tracked through _sklp.
     /// </summary>
-    public Text lMoney;
+    public Text lSklP;
     public List<int> sklLvs = new List<int>();
     public UIUpgrade_Cell cell;
     public List<Toggle> skls;
@@ -162,7 +162,7 @@ public class UIUpgrade : UIBase
         if (_sklp != sp)
         {
             _sklp = sp;
-            lMoney.text = _sklp.ToString();
+            lSklP.text = _sklp.ToString();
         }
 
         for (int i = startAt; i < skls.Count; i++)
@@ -201,8 +201,8 @@ public class UIUpgrade : UIBase
         }
         // Each level of skills 14 and 12 adds 10% scale, e.g. level 3 gives 1.3. This needs at
         // least 15 toggles so sklLvs[14] exists.
-        units[8].transform.localScale = Vector3.one * (1f + 0.1f* sklLvs[14]);
-        units[6].transform.localScale = Vector3.one * (1f + 0.1f * sklLvs[12]);
+        units[8].transform.localScale = Vector3.one * (1f + 0.1f* sklLvs[(int)技能.基地_生命]);
+        units[6].transform.localScale = Vector3.one * (1f + 0.1f * sklLvs[(int)技能.巨人_体型]);
     }
 
     public void OnValueChanged(bool value)

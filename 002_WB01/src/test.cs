@@ -30,8 +30,8 @@ public class test : MonoBehaviour
         }
         else if (dist < 1.5f)
         {
-            // Under 1.5 units the curve peaks 1 unit toward the target and lands 6 units away at y
-            // = 0.
+            // Under 1.5 units the curve passes a point 1 unit toward the target at the start height
+            // (so it peaks half a unit in) and lands 6 units away at y = 0.
             pB = a + (b.x < a.x ? Vector3.left : Vector3.right);
             pK = a + (b.x < a.x ? Vector3.left * 6 : Vector3.right * 6);
             pK.y = 0;

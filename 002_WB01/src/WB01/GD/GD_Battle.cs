@@ -141,9 +141,9 @@ namespace WB01.GD
         {
             var tl = new SD_SceneTimeLine();
             tl.uid = (int)uid;
-            tl.num = (int)num;
+            tl.num = num;
             tl.team = team;
-            tl.timeAt = (float)timeAt;
+            tl.timeAt = timeAt;
             tl.atkRate = 1;
             tl.hpRate = 1;
             tl.towerFireHpRate = 1;
@@ -179,7 +179,7 @@ namespace WB01.GD
             ourMine = sd.ourMines;
             enemyMine = sd.enemyMines;
             centerMine = 0;
-            winType = 1;
+            winType = (int)胜利条件.坚守到底;
 
             lUnits = new List<int>();
             lUnits.Add(1);
@@ -212,7 +212,7 @@ namespace WB01.GD
             // The barricade spawns on team -1 when that skill is at level 1.
             if (MainData.role.endless.GetSkillLv((技能)0) == 1)
             {
-                tl = AddUnitToTimeLine(timeline, 单位.路障, -1, 1, 0);
+                tl = AddUnitToTimeLine(timeline, 单位.路障, (int)阵营.路障, 1, 0);
             }
 
             teamDict = new Dictionary<int, GD_Team>();
@@ -250,7 +250,7 @@ namespace WB01.GD
             atkRate = 1;
             hpRate = 1;
             centerMine = 0;
-            winType = 1;
+            winType = (int)胜利条件.坚守到底;
 
             lUnits = new List<int>();
             lUnits.Add(1);

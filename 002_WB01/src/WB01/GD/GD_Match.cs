@@ -23,7 +23,7 @@ namespace WB01.GD
         public int matchMode = 0;
 
         /// <summary>
-        /// 0  1  2
+        /// 1, 2 or 3 (普通, 困难, 疯狂), as set by UIMatch.SetDiff.
         /// </summary>
         public int diff;
         public int playerRole;
